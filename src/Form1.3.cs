@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Net;
 using System.Security.Cryptography;
-using CefSharp;
 using System.Drawing.Drawing2D;
 using System.Runtime.InteropServices;
 

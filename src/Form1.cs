@@ -145,5 +145,233 @@ namespace ZalleDor
         }
         #endregion
         #endregion
+
+        #region  ==== Start, fields and core menu items ==============================================================
+        RigInterface RFI;
+        public bool LoadingForm1 = true;
+        string LastEnteredCall = "";
+        string LastBandOverlapAlert = "";
+        bool TCPEntryVerified = true;
+        int sortColumn = -1;
+        // Parallel lists filled by PopulaterMasterSectionList: an abbreviation and its full name.
+        string[] LookupSectionAbbreviation = new string[85];
+        string[] LookupSectionName = new string[85];
+
+        public Form1()
+        {
+            InitializeComponent();
+            RFI = new RigInterface();
+            formRigInterface = new frmRigInterface(RFI);
+            NBaC = new NetworkBandAndChat();
+            formNetworkDisplay = new frmNetworkDisplay(NBaC);
+        }
+
+        /// <summary>
+        /// Esc or Clear: empties the entry, stops sending and starts again in the first field.
+        /// </summary>
+        public void EscReset()
+        {
+            ClearLocalAllEntryTextBoxes();
+            FormFunctions.ClearAllEntryTextBoxes(this);
+            CW.StopSendingNow();
+            CW.RepeatOn = false;
+            LooptimerDelay.Enabled = false;
+            lblDialogue.Text = "";
+            lblDialogue.BackColor = System.Drawing.Color.FromArgb(0, 192, 192);
+            lblPossibleDuplicates.Text = "";
+            lblNew.Visible = false;
+            btnDelete.Visible = false;
+            btnEdit.Visible = false;
+            fileTimer.Enabled = true;
+            if (!serialFirstTabOrderToolStripMenuItem.Checked)
+                txtEntryCall.Focus();
+            else
+                txtEntrySerialNoR.Focus();
+        }
+
+        private void UpdateBandAndModeStatus()
+        {
+            FormFunctions.SetTextToControl(this, lblBand, Variables.currentBand, 0, true);
+        }
+
+        /// <summary>
+        /// The saved text box and label fonts go on the entry boxes and labels.
+        /// </summary>
+        private void UpdateCustomizedColorsAndFonts()
+        {
+            foreach (Control c in Controls)
+            {
+                if (c is TextBox && Variables.TextBoxFont != null)
+                    c.Font = Variables.TextBoxFont;
+                else if (c is Label && !c.Name.StartsWith("lblSec") && Variables.LabelFont != null)
+                    c.Font = Variables.LabelFont;
+            }
+        }
+
+        private void mnuBand_Click(object sender, EventArgs e)
+        {
+            Variables.currentBand = (string)((ToolStripMenuItem)sender).Tag;
+            mnuBandChangeActions();
+        }
+
+        public void mnuBandChangeActions()
+        {
+            mnuBandCheckOnStartup();
+            UpdateBandAndModeStatus();
+            if (MainWorker.ListCurrentBandOnly)
+                MainWorker.ListCallsInMainList(this, listView1, -1);
+        }
+
+        /// <summary>
+        /// Ticks the band menu item of the current band and no other.
+        /// </summary>
+        public void mnuBandCheckOnStartup()
+        {
+            foreach (ToolStripItem item in bandToolStripMenuItem.DropDownItems)
+            {
+                if (item is ToolStripMenuItem)
+                    FormFunctions.SetMenuItemSafe(this, (ToolStripMenuItem)item, (string)item.Tag == Variables.currentBand);
+            }
+            FormFunctions.SetTextToControl(this, lblBand, Variables.currentBand, 0, true);
+        }
+
+        private void mnuModeCW_Click(object sender, EventArgs e)
+        {
+            Variables.currentMode = "CW";
+            mnuModeChangeActions();
+            FormFunctions.SetMenuItemSafe(this, mnuModeCW, true);
+        }
+
+        private void mnuModePH_Click(object sender, EventArgs e)
+        {
+            Variables.currentMode = "PH";
+            mnuModeChangeActions();
+            FormFunctions.SetMenuItemSafe(this, mnuModePH, true);
+        }
+
+        private void endToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            Close();
+        }
+
+        private void allowDuplicatesToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            MainWorker.AllowDuplicates = !MainWorker.AllowDuplicates;
+            allowDuplicatesToolStripMenuItem.Checked = MainWorker.AllowDuplicates;
+        }
+
+        private void listPreviousContactsToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            Variables.ListPreviousMatchesOnCallTab = !Variables.ListPreviousMatchesOnCallTab;
+            listPreviousContactsToolStripMenuItem.Checked = Variables.ListPreviousMatchesOnCallTab;
+        }
+
+        /// <summary>
+        /// After the contest the date and time of each contact are typed in.
+        /// </summary>
+        private void postContestModeToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            PostContestMode = !PostContestMode;
+            postContestModeToolStripMenuItem.Checked = PostContestMode;
+            foreach (Control c in new Control[] { txtEntryDate, txtEntryTimeOn, lblEntryDate, lblEntryTimeOn })
+                c.Visible = PostContestMode;
+        }
+
+        private void refreshRateToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            string answer = (MainWorker.RefreshRate / 1000.0).ToString();
+            InputBox.Display("Refresh Rate?", "Please enter how many seconds apart the log file is checked for contacts made by other stations.", ref answer);
+            double seconds;
+            if (double.TryParse(answer, out seconds) && seconds >= 0.1)
+            {
+                MainWorker.RefreshRate = (int)(seconds * 1000);
+                fileTimer.Interval = MainWorker.RefreshRate;
+                MainWorker.SaveSettings();
+            }
+        }
+
+        /// <summary>
+        /// Asks your call, precedence, section and check, the exchange you send.
+        /// </summary>
+        private void setupToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            InputBox.Display("Your Call?", "Please enter your call sign.", ref Variables.userCall);
+            InputBox.Display("Your Precedence?", "Please enter your precedence (Q, A, B, U, M or S).", ref Variables.userClass);
+            InputBox.Display("Your Section?", "Please enter your ARRL section abbreviation.", ref Variables.userSection);
+            InputBox.Display("Your Check?", "Please enter your check (the last two digits of the year you were first licensed).", ref Variables.userCheck);
+            Variables.userCall = Variables.userCall.ToUpper();
+            Variables.userClass = Variables.userClass.ToUpper();
+            Variables.userSection = Variables.userSection.ToUpper();
+            PopulateExchangeLabels();
+            MainWorker.SaveSettings();
+        }
+
+        private void mnuShowRigInterface_Click(object sender, EventArgs e)
+        {
+            formRigInterface.Show();
+        }
+
+        private void mnuShowFormNetwork_Click(object sender, EventArgs e)
+        {
+            formNetworkDisplay.Show();
+        }
+
+        private void txtEntrySection_TextChanged(object sender, EventArgs e)
+        {
+            CheckForNewLabelDisplay();
+        }
+
+        /// <summary>
+        /// Renumbers the contacts 1 to n in their present order.
+        /// </summary>
+        private void resetCounterToolStripMenuItem_Click(object sender, EventArgs e)
+        {
+            fileTimer.Enabled = false;
+            MainWorker.RetrieveTempRecordsQuery(MainWorker.userPathFile, "select * from tblcontacts order by fldPrimaryKey");
+            AccessDatabaseManager.CloseMDBConnection();
+            MainWorker.CreateNewAccessDatabase(MainWorker.userPathFile);
+            foreach (VariablesQSORecord qso in QSOListTemp.QSOlistTemp)
+                MainWorker.AddRecord(qso, 1);
+            AccessDatabaseManager.CloseMDBConnection();
+            MainWorker.OpenLogFile(MainWorker.userPathFile);
+            MainWorker.WriteEditDeleteFile(MainWorker.userPathFile, false);
+            UpdateMultiplierListsOnLoad();
+            ColorSectionsWorkedOnLoad();
+            UpdateScoreLabels();
+            MainWorker.ListCallsInMainList(this, listView1, -1);
+            TellTCPClientsAboutFileChange();
+            fileTimer.Enabled = true;
+        }
+        #endregion
+
+        #region  ==== Rig interface ====================================================================================
+        private void SetTextRig(string frequency, string band, string mode)
+        {
+        }
+        #endregion
+
+        #region  ==== DX spotting ======================================================================================
+        private void DXDataFromServer(string spot)
+        {
+        }
+
+        private void DisplaySpotOnMouseHover(string section)
+        {
+        }
+
+        private void TuneToLastSpotAfterLblSectionClick(string section)
+        {
+        }
+
+        private void ShowSeparateDXForm()
+        {
+        }
+        #endregion
+
+        #region  ==== Network ==========================================================================================
+        private void NetworkTransactionFromServer(string transaction)
+        {
+        }
+        #endregion
     }
 }

@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace ZalleDor
+{
+    public class QSOListTemp
+    {
+        public static List<VariablesQSORecord> QSOlistTemp = new List<VariablesQSORecord>();
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZalleDor
+{
+    public static class SuperCheckPartial
+    {
+        public static bool SCPEnabled;
+        public static bool showResultsOnSeperateForm;
+        public static bool currentlyShowingForm;
+    }
+}
