@@ -611,10 +611,10 @@ namespace ZalleDor
             L("label2", 1436, 36, 60, 28, "Mode:", 12);
             L("lblMode", 1496, 30, 90, 36, "", 18, true);
             L("lblUserFrequency", 1596, 34, 300, 30, "", 14, true).Visible = false;
-            L("lblTimeRegular", 1256, 72, 120, 28, "", 14);
-            L("lblAMPM", 1378, 76, 44, 24, "", 10);
-            L("lblTimeUTC", 1440, 72, 120, 28, "", 14);
-            L("label5", 1562, 76, 60, 24, "UTC", 10);
+            L("lblTimeRegular", 1256, 72, 110, 28, "", 14);
+            L("lblAMPM", 1366, 76, 44, 24, "", 10);
+            L("lblTimeUTC", 1416, 72, 80, 28, "", 14);
+            L("label5", 1500, 76, 130, 24, "", 10);
             L("lblOperatingTime", 1640, 72, 110, 28, "00:00:00", 12);
             C<Button>("btnOpTime", 1752, 70, 144, 30, "Start tracking op time");
             L("lblScore", 1256, 108, 640, 22, "Score", 10, true);

@@ -1,0 +1,15 @@
+# Builds the program and its tests, then runs the tests under Mono on a virtual display.
+XUNIT = $(HOME)/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
+
+build:
+	dotnet build src/ZalleDor.csproj
+	dotnet build tests/ZalleDor.Tests/ZalleDor.Tests.csproj
+
+test: build
+	rm -rf /tmp/zalledor-home && mkdir -p /tmp/zalledor-home
+	cd tests/ZalleDor.Tests/bin/Debug/net48 && HOME=/tmp/zalledor-home MONO_IOMAP=all xvfb-run -a -s "-screen 0 1920x1080x24" mono $(XUNIT) ZalleDor.Tests.dll -parallel none -noshadow
+
+run: build
+	MONO_IOMAP=all xvfb-run -a -s "-screen 0 1920x1080x24" mono src/bin/Debug/net48/ZalleDor.exe
+
+.PHONY: build test run
