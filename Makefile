@@ -6,8 +6,7 @@ build:
 	dotnet build tests/ZalleDor.Tests/ZalleDor.Tests.csproj
 
 test: build
-	rm -rf /tmp/zalledor-home && mkdir -p /tmp/zalledor-home
-	cd tests/ZalleDor.Tests/bin/Debug/net48 && HOME=/tmp/zalledor-home MONO_IOMAP=all xvfb-run -a -s "-screen 0 1920x1080x24" mono $(XUNIT) ZalleDor.Tests.dll -parallel none -noshadow
+	cd tests/ZalleDor.Tests/bin/Debug/net48 && HOME=$$(mktemp -d) MONO_IOMAP=all xvfb-run -a -s "-screen 0 1920x1080x24" mono $(XUNIT) ZalleDor.Tests.dll -parallel none -noshadow
 
 run: build
 	MONO_IOMAP=all xvfb-run -a -s "-screen 0 1920x1080x24" mono src/bin/Debug/net48/ZalleDor.exe

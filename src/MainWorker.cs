@@ -63,6 +63,20 @@ namespace ZalleDor
             "Variables.MainListFont", "Variables.DXListFont", "Variables.FormFont", "Variables.LabelFont", "Variables.TextBoxFont",
             "MainWorker.userPathFile", "MainWorker.userPathShared", "MainWorker.AllowDuplicates", "MainWorker.RefreshRate",
             "MainWorker.ContestSecondsElapsed",
+            // Area log files
+
+            // Area country and views
+
+            // Area rig and keyers
+
+            // Area DX spotting
+
+            // Area network
+
+            // Area API and web
+
+            // Area entry aids
+
         };
 
         private static FieldInfo SettingField(string name)
