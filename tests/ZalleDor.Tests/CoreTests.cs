@@ -1,3 +1,4 @@
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -7,14 +8,26 @@ namespace ZalleDor.Tests
 {
     public class CoreTests
     {
-        private static void LogContact(Form1 form, string keys)
+        public static void LogContact(Form1 form, string keys)
         {
             Ui.Type(form, "txtEntryCall", keys + "\r");
-            Ui.WaitFor(() => !Ui.Field<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy && !form.accessingDatabase);
+            Ui.WaitFor(() => !Ui.Field<BackgroundWorker>(form, "backgroundWorker1").IsBusy && !form.accessingDatabase);
+        }
+
+        // Runs one of the form's event handlers, as its control's event does.
+        public static void Handler(Form1 form, string name, object e = null)
+        {
+            typeof(Form1).GetMethod(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).Invoke(form, new object[] { null, e ?? System.EventArgs.Empty });
+            Ui.Pump();
+        }
+
+        private static string Dialogue(Form1 form)
+        {
+            return Ui.Find<Label>(form, "lblDialogue").Text;
         }
 
         [Fact]
-        public void StartCreatesTheLogAndShowsTheSections()
+        public void StartCreatesTheLogAndCloseKeepsSettingsColumnsAndPlace()
         {
             Ui.Run(() =>
             {
@@ -22,21 +35,297 @@ namespace ZalleDor.Tests
                 Assert.True(File.Exists(MainWorker.userPathFile));
                 Assert.Equal(85, Ui.All(form).Count(c => c is Label && c.Name.StartsWith("lblSec")));
                 Assert.Equal("85", Ui.Find<Label>(form, "lblQSO3").Text);
+                ListView list = Ui.Find<ListView>(form, "listView1");
+                list.Columns[4].Width = 222;
+                list.Columns[4].DisplayIndex = 0;
+                Handler(form, "listView1_ColumnReordered", new ColumnReorderedEventArgs(4, 0, list.Columns[4]));
+                form.Location = new System.Drawing.Point(40, 30);
+                Ui.Menu(form, "allowDuplicatesToolStripMenuItem");
+                form.Close();
+                Ui.Pump();
+
+                MainWorker.AllowDuplicates = false;
+                MainWorker.LoadSettings();
+                Assert.True(MainWorker.AllowDuplicates);
+                form = Ui.StartForm();
+                list = Ui.Find<ListView>(form, "listView1");
+                Assert.Equal(0, list.Columns[4].DisplayIndex);
+                Assert.True(Ui.Field<ToolStripMenuItem>(form, "allowDuplicatesToolStripMenuItem").Checked);
+                Assert.Equal(new System.Drawing.Point(40, 30), form.Location);
+                Ui.Menu(form, "allowDuplicatesToolStripMenuItem");
             });
         }
 
         [Fact]
-        public void LogAContactListsItAndScoresIt()
+        public void LogAContactStoresListsAndScoresIt()
         {
             Ui.Run(() =>
             {
                 Form1 form = Ui.StartForm();
                 LogContact(form, "W1AW 12A 67 CT");
-                Assert.Single(QSOList.QSOlist);
-                Assert.Equal("W1AW", Ui.Find<ListView>(form, "listView1").Items[0].SubItems[4].Text);
-                Assert.Equal("2", Ui.Find<Label>(form, "lblQSOPoints").Text);
+                LogContact(form, "K6XX 3B 88 SCV");
+                Assert.Equal(2, MainWorker.CheckQSOCount(MainWorker.userPathFile));
+                ListView list = Ui.Find<ListView>(form, "listView1");
+                Assert.Equal("K6XX", list.Items[0].SubItems[4].Text);
+                Assert.Equal(new[] { "2", "2", "83", "8", "3" }, new[] { "lblQSO1", "lblQSO2", "lblQSO3", "lblQSOPoints", "lblSerialNext" }.Select(n => Ui.Find<Label>(form, n).Text));
+                Assert.Equal("6", Ui.Find<Label>(form, "lblQSO20").Text);
                 Assert.Equal(Variables.MultiplierColorWorked, Ui.Find<Label>(form, "lblSecCT").ForeColor);
-                Assert.Equal(1, MainWorker.CheckQSOCount(MainWorker.userPathFile));
+                Assert.Equal(Variables.MultiplierColorRemaining, Ui.Find<Label>(form, "lblSecEMA").ForeColor);
+            });
+        }
+
+        [Theory]
+        [InlineData("W1AW\r", "valid serial number")]
+        [InlineData("W1AW 12\r", "valid precedence")]
+        [InlineData("W1AW 12A\r", "valid check")]
+        [InlineData("W1AW 12A 67 XX\r", "invalid section")]
+        [InlineData("W1A#W 12A 67 CT\r", "not a valid call")]
+        public void EachMissingOrWrongFieldSaysWhy(string keys, string message)
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                Ui.Type(form, "txtEntryCall", keys);
+                Assert.Contains(message, Dialogue(form));
+                Assert.Empty(QSOList.QSOlist);
+            });
+        }
+
+        [Fact]
+        public void ADuplicateIsRefusedUnlessDuplicatesAreAllowed()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                LogContact(form, "W1AW 12A 67 CT");
+                Ui.Type(form, "txtEntryCall", "W1AW ");
+                Assert.Contains("duplicate", Dialogue(form));
+                Assert.Equal("", Ui.Find<TextBox>(form, "txtEntryCall").Text);
+                Assert.Single(QSOList.QSOlist);
+                Ui.Menu(form, "allowDuplicatesToolStripMenuItem");
+                LogContact(form, "W1AW 13A 67 CT");
+                Ui.Menu(form, "allowDuplicatesToolStripMenuItem");
+                Assert.Equal(2, QSOList.QSOlist.Count);
+            });
+        }
+
+        [Theory]
+        [InlineData("2", "valid class")]
+        [InlineData("A2", "number followed by a letter")]
+        [InlineData("22", "letter after the number")]
+        [InlineData("AA", "number before the letter")]
+        public void LeavingTheClassBoxChecksIt(string value, string message)
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                TextBox box = Ui.Find<TextBox>(form, "txtEntryClass");
+                box.Text = value;
+                Ui.Leave(box);
+                Assert.Contains(message, Dialogue(form));
+            });
+        }
+
+        [Fact]
+        public void PostContestModeTakesTheTypedDateAndTime()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                Ui.Menu(form, "postContestModeToolStripMenuItem");
+                Assert.True(Ui.Find<TextBox>(form, "txtEntryDate").Visible);
+                Ui.Find<TextBox>(form, "txtEntryDate").Text = "2026/11/07";
+                Ui.Find<TextBox>(form, "txtEntryTimeOn").Text = "99:99";
+                Ui.AnswerButton("OK");
+                LogContact(form, "W1AW 12A 67 CT");
+                Assert.Empty(QSOList.QSOlist);
+                Ui.Find<Button>(form, "btnClear").PerformClick();
+                Ui.Find<TextBox>(form, "txtEntryDate").Text = "2026/11/07";
+                Ui.Find<TextBox>(form, "txtEntryTimeOn").Text = "2130";
+                LogContact(form, "W1AW 12A 67 CT");
+                Assert.Equal("2026/11/07 21:30", QSOList.QSOlist[0].fldDateStr + " " + QSOList.QSOlist[0].fldTimeOnStr);
+                Ui.Menu(form, "postContestModeToolStripMenuItem");
+            });
+        }
+
+        [Fact]
+        public void FastEntryJumpsBetweenFields()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                Ui.Type(form, "txtEntryCall", "w1aw12a67ct");
+                Assert.Equal(new[] { "W1AW", "12", "A", "67", "CT" }, new[] { "txtEntryCall", "txtEntrySerialNoR", "txtEntryPrecedence", "txtEntryCheck", "txtEntrySection" }.Select(n => Ui.Find<TextBox>(form, n).Text));
+                Ui.Find<Button>(form, "btnClear").PerformClick();
+                Assert.Equal("", Ui.Find<TextBox>(form, "txtEntryCall").Text + Ui.Find<TextBox>(form, "txtEntrySection").Text);
+            });
+        }
+
+        [Fact]
+        public void CallTabFillsTheExchangeFromAnEarlierContactAndListsIt()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                Ui.Menu(form, "allowDuplicatesToolStripMenuItem");
+                LogContact(form, "W1AW 12A 67 CT");
+                Ui.Menu(form, "listPreviousContactsToolStripMenuItem");
+                Ui.Menu(form, "fillFieldsWhenTabbingFromCallToolStripMenuItem");
+                Ui.Find<TextBox>(form, "txtEntryCall").Text = "W1AW";
+                Ui.Find<TextBox>(form, "txtEntrySerialNoR").Focus();
+                Ui.Leave(Ui.Find<TextBox>(form, "txtEntryCall"));
+                Assert.Equal(new[] { "CT", "A", "67", "20", "599" }, new[] { "txtEntrySection", "txtEntryPrecedence", "txtEntryCheck", "txtEntryBand", "txtEntryRSTR" }.Select(n => Ui.Find<TextBox>(form, n).Text));
+                Assert.Contains("duplicate", Dialogue(form));
+                Assert.Equal(System.Drawing.Color.Red, Ui.Find<Label>(form, "lblDialogue").BackColor);
+                Assert.Single(Ui.Find<ListView>(form, "listView1").Items);
+                Ui.Menu(form, "allowDuplicatesToolStripMenuItem");
+                Ui.Menu(form, "listPreviousContactsToolStripMenuItem");
+                Ui.Menu(form, "fillFieldsWhenTabbingFromCallToolStripMenuItem");
+            });
+        }
+
+        [Fact]
+        public void DeleteRemovesTheRecordsAndResequences()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                LogContact(form, "W1AW 12A 67 CT");
+                LogContact(form, "K6XX 3B 88 SCV");
+                LogContact(form, "N5KO 7U 70 STX");
+                ListView list = Ui.Find<ListView>(form, "listView1");
+                list.Items[1].Selected = true;
+                Handler(form, "listView1_Click");
+                Ui.AnswerButton("Yes");
+                Ui.AnswerButton("Yes");
+                Ui.Find<Button>(form, "btnDelete").PerformClick();
+                Assert.Equal(new[] { "W1AW 1", "N5KO 2" }, QSOList.QSOlist.Select(r => r.fldCall + " " + r.fldPrimaryKey));
+                Assert.Equal(2, MainWorker.CheckQSOCount(MainWorker.userPathFile));
+                LogContact(form, "K1ZZ 8A 90 ME");
+                Assert.Equal(3, QSOList.QSOlist.Last().fldPrimaryKey);
+            });
+        }
+
+        [Fact]
+        public void RecentContactsListSortsFiltersAndCopies()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                for (int i = 1; i <= 22; i++)
+                    LogContact(form, "W" + (i % 10) + "A" + (char)('A' + i) + " " + i + "A 67 CT");
+                ListView list = Ui.Find<ListView>(form, "listView1");
+                Assert.Equal(20, list.Items.Count);
+                Ui.Find<RadioButton>(form, "radioButtonAl").Checked = true;
+                Assert.Equal(22, list.Items.Count);
+                Handler(form, "listView1_ColumnClick", new ColumnClickEventArgs(0));
+                Assert.Equal(new[] { "1", "2", "3" }, list.Items.Cast<ListViewItem>().Take(3).Select(i => i.Text));
+                Handler(form, "listView1_ColumnClick", new ColumnClickEventArgs(0));
+                Assert.Equal("22", list.Items[0].Text);
+                Variables.currentBand = "40";
+                Ui.Find<CheckBox>(form, "checkBox1").Checked = true;
+                Assert.Empty(list.Items);
+                Ui.Find<CheckBox>(form, "checkBox1").Checked = false;
+                Variables.currentBand = "20";
+                Ui.Find<RadioButton>(form, "radioButtonLast20").Checked = true;
+                MainWorker.listAll = false;
+                Handler(form, "lblQSO3_Click");
+                Assert.StartsWith("I need: AB AK AL", Clipboard.GetText());
+                Handler(form, "lblRecentContacts_Click");
+                Assert.StartsWith("W2AW 22 A 67 CT", Clipboard.GetText());
+            });
+        }
+
+        [Fact]
+        public void TheFileTimerLoadsWhatAnotherStationLogged()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                LogContact(form, "W1AW 12A 67 CT");
+                VariablesQSORecord other = new VariablesQSORecord { fldCall = "K6XX", fldSection = "SCV", fldMode = "CW", fldBand = "20" };
+                MainWorker.AddRecord(other, 0);
+                form.fileTimer_Tick(null, null);
+                Assert.Equal(new[] { "W1AW", "K6XX" }, QSOList.QSOlist.Select(r => r.fldCall));
+                Assert.Equal("K6XX", Ui.Find<ListView>(form, "listView1").Items[0].SubItems[4].Text);
+
+                AccessDatabaseManager.SendSQLCommandResetCounter(MainWorker.userPathFile, "delete from tblcontacts where fldCall = 'W1AW'");
+                System.Threading.Thread.Sleep(1100);
+                MainWorker.WriteEditDeleteFile(MainWorker.userPathFile, true);
+                form.fileTimer_Tick(null, null);
+                Assert.Equal(new[] { "K6XX" }, QSOList.QSOlist.Select(r => r.fldCall));
+            });
+        }
+
+        [Fact]
+        public void NewContestOnTheCurrentFileNeedsYes()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                LogContact(form, "W1AW 12A 67 CT");
+                Ui.AnswerInput("no");
+                Ui.Menu(form, "mnuStartANewContestUsingTheCurrentDatabaseToolStripMenuItem");
+                Assert.Single(QSOList.QSOlist);
+                Ui.AnswerInput("yes");
+                Ui.Menu(form, "mnuStartANewContestUsingTheCurrentDatabaseToolStripMenuItem");
+                Assert.Empty(QSOList.QSOlist);
+                Assert.Equal(0, MainWorker.CheckQSOCount(MainWorker.userPathFile));
+            });
+        }
+
+        [Fact]
+        public void SortLogOnDateRewritesTheLogInTimeOrder()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                MainWorker.AddRecord(new VariablesQSORecord { fldCall = "LATE", fldDateStr = "2026/11/08", fldTimeOnStr = "01:00", fldMode = "CW" }, 0);
+                MainWorker.AddRecord(new VariablesQSORecord { fldCall = "EARLY", fldDateStr = "2026/11/07", fldTimeOnStr = "21:00", fldMode = "CW" }, 0);
+                MainWorker.OpenLogFile(MainWorker.userPathFile);
+                Ui.AnswerButton("OK");
+                Ui.Menu(form, "sortLogOnDateToolStripMenuItem");
+                Assert.Equal(new[] { "EARLY 1", "LATE 2" }, QSOList.QSOlist.Select(r => r.fldCall + " " + r.fldPrimaryKey));
+            });
+        }
+
+        [Fact]
+        public void SettingsMenusChangeAndSaveTheirSetting()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                Ui.Menu(form, "mnuModePH");
+                Assert.Equal("PH", Ui.Find<Label>(form, "lblMode").Text);
+                Ui.Field<ToolStripMenuItem>(form, "mnuBand40").PerformClick();
+                Assert.Equal("40", Ui.Find<Label>(form, "lblBand").Text);
+                Assert.True(Ui.Field<ToolStripMenuItem>(form, "mnuBand40").Checked);
+                Ui.AnswerInput("55");
+                Ui.Menu(form, "phoneToolStripMenuItem");
+                foreach (string answer in new[] { "w9xyz", "a", "wi", "71" })
+                    Ui.AnswerInput(answer);
+                Ui.Menu(form, "setupToolStripMenuItem");
+                Assert.Equal("W9XYZ A 71 WI", string.Join(" ", new[] { "lblUrCall", "lblUrClass", "lblUrCk", "lblUrSec" }.Select(n => Ui.Find<Label>(form, n).Text)));
+                Variables.currentBand = Variables.currentMode = Variables.RSTDefaultPH = Variables.userCall = "";
+                MainWorker.LoadSettings();
+                Assert.Equal("40 PH 55 W9XYZ", string.Join(" ", Variables.currentBand, Variables.currentMode, Variables.RSTDefaultPH, Variables.userCall));
+                Ui.Menu(form, "mnuModeCW");
+                Ui.Field<ToolStripMenuItem>(form, "mnuBand20").PerformClick();
+            });
+        }
+
+        [Fact]
+        public void OperatingTimeCountsWhileTracking()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                MainWorker.ContestSecondsElapsed = 3599;
+                Ui.Find<Button>(form, "btnOpTime").PerformClick();
+                Handler(form, "tmrSecond_Tick");
+                Assert.Equal("01:00:00", Ui.Find<Label>(form, "lblOperatingTime").Text);
+                Ui.Find<Button>(form, "btnOpTime").PerformClick();
+                Assert.Equal("Start tracking op time", Ui.Find<Button>(form, "btnOpTime").Text);
             });
         }
     }
