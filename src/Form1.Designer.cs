@@ -580,13 +580,13 @@ namespace ZalleDor
             TB("Date", 950, 238, 130, 12, false);
             TB("TimeOn", 1090, 238, 100, 12, false);
             int sx = 12;
-            foreach (var p in "Band:Band:60,Mode:Mode:60,Frequency:Freq:100,RSTS:RST S:50,RSTR:RST R:50,CountryWorked:Country:160,Prefix:Prefix:60,Continent:Cont:50,CQZone:CQ:50,ITUz:ITU:50,NameR:Name:130,Comments:Comments:300".Split(','))
+            foreach (var p in "Class:Class:50,Band:Band:60,Mode:Mode:60,Frequency:Freq:100,RSTS:RST S:50,RSTR:RST R:50,CountryWorked:Country:160,Prefix:Prefix:60,Continent:Cont:50,CQZone:CQ:50,ITUz:ITU:50,NameR:Name:130,Comments:Comments:250".Split(','))
             {
                 var a = p.Split(':'); int w = int.Parse(a[2]);
                 L("cap" + a[0], sx, 276, w, 16, a[1], 8);
                 TB(a[0], sx, 292, w, 9); sx += w + 8;
             }
-            foreach (var n in "Class Age ARCI Category CountyR Other1 Other2 Other3 Other4 Other5 Other6 Other7 Other8 LightHouse IOTA IARUzone Grid Fists Power Points SatName QTHGroup QSLS QSLR QSLConfByS QSLConfByR PropMode TimeOff State 1010 SpcNum SPC".Split(' '))
+            foreach (var n in "Age ARCI Category CountyR Other1 Other2 Other3 Other4 Other5 Other6 Other7 Other8 LightHouse IOTA IARUzone Grid Fists Power Points SatName QTHGroup QSLS QSLR QSLConfByS QSLConfByR PropMode TimeOff State 1010 SpcNum SPC".Split(' '))
                 TB(n, 1000, 292, 60, 9, false);
 
             // ---- recent contacts ----
