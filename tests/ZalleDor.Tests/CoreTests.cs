@@ -274,6 +274,43 @@ namespace ZalleDor.Tests
             });
         }
 
+        // Answers the program's Open or Save file dialog with the path.
+        public static void AnswerFile(string path)
+        {
+            Ui.Answer(f =>
+            {
+                ComboBox name = Ui.All(f).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox));
+                if (name == null)
+                    return false;
+                name.Text = path;
+                return Ui.Click(f, "Save") || Ui.Click(f, "Open");
+            });
+        }
+
+        [Fact]
+        public void NewOpenAndArchiveMoveTheLogToTheChosenFile()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                string first = MainWorker.userPathFile;
+                LogContact(form, "W1AW 12A 67 CT");
+                AnswerFile(MainWorker.userPathSettings + "/Second.mdb");
+                Ui.Menu(form, "mnuStartANewContestWithANewDatabaseFileToolStripMenuItem");
+                Assert.EndsWith("Second.mdb", MainWorker.userPathFile);
+                Assert.Empty(QSOList.QSOlist);
+                AnswerFile(first);
+                Ui.Menu(form, "openToolStripMenuItem");
+                Assert.Equal(first, MainWorker.userPathFile);
+                Assert.Single(QSOList.QSOlist);
+                AnswerFile(MainWorker.userPathSettings + "/Copy.mdb");
+                Ui.Menu(form, "archiveLogToolStripMenuItem");
+                Assert.EndsWith("Copy.mdb", MainWorker.userPathFile);
+                Assert.Equal(1, MainWorker.CheckQSOCount(MainWorker.userPathFile));
+                Assert.Equal(1, MainWorker.CheckQSOCount(first));
+            });
+        }
+
         [Fact]
         public void SortLogOnDateRewritesTheLogInTimeOrder()
         {
@@ -311,6 +348,23 @@ namespace ZalleDor.Tests
                 Assert.Equal("40 PH 55 W9XYZ", string.Join(" ", Variables.currentBand, Variables.currentMode, Variables.RSTDefaultPH, Variables.userCall));
                 Ui.Menu(form, "mnuModeCW");
                 Ui.Field<ToolStripMenuItem>(form, "mnuBand20").PerformClick();
+            });
+        }
+
+        [Fact]
+        public void AnUnregisteredLogEndsPastThirtyContacts()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                for (int i = 0; i < 30; i++)
+                    MainWorker.AddRecord(new VariablesQSORecord { fldCall = "K" + i + "AA", fldMode = "CW" }, 0);
+                MainWorker.OpenLogFile(MainWorker.userPathFile);
+                bool splash = false;
+                Ui.Answer(f => { splash = true; f.Close(); return true; });
+                LogContact(form, "W1AW 12A 67 CT");
+                Assert.True(splash);
+                Assert.True(form.IsDisposed || !form.Visible);
             });
         }
 
