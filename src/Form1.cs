@@ -164,6 +164,26 @@ namespace ZalleDor
             formRigInterface = new frmRigInterface(RFI);
             NBaC = new NetworkBandAndChat();
             formNetworkDisplay = new frmNetworkDisplay(NBaC);
+            RestoreMenuOptions();
+        }
+
+        /// <summary>
+        /// Options that only their menu item holds are kept in Variables, and set again at start
+        /// through their own handlers.
+        /// </summary>
+        private void RestoreMenuOptions()
+        {
+            if (Variables.SerialFirstTabOrder)
+                serialFirstTabOrderToolStripMenuItem_Click(null, null);
+            if (Variables.BeginInNumberField)
+                beginInNumberFieldToolStripMenuItem_Click(null, null);
+            if (Variables.PostContestMode)
+                postContestModeToolStripMenuItem_Click(null, null);
+            qSOsHrRateThisPCOnlyToolStripMenuItem.Checked = Variables.QSOsHrRateThisPCOnly;
+            serialFirstTabOrderToolStripMenuItem.CheckedChanged += (s, e) => Variables.SerialFirstTabOrder = serialFirstTabOrderToolStripMenuItem.Checked;
+            beginInNumberFieldToolStripMenuItem.CheckedChanged += (s, e) => Variables.BeginInNumberField = beginInNumberFieldToolStripMenuItem.Checked;
+            postContestModeToolStripMenuItem.CheckedChanged += (s, e) => Variables.PostContestMode = postContestModeToolStripMenuItem.Checked;
+            qSOsHrRateThisPCOnlyToolStripMenuItem.CheckedChanged += (s, e) => Variables.QSOsHrRateThisPCOnly = qSOsHrRateThisPCOnlyToolStripMenuItem.Checked;
         }
 
         /// <summary>
@@ -326,6 +346,11 @@ namespace ZalleDor
         /// </summary>
         private void resetCounterToolStripMenuItem_Click(object sender, EventArgs e)
         {
+            if (NetworkLogging.TCPNetworkLogging && NetworkLogging.TCPNetworkClient)
+            {
+                MessageBox.Show("This is a TCP Network client.  Only the server " + NetworkBandAndChat.ServerName + " can renumber the log file.", "Direct Database File Access is Required", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                return;
+            }
             fileTimer.Enabled = false;
             MainWorker.RetrieveTempRecordsQuery(MainWorker.userPathFile, "select * from tblcontacts order by fldPrimaryKey");
             AccessDatabaseManager.CloseMDBConnection();

@@ -37,6 +37,7 @@ namespace ZalleDor
         public static bool BearingAsCompassPoint;
         public static bool N3FJPTCPEnabled;
         public static int VoiceNavigationEnabled;
+        public static bool SerialFirstTabOrder, BeginInNumberField, PostContestMode, QSOsHrRateThisPCOnly;
 
         // Window
         public static double userFormSize = 1.0;

@@ -348,6 +348,14 @@ namespace ZalleDor.Tests
                 Assert.Equal("40 PH 55 W9XYZ", string.Join(" ", Variables.currentBand, Variables.currentMode, Variables.RSTDefaultPH, Variables.userCall));
                 Ui.Menu(form, "mnuModeCW");
                 Ui.Field<ToolStripMenuItem>(form, "mnuBand20").PerformClick();
+                Ui.Menu(form, "serialFirstTabOrderToolStripMenuItem");
+                form.Close();
+                Variables.SerialFirstTabOrder = false;
+                MainWorker.LoadSettings();
+                form = Ui.StartForm();
+                Assert.True(Ui.Field<ToolStripMenuItem>(form, "serialFirstTabOrderToolStripMenuItem").Checked);
+                Assert.Equal(0, Ui.Find<TextBox>(form, "txtEntrySerialNoR").TabIndex);
+                Ui.Menu(form, "serialFirstTabOrderToolStripMenuItem");
             });
         }
 
