@@ -53,6 +53,10 @@ namespace ZalleDor.Tests
                 Assert.True(Ui.Field<ToolStripMenuItem>(form, "allowDuplicatesToolStripMenuItem").Checked);
                 Assert.Equal(new System.Drawing.Point(40, 30), form.Location);
                 Ui.Menu(form, "allowDuplicatesToolStripMenuItem");
+                Ui.AnswerButton("Yes");
+                Ui.AnswerButton("OK");
+                Ui.Menu(form, "orderToolStripMenuItem");
+                Assert.False(File.Exists(MainWorker.userPathSettings + "/MainListColumnOrder.xml"));
             });
         }
 
@@ -233,6 +237,10 @@ namespace ZalleDor.Tests
                 Assert.StartsWith("I need: AB AK AL", Clipboard.GetText());
                 Handler(form, "lblRecentContacts_Click");
                 Assert.StartsWith("W2AW 22 A 67 CT", Clipboard.GetText());
+                Ui.AnswerButton("OK");
+                Ui.Menu(form, "copyListedItemsToClipboardToolStripMenuItem");
+                Assert.StartsWith("Rec\t# S\t# R\tPrec\tCall", Clipboard.GetText());
+                Assert.Contains("\tW2AW\t", Clipboard.GetText());
             });
         }
 
