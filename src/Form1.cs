@@ -160,6 +160,7 @@ namespace ZalleDor
         public Form1()
         {
             InitializeComponent();
+            SuperCheckPartial.Attach(txtEntryCall);
             RFI = new RigInterface();
             formRigInterface = new frmRigInterface(RFI);
             NBaC = new NetworkBandAndChat();

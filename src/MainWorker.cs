@@ -76,7 +76,8 @@ namespace ZalleDor
             // Area API and web
 
             // Area entry aids
-
+            "HistoryFile.HistoryLookupEnabled", "HistoryFile.HistoryFilePath", "SuperCheckPartial.SCPEnabled",
+            "SuperCheckPartial.showResultsOnSeperateForm", "SuperCheckPartial.MasterFilePath",
         };
 
         private static FieldInfo SettingField(string name)
