@@ -20,6 +20,11 @@ namespace ZalleDor
         // The loaded file, by call: { call, check, precedence, section, name }.
         private static readonly Dictionary<string, string[]> entries = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
 
+        // What the last lookup filled, and for which call. Form1 does not empty the name box after a contact is
+        // logged, so a value still there when another call is looked up is the last station's, not this one's.
+        private static string filledFor = "";
+        private static readonly Dictionary<TextBox, string> filled = new Dictionary<TextBox, string>();
+
         public static string FilePath
         {
             get { return HistoryFilePath.Length > 0 ? HistoryFilePath : MainWorker.userPathSettings + @"\History.csv"; }
@@ -139,7 +144,8 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// Fills the check, name, precedence and section boxes from the history file, each only when it is empty.
+        /// Fills the check, name, precedence and section boxes from the history file, each only when it is empty;
+        /// what it filled for an earlier call and is still unchanged is emptied first.
         /// The file holds no other fields, so the other boxes stay as they are; mode selects field sets of other
         /// contests and is not needed here.
         /// </summary>
@@ -150,6 +156,16 @@ namespace ZalleDor
         {
             if (!HistoryLookupEnabled)
                 return;
+            if (!string.Equals(call.Trim(), filledFor, StringComparison.OrdinalIgnoreCase))
+            {
+                foreach (KeyValuePair<TextBox, string> pair in filled)
+                {
+                    if (pair.Key.Text == pair.Value)
+                        pair.Key.Text = "";
+                }
+                filled.Clear();
+                filledFor = call.Trim();
+            }
             string[] entry = Find(call);
             if (entry == null)
                 return;
@@ -157,7 +173,7 @@ namespace ZalleDor
             for (int i = 0; i < boxes.Length; i++)
             {
                 if (boxes[i].TextLength == 0 && entry[i + 1].Length > 0)
-                    boxes[i].Text = entry[i + 1];
+                    filled[boxes[i]] = boxes[i].Text = entry[i + 1];
             }
         }
 
