@@ -32,6 +32,9 @@ namespace ZalleDor
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            // Lower right of the main form, clear of the entry boxes.
+            if (Owner != null)
+                Location = new Point(Math.Max(0, Owner.Right - Width - 20), Math.Max(0, Owner.Bottom - Height - 40));
             SuperCheckPartial.currentlyShowingForm = true;
             call_TextChanged(this, e);
         }
