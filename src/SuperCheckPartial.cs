@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -22,8 +21,8 @@ namespace ZalleDor
 
         // Fewer typed characters than this match too many calls to be of use.
         public const int MinimumPartLength = 2;
-        // At most this many matches are shown; the rest are counted.
-        public const int MaximumShown = 300;
+        // At most this many matches are shown (about what the boxes hold); the rest are counted.
+        public const int MaximumShown = 100;
 
         private static string[] calls = new string[0];
         private static string loadedPath;
@@ -85,23 +84,16 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// Lists the matches of the typed part in the box, the typed part marked in red.
+        /// Lists the matches of the typed part in the box. Plain text: colouring the typed part, one selection
+        /// or one RTF group a call, takes near a second a keystroke in Mono's RichTextBox.
         /// </summary>
         public static void ShowMatches(RichTextBox box, string part)
         {
             List<string> matches = Matches(part);
-            part = (part ?? "").Trim().ToUpper();
-            box.Clear();
-            box.Text = string.Join("  ", matches.Take(MaximumShown))
+            string text = string.Join("  ", matches.Take(MaximumShown))
                 + (matches.Count > MaximumShown ? "   (+" + (matches.Count - MaximumShown) + " more)" : "");
-            int at = 0;
-            foreach (string call in matches.Take(MaximumShown))
-            {
-                box.Select(at + call.IndexOf(part, StringComparison.Ordinal), part.Length);
-                box.SelectionColor = Color.Red;
-                at += call.Length + 2;
-            }
-            box.Select(0, 0);
+            if (box.Text != text)
+                box.Text = text;
         }
 
         /// <summary>
