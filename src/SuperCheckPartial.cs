@@ -79,7 +79,7 @@ namespace ZalleDor
             part = (part ?? "").Trim().ToUpper();
             if (part.Length < MinimumPartLength)
                 return new List<string>();
-            return Calls.Where(c => c.Contains(part)).OrderBy(c => c == part ? 0 : c.StartsWith(part) ? 1 : 2)
+            return Calls.Where(c => c.Contains(part)).OrderBy(c => c == part ? 0 : c.StartsWith(part, StringComparison.Ordinal) ? 1 : 2)
                 .ThenBy(c => c, StringComparer.Ordinal).ToList();
         }
 
