@@ -204,6 +204,7 @@ namespace ZalleDor
             Visible = true;
 
             Application.DoEvents();
+            DisplayLogo();
             OnStart();
             LoadingForm1 = false;
 

@@ -66,7 +66,7 @@ namespace ZalleDor
             // Area log files
 
             // Area country and views
-
+            "CountryList.DownloadAddress",
             // Area rig and keyers
 
             // Area DX spotting
@@ -551,24 +551,156 @@ namespace ZalleDor
         #endregion
 
         #region Country lookup and help
+        // The short path of the last call looked up; a bearing below 0 means there is none.
+        private static double pathBearing = -1, pathMiles;
+        private static bool showingLongPath;
+
+        private static Control FindOnForm(Control form, string name)
+        {
+            return form.Controls.Find(name, true).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Fills the country, prefix, continent and zone boxes from the call's entity, and the
+        /// bearing, miles and continent labels from your own call's entity to it.
+        /// </summary>
         public static void CallTab(TextBox call, Label dialogue, Label possibleDuplicates, Label smallDialogue)
         {
+            Form form = call.FindForm();
+            if (form == null)
+                return;
+            CountryEntity them = CountryList.Lookup(call.Text);
+            CountryEntity us = CountryList.Lookup(Variables.userCall);
+            // An unknown call clears what an earlier call filled in.
+            FindOnForm(form, "txtEntryCountryWorked").Text = them == null ? "" : them.Name;
+            FindOnForm(form, "txtEntryPrefix").Text = them == null ? "" : CountryList.CallPrefix(call.Text);
+            FindOnForm(form, "txtEntryContinent").Text = them == null ? "" : them.Continent;
+            FindOnForm(form, "txtEntryCQZone").Text = them == null ? "" : them.CQZone.ToString();
+            FindOnForm(form, "txtEntryITUz").Text = them == null ? "" : them.ITUZone.ToString();
+            FindOnForm(form, "lblFormContinent").Text = "Continent: " + (them == null ? "" : them.Continent);
+            pathBearing = -1;
+            showingLongPath = false;
+            if (them != null && us != null)
+                CountryList.BearingAndDistance(us, them, out pathBearing, out pathMiles);
+            ShowPath((Label)FindOnForm(form, "lblFormBearing"));
         }
 
-        public static void DisplayShortcutListForm(Form owner)
+        /// <summary>
+        /// Writes the short or long path. The short path goes in as a number, which the label's
+        /// own handler turns into compass letters when that option is on; the long path is
+        /// marked LP and converted here.
+        /// </summary>
+        private static void ShowPath(Label bearing)
         {
+            Control miles = FindOnForm(bearing.FindForm(), "lblFormMiles");
+            if (pathBearing < 0)
+            {
+                bearing.Text = "Bearing:";
+                miles.Text = "Miles:";
+                return;
+            }
+            double degrees = showingLongPath ? (pathBearing + 180) % 360 : pathBearing;
+            double distance = showingLongPath ? 2 * Math.PI * CountryList.EarthRadiusMiles - pathMiles : pathMiles;
+            string shown = showingLongPath && Variables.BearingAsCompassPoint ? MiscellaneousFunctions.ConvertBearingToLetters(degrees) : ((int)Math.Round(degrees) % 360).ToString();
+            bearing.Text = "Bearing: " + shown + (showingLongPath ? " LP" : "");
+            miles.Text = "Miles: " + Math.Round(distance).ToString("N0") + (showingLongPath ? " LP" : "");
         }
 
-        public static void DownloadCountryFilesFromAD1C()
-        {
-        }
-
+        /// <summary>
+        /// Clicking the bearing turns it between the short and the long path.
+        /// </summary>
         public static void LabelBearingLongPath(Label bearing)
         {
+            if (pathBearing < 0)
+                return;
+            showingLongPath = !showingLongPath;
+            ShowPath(bearing);
         }
 
+        // The keys and clicks the main form answers, as the shortcut list shows them.
+        private static readonly string[,] Shortcuts =
+        {
+            { "Space", "Moves to the next field (in the country box it may belong to the name)" },
+            { "Tab / Shift+Tab", "Next / previous field" },
+            { "Enter", "Logs the contact from any entry field; in the DX spot list, takes the spot" },
+            { "Esc", "Clears the entry fields" },
+            { "Digit after a call", "Starts the serial number (or the check in serial-first order)" },
+            { "Letter in the serial", "Starts the precedence" },
+            { "Digit in the precedence", "Starts the check" },
+            { "Letter in the check", "Starts the section" },
+            { "GTA in the section", "Becomes GH" },
+            { "Click Bearing", "Switches between short and long path" },
+            { "Click operating time", "Sets the operating time" },
+            { "Click Call", "Copies the call, country, frequency, band and mode" },
+            { "Click Needed or its count", "Copies the sections still needed" },
+            { "Click Recent Contacts", "Copies the last contact" },
+            { "Click the dialogue", "Logs the contact" },
+            { "Right-click the form", "Backup options, download country files, file locations" },
+            { "Alt + underlined letter", "Opens that menu" },
+        };
+
+        /// <summary>
+        /// Shows the list of keys and clicks beside the main form.
+        /// </summary>
+        public static void DisplayShortcutListForm(Form owner)
+        {
+            Form form = new Form { Name = "frmShortcutList", Text = "Shortcut List", ClientSize = new Size(640, 420), StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false };
+            ListView list = new ListView { Name = "lvShortcuts", Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, GridLines = true };
+            list.Columns.Add("Key", 190);
+            list.Columns.Add("What it does", 430);
+            for (int i = 0; i < Shortcuts.GetLength(0); i++)
+                list.Items.Add(new ListViewItem(new[] { Shortcuts[i, 0], Shortcuts[i, 1] }));
+            form.Controls.Add(list);
+            form.Show(owner);
+        }
+
+        /// <summary>
+        /// Fetches the country file from CountryList.DownloadAddress. Only a file that reads as
+        /// a country file replaces the local one, and the list is reloaded from it.
+        /// </summary>
+        public static void DownloadCountryFilesFromAD1C()
+        {
+            string fetched = CountryList.LocalFile + ".new";
+            try
+            {
+                Directory.CreateDirectory(userPathShared);
+                using (System.Net.WebClient client = new System.Net.WebClient())
+                    client.DownloadFile(CountryList.DownloadAddress, fetched);
+                // Load refuses a file without entities and keeps the list it has.
+                int count = CountryList.Load(fetched);
+                if (count == 0)
+                    throw new InvalidDataException("What came back is not a country file.");
+                ApplicationPath.CopyFile(fetched, CountryList.LocalFile);
+                CountryList.Load(CountryList.LocalFile);
+                MessageBox.Show("The country file was downloaded from " + CountryList.DownloadAddress + " and holds " + count + " entities.", "Country Files Updated", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("The country file could not be downloaded from " + CountryList.DownloadAddress + ".\r\n\r\n" + ex.Message + "\r\n\r\nThe country file in " + userPathShared + " is kept.", "Download Failed", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
+            finally
+            {
+                ApplicationPath.DeleteFile(fetched);
+            }
+        }
+
+        /// <summary>
+        /// Asks for the operating time so far, as hours:minutes or hours:minutes:seconds, and sets it.
+        /// </summary>
         public static void UpdateOpTimeClockToRobotQuestion()
         {
+            string value = StringFunctions.FormatElapsedTime(TimeSpan.FromSeconds(ContestSecondsElapsed));
+            if (InputBox.Display("Operating Time", "Operating time so far, as hours:minutes (for example 12:30) or hours:minutes:seconds:", ref value) != DialogResult.OK)
+                return;
+            string[] parts = value.Trim().Split(':');
+            int hours = -1, minutes = -1, seconds = 0;
+            if (parts.Length < 2 || parts.Length > 3 || !int.TryParse(parts[0], out hours) || !int.TryParse(parts[1], out minutes)
+                || (parts.Length == 3 && !int.TryParse(parts[2], out seconds)) || hours < 0 || minutes < 0 || minutes > 59 || seconds < 0 || seconds > 59)
+            {
+                MessageBox.Show(value + " is not an operating time.  Please give hours:minutes, for example 12:30.", "Invalid Operating Time", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                return;
+            }
+            ContestSecondsElapsed = hours * 3600 + minutes * 60 + seconds;
         }
         #endregion
 
