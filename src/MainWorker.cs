@@ -561,23 +561,19 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// Fills the country, prefix, continent and zone boxes from the call's entity, and the
-        /// bearing, miles and continent labels from your own call's entity to it.
+        /// Fills the country, prefix, continent and zone boxes from the call's entity (an
+        /// unknown call empties them), and the bearing, miles and continent labels from your
+        /// own call's entity to it.
         /// </summary>
         public static void CallTab(TextBox call, Label dialogue, Label possibleDuplicates, Label smallDialogue)
         {
             Form form = call.FindForm();
-            if (form == null)
-                return;
-            CountryEntity them = CountryList.Lookup(call.Text);
-            CountryEntity us = CountryList.Lookup(Variables.userCall);
-            // An unknown call clears what an earlier call filled in.
-            FindOnForm(form, "txtEntryCountryWorked").Text = them == null ? "" : them.Name;
-            FindOnForm(form, "txtEntryPrefix").Text = them == null ? "" : CountryList.CallPrefix(call.Text);
-            FindOnForm(form, "txtEntryContinent").Text = them == null ? "" : them.Continent;
-            FindOnForm(form, "txtEntryCQZone").Text = them == null ? "" : them.CQZone.ToString();
-            FindOnForm(form, "txtEntryITUz").Text = them == null ? "" : them.ITUZone.ToString();
-            FindOnForm(form, "lblFormContinent").Text = "Continent: " + (them == null ? "" : them.Continent);
+            CountryEntity them = CountryList.Lookup(call.Text), us = CountryList.Lookup(Variables.userCall);
+            string[] values = them == null ? new[] { "", "", "", "", "" } : new[] { them.Name, CountryList.CallPrefix(call.Text), them.Continent, them.CQZone.ToString(), them.ITUZone.ToString() };
+            string[] boxes = { "txtEntryCountryWorked", "txtEntryPrefix", "txtEntryContinent", "txtEntryCQZone", "txtEntryITUz" };
+            for (int i = 0; i < boxes.Length; i++)
+                FindOnForm(form, boxes[i]).Text = values[i];
+            FindOnForm(form, "lblFormContinent").Text = "Continent: " + values[2];
             pathBearing = -1;
             showingLongPath = false;
             if (them != null && us != null)
@@ -586,24 +582,17 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// Writes the short or long path. The short path goes in as a number, which the label's
-        /// own handler turns into compass letters when that option is on; the long path is
-        /// marked LP and converted here.
+        /// The short path goes in as a number, which the label's own handler turns into compass
+        /// letters when that option is on; the long path is marked LP and converted here.
         /// </summary>
         private static void ShowPath(Label bearing)
         {
-            Control miles = FindOnForm(bearing.FindForm(), "lblFormMiles");
-            if (pathBearing < 0)
-            {
-                bearing.Text = "Bearing:";
-                miles.Text = "Miles:";
-                return;
-            }
             double degrees = showingLongPath ? (pathBearing + 180) % 360 : pathBearing;
-            double distance = showingLongPath ? 2 * Math.PI * CountryList.EarthRadiusMiles - pathMiles : pathMiles;
+            double miles = showingLongPath ? 2 * Math.PI * CountryList.EarthRadiusMiles - pathMiles : pathMiles;
+            string lp = showingLongPath ? " LP" : "";
             string shown = showingLongPath && Variables.BearingAsCompassPoint ? MiscellaneousFunctions.ConvertBearingToLetters(degrees) : ((int)Math.Round(degrees) % 360).ToString();
-            bearing.Text = "Bearing: " + shown + (showingLongPath ? " LP" : "");
-            miles.Text = "Miles: " + Math.Round(distance).ToString("N0") + (showingLongPath ? " LP" : "");
+            bearing.Text = pathBearing < 0 ? "Bearing:" : "Bearing: " + shown + lp;
+            FindOnForm(bearing.FindForm(), "lblFormMiles").Text = pathBearing < 0 ? "Miles:" : "Miles: " + Math.Round(miles).ToString("N0") + lp;
         }
 
         /// <summary>
@@ -611,51 +600,37 @@ namespace ZalleDor
         /// </summary>
         public static void LabelBearingLongPath(Label bearing)
         {
-            if (pathBearing < 0)
-                return;
-            showingLongPath = !showingLongPath;
+            showingLongPath = !showingLongPath && pathBearing >= 0;
             ShowPath(bearing);
         }
 
-        // The keys and clicks the main form answers, as the shortcut list shows them.
-        private static readonly string[,] Shortcuts =
+        // The keys and clicks the main form answers.
+        private static readonly string[] Shortcuts =
         {
-            { "Space", "Moves to the next field (in the country box it may belong to the name)" },
-            { "Tab / Shift+Tab", "Next / previous field" },
-            { "Enter", "Logs the contact from any entry field; in the DX spot list, takes the spot" },
-            { "Esc", "Clears the entry fields" },
-            { "Digit after a call", "Starts the serial number (or the check in serial-first order)" },
-            { "Letter in the serial", "Starts the precedence" },
-            { "Digit in the precedence", "Starts the check" },
-            { "Letter in the check", "Starts the section" },
-            { "GTA in the section", "Becomes GH" },
-            { "Click Bearing", "Switches between short and long path" },
-            { "Click operating time", "Sets the operating time" },
-            { "Click Call", "Copies the call, country, frequency, band and mode" },
-            { "Click Needed or its count", "Copies the sections still needed" },
-            { "Click Recent Contacts", "Copies the last contact" },
-            { "Click the dialogue", "Logs the contact" },
-            { "Right-click the form", "Backup options, download country files, file locations" },
-            { "Alt + underlined letter", "Opens that menu" },
+            "Space|Next field (in the country box it may belong to the name)", "Tab, Shift+Tab|Next, previous field",
+            "Enter|Logs the contact; in the DX spot list, takes the spot", "Esc|Clears the entry fields",
+            "Digit after a call|Starts the serial (the check in serial-first order)", "Letter in the serial|Starts the precedence",
+            "Digit in the precedence|Starts the check", "Letter in the check|Starts the section", "GTA in the section|Becomes GH",
+            "Click Bearing|Short or long path", "Click operating time|Sets the operating time",
+            "Click Call|Copies call, country, frequency, band and mode", "Click Needed|Copies the sections needed",
+            "Click Recent Contacts|Copies the last contact", "Click the dialogue|Logs the contact",
+            "Right-click the form|Backup options, download country files, file locations", "Alt+underlined letter|Opens that menu",
         };
 
-        /// <summary>
-        /// Shows the list of keys and clicks beside the main form.
-        /// </summary>
         public static void DisplayShortcutListForm(Form owner)
         {
-            Form form = new Form { Name = "frmShortcutList", Text = "Shortcut List", ClientSize = new Size(640, 420), StartPosition = FormStartPosition.CenterParent, ShowInTaskbar = false };
+            Form form = new Form { Name = "frmShortcutList", Text = "Shortcut List", ClientSize = new Size(640, 420), StartPosition = FormStartPosition.CenterParent };
             ListView list = new ListView { Name = "lvShortcuts", Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, GridLines = true };
             list.Columns.Add("Key", 190);
             list.Columns.Add("What it does", 430);
-            for (int i = 0; i < Shortcuts.GetLength(0); i++)
-                list.Items.Add(new ListViewItem(new[] { Shortcuts[i, 0], Shortcuts[i, 1] }));
+            foreach (string shortcut in Shortcuts)
+                list.Items.Add(new ListViewItem(shortcut.Split('|')));
             form.Controls.Add(list);
             form.Show(owner);
         }
 
         /// <summary>
-        /// Fetches the country file from CountryList.DownloadAddress. Only a file that reads as
+        /// Fetches the country file from CountryList.DownloadAddress; only a file that reads as
         /// a country file replaces the local one, and the list is reloaded from it.
         /// </summary>
         public static void DownloadCountryFilesFromAD1C()
@@ -666,7 +641,7 @@ namespace ZalleDor
                 Directory.CreateDirectory(userPathShared);
                 using (System.Net.WebClient client = new System.Net.WebClient())
                     client.DownloadFile(CountryList.DownloadAddress, fetched);
-                // Load refuses a file without entities and keeps the list it has.
+                // Load keeps the list it has when the file holds no entities.
                 int count = CountryList.Load(fetched);
                 if (count == 0)
                     throw new InvalidDataException("What came back is not a country file.");
@@ -692,15 +667,13 @@ namespace ZalleDor
             string value = StringFunctions.FormatElapsedTime(TimeSpan.FromSeconds(ContestSecondsElapsed));
             if (InputBox.Display("Operating Time", "Operating time so far, as hours:minutes (for example 12:30) or hours:minutes:seconds:", ref value) != DialogResult.OK)
                 return;
-            string[] parts = value.Trim().Split(':');
-            int hours = -1, minutes = -1, seconds = 0;
-            if (parts.Length < 2 || parts.Length > 3 || !int.TryParse(parts[0], out hours) || !int.TryParse(parts[1], out minutes)
-                || (parts.Length == 3 && !int.TryParse(parts[2], out seconds)) || hours < 0 || minutes < 0 || minutes > 59 || seconds < 0 || seconds > 59)
+            int[] parts = value.Trim().Split(':').Select(p => { int n; return int.TryParse(p, out n) && n >= 0 ? n : -1; }).ToArray();
+            if (parts.Length < 2 || parts.Length > 3 || parts[0] < 0 || parts.Skip(1).Any(n => n < 0 || n > 59))
             {
                 MessageBox.Show(value + " is not an operating time.  Please give hours:minutes, for example 12:30.", "Invalid Operating Time", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
                 return;
             }
-            ContestSecondsElapsed = hours * 3600 + minutes * 60 + seconds;
+            ContestSecondsElapsed = parts[0] * 3600 + parts[1] * 60 + (parts.Length > 2 ? parts[2] : 0);
         }
         #endregion
 

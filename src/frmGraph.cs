@@ -8,77 +8,55 @@ using System.Windows.Forms;
 namespace ZalleDor
 {
     /// <summary>
-    /// Contacts an hour (UTC) drawn as bars, from the log's first hour to its last.
+    /// Contacts an hour (UTC) drawn as bars, over the log's last 48 hours at most.
     /// </summary>
     public class frmGraph : Form
     {
-        // The contacts of each hour, hours without contacts included; at most the last MaxHours.
+        // The contacts of each hour from the first to the last, empty hours included.
         public readonly SortedDictionary<DateTime, int> HourCounts = new SortedDictionary<DateTime, int>();
-        private const int MaxHours = 48;
 
         public frmGraph()
         {
             Name = "frmGraph";
-            Text = "Contacts per Hour (UTC)";
             ClientSize = new Size(900, 420);
             StartPosition = FormStartPosition.CenterScreen;
             BackColor = Color.White;
-            DoubleBuffered = true;
-            ResizeRedraw = true;
-            CountHours();
-            Text += "  -  " + HourCounts.Values.Sum() + " contacts";
-        }
-
-        private void CountHours()
-        {
+            DoubleBuffered = ResizeRedraw = true;
             List<DateTime> hours = new List<DateTime>();
+            DateTime when;
             lock (QSOList.QSOlist)
-            {
                 foreach (VariablesQSORecord r in QSOList.QSOlist)
-                {
-                    DateTime when;
-                    if (DateTime.TryParseExact(r.fldDateStr + " " + r.fldTimeOnStr, new[] { "yyyy/MM/dd HH:mm", "yyyy/MM/dd HH:mm:ss", "yyyy/MM/dd HHmm" }, CultureInfo.InvariantCulture, DateTimeStyles.None, out when))
+                    if (DateTime.TryParseExact(r.fldDateStr + " " + r.fldTimeOnStr, "yyyy/MM/dd HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out when))
                         hours.Add(when.Date.AddHours(when.Hour));
-                }
-            }
-            if (hours.Count == 0)
-                return;
-            DateTime last = hours.Max();
-            DateTime first = hours.Min() < last.AddHours(1 - MaxHours) ? last.AddHours(1 - MaxHours) : hours.Min();
-            for (DateTime h = first; h <= last; h = h.AddHours(1))
+            for (DateTime h = hours.Count == 0 ? DateTime.MaxValue : new[] { hours.Min(), hours.Max().AddHours(-47) }.Max(); hours.Count > 0 && h <= hours.Max(); h = h.AddHours(1))
                 HourCounts[h] = hours.Count(x => x == h);
+            Text = "Contacts per Hour (UTC)  -  " + HourCounts.Values.Sum() + " contacts";
         }
 
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
             Graphics g = e.Graphics;
-            Rectangle area = new Rectangle(50, 20, ClientSize.Width - 70, ClientSize.Height - 70);
-            g.DrawLine(Pens.Black, area.Left, area.Top, area.Left, area.Bottom);
-            g.DrawLine(Pens.Black, area.Left, area.Bottom, area.Right, area.Bottom);
+            Rectangle area = new Rectangle(50, 20, ClientSize.Width - 70, ClientSize.Height - 60);
+            g.DrawLines(Pens.Black, new[] { new Point(area.Left, area.Top), new Point(area.Left, area.Bottom), new Point(area.Right, area.Bottom) });
             if (HourCounts.Count == 0)
             {
                 g.DrawString("No contacts logged yet.", Font, Brushes.Black, area.Left + 10, area.Top + 10);
                 return;
             }
-            int most = Math.Max(1, HourCounts.Values.Max());
+            int most = HourCounts.Values.Max(), i = 0;
             float width = (float)area.Width / HourCounts.Count;
             g.DrawString(most.ToString(), Font, Brushes.Black, 5, area.Top);
-            g.DrawString("0", Font, Brushes.Black, 5, area.Bottom - Font.Height);
-            int i = 0;
             foreach (KeyValuePair<DateTime, int> hour in HourCounts)
             {
-                float height = (float)area.Height * hour.Value / most;
-                float x = area.Left + i * width;
+                float height = (float)area.Height * hour.Value / Math.Max(1, most), x = area.Left + i * width;
                 g.FillRectangle(Brushes.SteelBlue, x + width * 0.1f, area.Bottom - height, width * 0.8f, height);
                 if (hour.Value > 0 && width > 18)
                     g.DrawString(hour.Value.ToString(), Font, Brushes.Black, x + 2, area.Bottom - height - Font.Height);
                 // Hour labels thin out so they never overlap.
-                if (i % Math.Max(1, (int)Math.Ceiling(40 / width)) == 0)
-                    g.DrawString(hour.Key.ToString("HH", CultureInfo.InvariantCulture) + "z", Font, Brushes.Black, x, area.Bottom + 4);
-                i++;
+                if (i++ % Math.Max(1, (int)Math.Ceiling(50 / width)) == 0)
+                    g.DrawString(hour.Key.ToString("dd HH", CultureInfo.InvariantCulture) + "z", Font, Brushes.Black, x, area.Bottom + 4);
             }
-            g.DrawString(HourCounts.Keys.First().ToString("yyyy/MM/dd", CultureInfo.InvariantCulture) + " to " + HourCounts.Keys.Last().ToString("yyyy/MM/dd", CultureInfo.InvariantCulture), Font, Brushes.Black, area.Left, area.Bottom + 24);
         }
     }
 }

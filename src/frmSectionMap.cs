@@ -1,6 +1,4 @@
-using System.Collections.Generic;
 using System.Drawing;
-using System.Linq;
 using System.Windows.Forms;
 
 namespace ZalleDor
@@ -17,47 +15,26 @@ namespace ZalleDor
             Text = "Section Map";
             ClientSize = new Size(760, 460);
             StartPosition = FormStartPosition.CenterScreen;
-            Panel map = new Panel { Name = "pnlMap", Dock = DockStyle.Fill, BackColor = Color.FromArgb(232, 240, 248) };
             // The placeholder art: an empty frame where the map picture would be.
-            map.Paint += (s, e) =>
-            {
-                e.Graphics.DrawRectangle(Pens.SteelBlue, 6, 6, map.Width - 13, map.Height - 13);
-                e.Graphics.DrawString("ARRL / RAC Sections", new Font(Font.FontFamily, 14, FontStyle.Bold), Brushes.SteelBlue, 14, 12);
-            };
-            // The board's sections come column by column; a new Left starts a new call area.
-            List<List<int>> areas = new List<List<int>>();
+            Panel map = new Panel { Name = "pnlMap", Dock = DockStyle.Fill, BackColor = Color.FromArgb(232, 240, 248) };
+            map.Paint += (s, e) => e.Graphics.DrawRectangle(Pens.SteelBlue, 6, 6, map.Width - 13, map.Height - 13);
+            int worked = 0, column = -1, row = 0;
             for (int i = 0; i < MainWorker.SectionCounter; i++)
             {
+                // The board lists its sections column by column; a new Left is a new call area.
                 if (i == 0 || MainWorker.lblSecCtl[i].Left != MainWorker.lblSecCtl[i - 1].Left)
-                    areas.Add(new List<int>());
-                areas[areas.Count - 1].Add(i);
-            }
-            int worked = 0;
-            for (int a = 0; a < areas.Count; a++)
-            {
-                for (int row = 0; row < areas[a].Count; row++)
                 {
-                    string section = MainWorker.lblSecAbbr[areas[a][row]];
-                    bool done = OtherMultiplierLists.OtherMultipliers160.Contains(section);
-                    worked += done ? 1 : 0;
-                    map.Controls.Add(new Label
-                    {
-                        Name = "lblMap" + section,
-                        Text = section,
-                        Location = new Point(14 + a * 67, 48 + row * 26),
-                        Size = new Size(62, 24),
-                        TextAlign = ContentAlignment.MiddleCenter,
-                        BorderStyle = BorderStyle.FixedSingle,
-                        Font = new Font(Font.FontFamily, 10, FontStyle.Bold),
-                        BackColor = Color.White,
-                        ForeColor = done ? Variables.MultiplierColorWorked : Variables.MultiplierColorRemaining,
-                    });
+                    column++;
+                    row = 0;
                 }
+                string section = MainWorker.lblSecAbbr[i];
+                bool done = OtherMultiplierLists.OtherMultipliers160.Contains(section);
+                worked += done ? 1 : 0;
+                map.Controls.Add(new Label { Name = "lblMap" + section, Text = section, Location = new Point(14 + column * 67, 20 + row++ * 26), Size = new Size(62, 24), TextAlign = ContentAlignment.MiddleCenter,
+                    BorderStyle = BorderStyle.FixedSingle, Font = new Font(Font.FontFamily, 10, FontStyle.Bold), BackColor = Color.White, ForeColor = done ? Variables.MultiplierColorWorked : Variables.MultiplierColorRemaining });
             }
-            Label summary = new Label { Name = "lblMapSummary", Dock = DockStyle.Bottom, Height = 28, TextAlign = ContentAlignment.MiddleCenter,
-                Text = "Worked: " + worked + "    Needed: " + (MainWorker.SectionCounter - worked) };
             Controls.Add(map);
-            Controls.Add(summary);
+            Controls.Add(new Label { Name = "lblMapSummary", Dock = DockStyle.Bottom, Height = 28, TextAlign = ContentAlignment.MiddleCenter, Text = "Worked: " + worked + "    Needed: " + (MainWorker.SectionCounter - worked) });
         }
     }
 }

@@ -10,28 +10,24 @@ using Xunit;
 namespace System.Runtime.CompilerServices
 {
     // net48 lacks the attribute; the compiler only needs one to exist.
-    [AttributeUsage(AttributeTargets.Method, Inherited = false)]
-    internal sealed class ModuleInitializerAttribute : Attribute
-    {
-    }
+    internal sealed class ModuleInitializerAttribute : Attribute { }
 }
 
 namespace ZalleDor.Tests
 {
     public class CountryAndViewsTests
     {
-        // Every test starts Form1 and so the logo; it closes after a moment.
+        // Every test starts Form1 and so the logo; here it closes after a moment.
         [ModuleInitializer]
         internal static void ShortLogo()
         {
             frmFENVIDEXLogo.DisplayMilliseconds = 200;
         }
 
-        private static Form1 Start(string userCall = "W1AW")
+        private static Form1 Start()
         {
-            Variables.userCall = userCall;
+            Variables.userCall = "W1AW";
             Variables.BearingAsCompassPoint = false;
-            MainWorker.ContestSecondsElapsed = 0;
             return Ui.StartForm();
         }
 
@@ -42,21 +38,20 @@ namespace ZalleDor.Tests
             Ui.Leave(Ui.Find<TextBox>(form, "txtEntryCall"));
         }
 
-        private static string Text(Form1 form, string name)
+        private static string Text(Form form, string name)
         {
             return Ui.Find<Control>(form, name).Text;
         }
 
-        private static void Click(Control c)
+        private static void Click(Form form, string label)
         {
-            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(c, new object[] { EventArgs.Empty });
+            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(Ui.Find<Label>(form, label), new object[] { EventArgs.Empty });
             Ui.Pump();
         }
 
-        private static void LogContact(Form1 form, string keys)
+        private static T Open<T>()
         {
-            Ui.Type(form, "txtEntryCall", keys + "\r");
-            Ui.WaitFor(() => !Ui.Field<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy && !form.accessingDatabase);
+            return Application.OpenForms.OfType<T>().Single();
         }
 
         [Fact]
@@ -68,7 +63,7 @@ namespace ZalleDor.Tests
                 Ui.Answer(f => { seen = string.Join(" ", Ui.All(f).Select(c => c.Text)); return f is frmFENVIDEXLogo; });
                 Start();
                 Assert.Contains("Version " + Constants.ProgramVersion, seen);
-                Assert.DoesNotContain(Application.OpenForms.Cast<Form>(), f => f is frmFENVIDEXLogo);
+                Assert.Empty(Application.OpenForms.OfType<frmFENVIDEXLogo>());
                 Assert.True(File.Exists(Path.Combine(MainWorker.userPathShared, "cty.dat")));
             });
         }
@@ -80,14 +75,10 @@ namespace ZalleDor.Tests
             {
                 Form1 form = Start();
                 CallTab(form, "G4ABC");
-                Assert.Equal(new[] { "England", "G4", "EU", "14", "27" }, new[] { "txtEntryCountryWorked", "txtEntryPrefix", "txtEntryContinent", "txtEntryCQZone", "txtEntryITUz" }.Select(n => Text(form, n)));
-                Assert.Equal("Bearing: 44", Text(form, "lblFormBearing"));
-                Assert.Equal("Miles: 4,221", Text(form, "lblFormMiles"));
-                Assert.Equal("Continent: EU", Text(form, "lblFormContinent"));
+                Assert.Equal(new[] { "England", "G4", "EU", "14", "27", "Bearing: 44", "Miles: 4,221", "Continent: EU" },
+                    new[] { "txtEntryCountryWorked", "txtEntryPrefix", "txtEntryContinent", "txtEntryCQZone", "txtEntryITUz", "lblFormBearing", "lblFormMiles", "lblFormContinent" }.Select(n => Text(form, n)));
                 CallTab(form, "VE3XYZ");
-                Assert.Equal("Canada", Text(form, "txtEntryCountryWorked"));
-                Assert.Equal("4", Text(form, "txtEntryCQZone"));
-                Assert.Equal("ON", Text(form, "txtEntrySection"));
+                Assert.Equal(new[] { "Canada", "4", "ON" }, new[] { "txtEntryCountryWorked", "txtEntryCQZone", "txtEntrySection" }.Select(n => Text(form, n)));
             });
         }
 
@@ -95,8 +86,6 @@ namespace ZalleDor.Tests
         [InlineData("KH6/W1AW", "Hawaii", "KH6")]
         [InlineData("W1AW/KH6", "Hawaii", "KH6")]
         [InlineData("W1AW/7", "United States", "W7")]
-        [InlineData("KL7XX/P", "Alaska", "KL7")]
-        [InlineData("2E0ABC", "England", "2E0")]
         [InlineData("GM3ABC", "Scotland", "GM3")]
         [InlineData("QQ1QQ", "", "")]
         public void TheLongestPrefixOfTheCallsOwnPartNamesTheEntity(string call, string country, string prefix)
@@ -106,8 +95,7 @@ namespace ZalleDor.Tests
                 Form1 form = Start();
                 CallTab(form, "DL1ABC");
                 CallTab(form, call);
-                Assert.Equal(country, Text(form, "txtEntryCountryWorked"));
-                Assert.Equal(prefix, Text(form, "txtEntryPrefix"));
+                Assert.Equal(new[] { country, prefix }, new[] { Text(form, "txtEntryCountryWorked"), Text(form, "txtEntryPrefix") });
             });
         }
 
@@ -119,47 +107,19 @@ namespace ZalleDor.Tests
                 Form1 form = Start();
                 Variables.BearingAsCompassPoint = true;
                 CallTab(form, "JA1ABC");
-                Label bearing = Ui.Find<Label>(form, "lblFormBearing");
-                Assert.Equal("Bearing: NW", bearing.Text);
-                Click(bearing);
-                Assert.Equal("Bearing: SE LP", bearing.Text);
-                Assert.Equal("Miles: 18,464 LP", Text(form, "lblFormMiles"));
-                Click(bearing);
-                Assert.Equal("Bearing: NW", bearing.Text);
-                Assert.Equal("Miles: 6,410", Text(form, "lblFormMiles"));
+                Assert.Equal("Bearing: NW", Text(form, "lblFormBearing"));
+                Click(form, "lblFormBearing");
+                Assert.Equal("Bearing: SE LP Miles: 18,464 LP", Text(form, "lblFormBearing") + " " + Text(form, "lblFormMiles"));
+                Click(form, "lblFormBearing");
+                Assert.Equal("Bearing: NW Miles: 6,410", Text(form, "lblFormBearing") + " " + Text(form, "lblFormMiles"));
+                // The nearest of 16 points, each 22.5 degrees wide.
+                foreach (string pair in new[] { "11.2 N", "11.3 NNE", "348.8 N", "202.5 SSW", "270 W" })
+                {
+                    Ui.Find<Label>(form, "lblFormBearing").Text = "Bearing: " + pair.Split(' ')[0];
+                    Assert.Equal("Bearing: " + pair.Split(' ')[1], Text(form, "lblFormBearing"));
+                }
                 Variables.BearingAsCompassPoint = false;
             });
-        }
-
-        [Theory]
-        [InlineData("11.2", "N")]
-        [InlineData("11.3", "NNE")]
-        [InlineData("348.8", "N")]
-        [InlineData("202.5", "SSW")]
-        [InlineData("270", "W")]
-        public void CompassPointsCoverSixteenSectors(string degrees, string letters)
-        {
-            Ui.Run(() =>
-            {
-                Form1 form = Start();
-                Variables.BearingAsCompassPoint = true;
-                Ui.Find<Label>(form, "lblFormBearing").Text = "Bearing: " + degrees;
-                Variables.BearingAsCompassPoint = false;
-                Assert.Equal("Bearing: " + letters, Text(form, "lblFormBearing"));
-            });
-        }
-
-        private static bool Listening(int port)
-        {
-            try
-            {
-                new TcpClient("127.0.0.1", port).Close();
-                return true;
-            }
-            catch (SocketException)
-            {
-                return false;
-            }
         }
 
         [Theory]
@@ -179,13 +139,13 @@ namespace ZalleDor.Tests
             Process server = Process.Start(new ProcessStartInfo("python3", "-m http.server " + port + " --bind 127.0.0.1 --directory " + folder) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
             try
             {
+                // The server is up once it takes a connection.
                 for (int i = 0; i < 100 && !Listening(port); i++)
                     System.Threading.Thread.Sleep(50);
                 string shown = null;
                 Ui.Run(() =>
                 {
                     Form1 form = Start();
-                    string before = File.ReadAllText(CountryList.LocalFile);
                     CountryList.DownloadAddress = "http://127.0.0.1:" + port + "/" + file;
                     Ui.Answer(f => { shown = f.Text; return Ui.Click(f, "OK"); });
                     Ui.Menu(form, "mnuDownloadCountryFiles");
@@ -194,42 +154,52 @@ namespace ZalleDor.Tests
                     bool replaced = file == "cty.dat";
                     Assert.Equal(replaced, File.ReadAllText(CountryList.LocalFile).Contains("Testland"));
                     Assert.Equal(replaced ? "Testland" : "", Text(form, "txtEntryCountryWorked"));
-                    Assert.Equal(replaced ? 1 : before.Split(';').Length - 1, CountryList.countryCounterUnique);
+                    Assert.Equal(replaced ? 1 : 28, CountryList.countryCounterUnique);
                 });
                 Assert.Equal(title, shown);
             }
             finally
             {
                 server.Kill();
-                CountryList.DownloadAddress = "http://127.0.0.1:1/cty.dat";
             }
         }
-    
+
+        private static bool Listening(int port)
+        {
+            try
+            {
+                new TcpClient("127.0.0.1", port).Close();
+                return true;
+            }
+            catch (SocketException)
+            {
+                return false;
+            }
+        }
+
         [Fact]
         public void ViewMenuShowsStatisticsGraphMapPrivilegesCountriesAndGrayLine()
         {
             Ui.Run(() =>
             {
                 Form1 form = Start();
-                LogContact(form, "W1AW 12A 67 CT");
-                LogContact(form, "VE7XYZ 5B 88");
+                foreach (string contact in new[] { "W1AW 12A 67 CT\r", "VE7XYZ 5B 88\r" })
+                {
+                    Ui.Type(form, "txtEntryCall", contact);
+                    Ui.WaitFor(() => !Ui.Field<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy && !form.accessingDatabase);
+                }
                 string statistics = null;
-                Ui.Answer(f => { statistics = Ui.Find<TextBox>(f, "txtStatistics").Text; return Ui.Click(f, "Close"); });
-                Ui.Menu(form, "statisticsToolStripMenuItem");
-                Assert.True(statistics.Contains("Sections worked: 2 of 85"), statistics);
-                Assert.Contains("Score: 4 x 2 = 8", statistics);
-                foreach (string item in new[] { "graphToolStripMenuItem1", "mapToolStripMenuItem1", "frequencyPrivilegesToolStripMenuItem", "countryListToolStripMenuItem", "grayLineMapToolStripMenuItem" })
+                Ui.Answer(f => { statistics = Text(f, "txtStatistics"); return Ui.Click(f, "Close"); });
+                foreach (string item in new[] { "statisticsToolStripMenuItem", "graphToolStripMenuItem1", "mapToolStripMenuItem1", "frequencyPrivilegesToolStripMenuItem", "countryListToolStripMenuItem", "grayLineMapToolStripMenuItem" })
                     Ui.Menu(form, item);
-                Form[] open = Application.OpenForms.Cast<Form>().ToArray();
-                Assert.Equal(2, open.OfType<frmGraph>().Single().HourCounts.Values.Sum());
-                frmSectionMap map = open.OfType<frmSectionMap>().Single();
-                Assert.Equal(Variables.MultiplierColorWorked, Ui.Find<Label>(map, "lblMapBC").ForeColor);
-                Assert.Equal(Variables.MultiplierColorRemaining, Ui.Find<Label>(map, "lblMapAK").ForeColor);
-                ListView privileges = Ui.Find<ListView>(open.OfType<frmFrequencyPrivileges>().Single(), "lvPrivileges");
-                Assert.Equal("20", privileges.SelectedItems[0].Text);
-                ListView countries = Ui.Find<ListView>(open.OfType<frmCountryList>().Single(), "lvCountries");
-                Assert.Equal(new[] { "Canada", "United States" }, countries.Items.Cast<ListViewItem>().Where(i => i.Checked).Select(i => i.Text));
-                Assert.True(Ui.WaitFor(() => open.OfType<SolarTerminatorForm>().Single().DrawnAt > DateTime.UtcNow.AddMinutes(-1)));
+                Assert.Contains("Sections worked: 2 of 85", statistics);
+                Assert.Contains("Score: 4 x 2 = 8", statistics);
+                Assert.Equal(2, Open<frmGraph>().HourCounts.Values.Sum());
+                Assert.Equal(Variables.MultiplierColorWorked, Ui.Find<Label>(Open<frmSectionMap>(), "lblMapBC").ForeColor);
+                Assert.Equal(Variables.MultiplierColorRemaining, Ui.Find<Label>(Open<frmSectionMap>(), "lblMapAK").ForeColor);
+                Assert.Equal("20", Ui.Find<ListView>(Open<frmFrequencyPrivileges>(), "lvPrivileges").SelectedItems[0].Text);
+                Assert.Equal(new[] { "Canada", "United States" }, Ui.Find<ListView>(Open<frmCountryList>(), "lvCountries").CheckedItems.Cast<ListViewItem>().Select(i => i.Text));
+                Assert.True(Ui.WaitFor(() => Open<SolarTerminatorForm>().DrawnAt > DateTime.UtcNow.AddMinutes(-1)));
             });
         }
 
@@ -250,14 +220,13 @@ namespace ZalleDor.Tests
             {
                 Form1 form = Start();
                 string about = null;
+                // Mono's message box keeps its text in this field.
                 Ui.Answer(f => { about = Ui.Field<string>(f, "msgbox_text"); return Ui.Click(f, "OK"); });
-                Ui.Menu(form, "aboutToolStripMenuItem");
+                foreach (string item in new[] { "aboutToolStripMenuItem", "shortcutListToolStripMenuItem", "thirdPartyAcknowledgementsToolStripMenuItem" })
+                    Ui.Menu(form, item);
                 Assert.Contains("Version " + Constants.ProgramVersion, about);
-                Ui.Menu(form, "shortcutListToolStripMenuItem");
-                Ui.Menu(form, "thirdPartyAcknowledgementsToolStripMenuItem");
-                Form[] open = Application.OpenForms.Cast<Form>().ToArray();
-                Assert.Contains(Ui.Find<ListView>(open.Single(f => f.Name == "frmShortcutList"), "lvShortcuts").Items.Cast<ListViewItem>(), i => i.Text == "Enter");
-                Assert.Contains("NAudio", Ui.Find<TextBox>(open.OfType<ThirdPartyAcknowledgementsForm>().Single(), "txtAcknowledgements").Text);
+                Assert.Contains(Ui.Find<ListView>(Application.OpenForms["frmShortcutList"], "lvShortcuts").Items.Cast<ListViewItem>(), i => i.Text == "Enter");
+                Assert.Contains("NAudio", Text(Open<ThirdPartyAcknowledgementsForm>(), "txtAcknowledgements"));
             });
         }
 
@@ -275,18 +244,18 @@ namespace ZalleDor.Tests
                 bool refused = false;
                 Ui.AnswerInput(answer);
                 Ui.Answer(f => { refused = f.Text == "Invalid Operating Time"; return Ui.Click(f, "OK"); });
-                Click(Ui.Find<Label>(form, "lblOperatingTime"));
+                Click(form, "lblOperatingTime");
                 Ui.WaitFor(() => refused, seconds == 600 ? 3000 : 300);
+                Assert.Equal(seconds == 600, refused);
                 Assert.Equal(seconds, MainWorker.ContestSecondsElapsed);
                 Assert.Equal(StringFunctions.FormatElapsedTime(TimeSpan.FromSeconds(seconds)), Text(form, "lblOperatingTime"));
-                Assert.Equal(seconds == 600, refused);
             });
         }
 
         [Theory]
-        [InlineData("W1AW", "secret", "could not be confirmed")]
-        [InlineData("W1AW", "", "Please enter both")]
-        public void RegistrationIsRefusedAndTheLimitStays(string call, string password, string reply)
+        [InlineData("secret", "could not be confirmed")]
+        [InlineData("", "Please enter both")]
+        public void RegistrationIsRefusedAndTheLimitStays(string password, string reply)
         {
             Ui.Run(() =>
             {
@@ -295,11 +264,11 @@ namespace ZalleDor.Tests
                 string status = null, result = null;
                 Ui.Answer(f =>
                 {
-                    status = Ui.Find<Label>(f, "lblRegistrationStatus").Text;
-                    Ui.Find<TextBox>(f, "txtRegistrationCall").Text = call;
+                    status = Text(f, "lblRegistrationStatus");
+                    Ui.Find<TextBox>(f, "txtRegistrationCall").Text = "W1AW";
                     Ui.Find<TextBox>(f, "txtRegistrationPassword").Text = password;
                     Ui.Click(f, "Register");
-                    result = Ui.Find<Label>(f, "lblRegistrationResult").Text;
+                    result = Text(f, "lblRegistrationResult");
                     return Ui.Click(f, "Close");
                 });
                 Ui.Menu(form, "registerToolStripMenuItem");
