@@ -30,6 +30,7 @@ namespace ZalleDor
             close.Click += (s, e) => Close();
             Controls.Add(text);
             Controls.Add(close);
+            ActiveControl = close;
             Show(owner);
         }
     }

@@ -21,6 +21,7 @@ namespace ZalleDor
             Controls.Add(new TextBox { Name = "txtStatistics", Multiline = true, ReadOnly = true, Dock = DockStyle.Fill, ScrollBars = ScrollBars.Vertical, Font = new Font(FontFamily.GenericMonospace, 10), Text = Report() });
             Controls.Add(close);
             CancelButton = close;
+            ActiveControl = close;
         }
 
         private static string Report()

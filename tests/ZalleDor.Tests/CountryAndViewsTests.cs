@@ -79,6 +79,10 @@ namespace ZalleDor.Tests
                     new[] { "txtEntryCountryWorked", "txtEntryPrefix", "txtEntryContinent", "txtEntryCQZone", "txtEntryITUz", "lblFormBearing", "lblFormMiles", "lblFormContinent" }.Select(n => Text(form, n)));
                 CallTab(form, "VE3XYZ");
                 Assert.Equal(new[] { "Canada", "4", "ON" }, new[] { "txtEntryCountryWorked", "txtEntryCQZone", "txtEntrySection" }.Select(n => Text(form, n)));
+                // The country box completes names from the country file.
+                Ui.Find<TextBox>(form, "txtEntryCountryWorked").Text = "";
+                Ui.Type(form, "txtEntryCountryWorked", "Ja");
+                Assert.Equal("Japan", Text(form, "txtEntryCountryWorked"));
             });
         }
 
