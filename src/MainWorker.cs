@@ -158,7 +158,7 @@ namespace ZalleDor
         {
             string columns = string.Join(", ", RecordFields.Select(f => f.Name + (f.Name == "fldPrimaryKey" ? " integer primary key autoincrement" : f.FieldType == typeof(double) ? " real" : " text")));
             using (SqliteConnection connection = AccessDatabaseManager.NewConnection(path))
-            using (SqliteCommand command = new SqliteCommand("drop table if exists tblcontacts; create table tblcontacts (" + columns + ")", connection))
+            using (SqliteCommand command = new SqliteCommand("begin; drop table if exists tblcontacts; create table tblcontacts (" + columns + "); commit", connection))
                 command.ExecuteNonQuery();
         }
 

@@ -65,8 +65,12 @@ namespace ZalleDor.Tests
                         f.Dispose();
                 }
             };
+            unanswered = null;
+            unansweredSince = DateTime.MaxValue;
             ready.Set();
             done.WaitOne();
+            if (failure == null && unanswered != null)
+                throw new Exception("A dialog was left unanswered: " + unanswered);
             if (failure != null)
                 throw new Exception(failure.Message, failure);
         }
@@ -96,13 +100,24 @@ namespace ZalleDor.Tests
             });
         }
 
+        private static DateTime unansweredSince;
+        private static string unanswered;
+
+        // A dialog that no answer is queued for is closed after a few seconds, and the test fails.
         private static void AnswerDialog()
         {
-            if (answers.Count == 0)
-                return;
             Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-            if (dialog != null && answers.Peek()(dialog))
+            if (dialog == null)
+                unansweredSince = DateTime.MaxValue;
+            else if (answers.Count > 0 && answers.Peek()(dialog))
                 answers.Dequeue();
+            else if (unansweredSince == DateTime.MaxValue)
+                unansweredSince = DateTime.Now;
+            else if (DateTime.Now - unansweredSince > TimeSpan.FromSeconds(8))
+            {
+                unanswered = dialog.Text + ": " + string.Join(" ", All(dialog).Select(c => c.Text));
+                dialog.Close();
+            }
         }
 
         public static bool Click(Control parent, string text)
