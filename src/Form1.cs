@@ -345,8 +345,39 @@ namespace ZalleDor
         #endregion
 
         #region  ==== Rig interface ====================================================================================
+        /// <summary>
+        /// The polling thread's answer from the radio: fills the frequency, band and mode boxes
+        /// and, when the radio has changed band or mode, switches the log's band or mode too.
+        /// </summary>
         private void SetTextRig(string frequency, string band, string mode)
         {
+            // The band and mode actions touch menus, lists and timers, so all runs on the form's
+            // thread; the polling thread does not wait for it, so a closing form cannot hold it.
+            if (InvokeRequired)
+            {
+                BeginInvoke(new FrequencyDataHandler(SetTextRig), frequency, band, mode);
+                return;
+            }
+            if (txtEntryFrequency.Text != frequency)
+                FormFunctions.SetTextToControl(this, txtEntryFrequency, frequency, 0, false);
+            if (txtEntryBand.Text != band)
+                FormFunctions.SetTextToControl(this, txtEntryBand, band, 0, false);
+            if (band != Variables.currentBand)
+            {
+                Variables.currentBand = band;
+                mnuBandChangeActions();
+            }
+            // A mode the radio names but the log does not know leaves the log's mode alone.
+            if (mode.Length == 0)
+                return;
+            if (txtEntryMode.Text != mode)
+                FormFunctions.SetTextToControl(this, txtEntryMode, mode, 0, false);
+            if (mode != Variables.currentMode)
+            {
+                Variables.currentMode = mode;
+                mnuModeChangeActions();
+                mnuModeCheckOnStartup();
+            }
         }
         #endregion
 

@@ -68,7 +68,7 @@ namespace ZalleDor
             // Area country and views
 
             // Area rig and keyers
-
+            "RigInterface.RigName", "RigInterface.ComPort", "RigInterface.BaudRate", "RigInterface.PollingInterval",
             // Area DX spotting
 
             // Area network
