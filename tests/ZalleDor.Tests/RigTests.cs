@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
-using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 
@@ -15,8 +14,7 @@ namespace ZalleDor.Tests
     public class RigTests
     {
         /// <summary>
-        /// Starts the radio stand-in at a link of its own, runs the body with the link, then
-        /// closes the rig, stops the radio and puts the shared settings back.
+        /// Runs the body beside a radio stand-in of its own, then puts the shared settings back.
         /// </summary>
         private static void WithRadio(long hz, string mode, Action<string, Process> body)
         {
@@ -48,10 +46,7 @@ namespace ZalleDor.Tests
             }
         }
 
-        private static RigInterface Rig(Form1 form)
-        {
-            return Ui.Field<RigInterface>(form, "RFI");
-        }
+        private static RigInterface Rig(Form1 form) => Ui.Field<RigInterface>(form, "RFI");
 
         /// <summary>
         /// Form1 with the radio stand-in beside it; the rig is closed before the form goes.
@@ -133,9 +128,6 @@ namespace ZalleDor.Tests
             });
         }
 
-        /// <summary>
-        /// Asks the radio directly, with the rig interface closed.
-        /// </summary>
         private static string AskRadio(string link, string command)
         {
             using (SerialPort port = new SerialPort(link, 9600) { ReadTimeout = 1000 })
