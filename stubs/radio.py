@@ -53,5 +53,6 @@ try:
             elif command:
                 os.write(master, b"?;")
 finally:
-    if os.path.islink(args.link):
+    # A later stand-in may have taken the link over; only this one's own link goes.
+    if os.path.islink(args.link) and os.readlink(args.link) == os.ttyname(slave):
         os.unlink(args.link)
