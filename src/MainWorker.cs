@@ -69,7 +69,7 @@ namespace ZalleDor
             // Area country and views
             "CountryList.DownloadAddress",
             // Area rig and keyers
-
+            "RigInterface.RigName", "RigInterface.ComPort", "RigInterface.BaudRate", "RigInterface.PollingInterval",
             // Area DX spotting
 
             // Area network
