@@ -1,5 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Windows.Forms;
+using Mono.Data.Sqlite;
 
 namespace ZalleDor
 {
@@ -34,8 +38,36 @@ namespace ZalleDor
             list.EndUpdate();
         }
 
+        /// <summary>
+        /// Deletes from the log file every contact whose call was already logged, keeping the
+        /// first; the caller reloads the log afterwards.
+        /// </summary>
         public static void RemoveAllDuplicatesFromFile(ProgressBar progress)
         {
+            MainWorker.RetrieveTempRecordsQuery(MainWorker.userPathFile, "select * from tblcontacts order by fldPrimaryKey");
+            HashSet<string> worked = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+            progress.Maximum = QSOListTemp.QSOlistTemp.Count + 1;
+            progress.Value = 0;
+            progress.Visible = true;
+            using (SqliteConnection connection = AccessDatabaseManager.NewConnection(MainWorker.userPathFile))
+            using (SqliteTransaction transaction = connection.BeginTransaction())
+            using (SqliteCommand command = new SqliteCommand("delete from tblcontacts where fldPrimaryKey = @key", connection, transaction))
+            {
+                command.Parameters.Add(new SqliteParameter("@key", DbType.Int32));
+                foreach (VariablesQSORecord record in QSOListTemp.QSOlistTemp)
+                {
+                    string call = record.fldCall.Trim();
+                    if (call.Length > 0 && !worked.Add(call))
+                    {
+                        command.Parameters["@key"].Value = record.fldPrimaryKey;
+                        command.ExecuteNonQuery();
+                    }
+                    progress.Value++;
+                }
+                transaction.Commit();
+            }
+            progress.Visible = false;
+            Backup.needToBackup = true;
         }
     }
 }

@@ -64,7 +64,7 @@ namespace ZalleDor
             "MainWorker.userPathFile", "MainWorker.userPathShared", "MainWorker.AllowDuplicates", "MainWorker.RefreshRate",
             "MainWorker.ContestSecondsElapsed",
             // Area log files
-
+            "Backup.BackupFolder", "Backup.BackupMinutes", "Backup.BackupOnCloseEnabled", "frmCabrillo.Address", "frmCabrillo.Club", "frmCabrillo.Email",
             // Area country and views
 
             // Area rig and keyers
