@@ -1,15 +1,14 @@
 using System;
 using System.Globalization;
 using System.IO;
-using System.Threading;
 using System.Windows.Forms;
 using Mono.Data.Sqlite;
 
 namespace ZalleDor
 {
     /// <summary>
-    /// Copies of the log file in the backup folder, under time-stamped names: before the jobs
-    /// that rewrite the log, on close, and every few minutes while the log has changed.
+    /// Time-stamped copies of the log in the backup folder: before the jobs that rewrite the log,
+    /// on close, and every few minutes while the log has changed.
     /// </summary>
     public static class Backup
     {
@@ -23,8 +22,8 @@ namespace ZalleDor
         private static readonly object sync = new object();
 
         /// <summary>
-        /// Set whenever the log changes. The first change starts the backup timer: a property,
-        /// so that the callers that set it (the saving thread among them) need not know the timer.
+        /// Set whenever the log changes; the first change starts the backup timer. A threading
+        /// timer, as the saving thread that sets this pumps no messages.
         /// </summary>
         public static bool needToBackup
         {
@@ -32,13 +31,10 @@ namespace ZalleDor
             set
             {
                 pending = value;
-                if (value)
+                lock (sync)
                 {
-                    lock (sync)
-                    {
-                        if (timer == null)
-                            StartTimer();
-                    }
+                    if (value && timer == null)
+                        StartTimer();
                 }
             }
         }
@@ -48,7 +44,6 @@ namespace ZalleDor
             return BackupFolder.Length > 0 ? BackupFolder : MainWorker.userPathSettings + @"\Backup";
         }
 
-        // A threading timer, as needToBackup is first set on the saving thread, which pumps no messages.
         private static void StartTimer()
         {
             if (timer != null)
@@ -65,14 +60,13 @@ namespace ZalleDor
                 }
                 catch (Exception)
                 {
-                    // The log is busy or the folder unreachable: try again on the next tick.
-                    pending = true;
+                    pending = true; // busy or unreachable: the next tick tries again
                 }
             }, null, interval, interval);
         }
 
         /// <summary>
-        /// Takes a new interval: a running timer starts over with it.
+        /// A running timer starts over with the new BackupMinutes.
         /// </summary>
         public static void IntervalChanged()
         {
@@ -94,9 +88,8 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// Copies the log to the backup folder as name_yyyyMMdd_HHmmss.ext and returns the copy's
-        /// path. The copy is made while holding the file's write lock, so no contact is half
-        /// written in it. Throws when the log is missing or busy or the folder cannot be made.
+        /// Copies the log to the backup folder as name_yyyyMMdd_HHmmss.ext, holding the file's
+        /// write lock so that no contact is half written in the copy. Throws when it cannot.
         /// </summary>
         public static string CopyLog()
         {
@@ -104,8 +97,8 @@ namespace ZalleDor
             if (!ApplicationPath.FileExists(log))
                 throw new FileNotFoundException("The log file " + log + " was not found.");
             string name = log.Substring(log.LastIndexOfAny(new[] { '\\', '/' }) + 1);
-            int dot = name.LastIndexOf('.');
-            string copy = Folder() + @"\" + (dot > 0 ? name.Substring(0, dot) : name) + "_" + DateTime.Now.ToString("yyyyMMdd_HHmmss", CultureInfo.InvariantCulture) + (dot > 0 ? name.Substring(dot) : "");
+            int dot = name.LastIndexOf('.') < 1 ? name.Length : name.LastIndexOf('.');
+            string copy = Folder() + @"\" + name.Substring(0, dot) + DateTime.Now.ToString("_yyyyMMdd_HHmmss", CultureInfo.InvariantCulture) + name.Substring(dot);
             lock (sync)
             {
                 Directory.CreateDirectory(Folder());
@@ -121,9 +114,6 @@ namespace ZalleDor
             return copy;
         }
 
-        /// <summary>
-        /// The copy taken before a job that rewrites or deletes records; the user hears when it fails.
-        /// </summary>
         public static void PrimaryBackup()
         {
             pending = false;
@@ -140,11 +130,10 @@ namespace ZalleDor
 
         public static void BackupOnClose()
         {
-            if (!BackupOnCloseEnabled)
-                return;
             try
             {
-                CopyLog();
+                if (BackupOnCloseEnabled)
+                    CopyLog();
             }
             catch (Exception)
             {

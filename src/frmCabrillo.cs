@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Drawing;
 using System.Globalization;
 using System.IO;
@@ -10,19 +9,14 @@ using System.Windows.Forms;
 namespace ZalleDor
 {
     /// <summary>
-    /// Asks the header of a Sweepstakes entry and writes the log as a Cabrillo 3.0 file.
+    /// Asks the header of a Sweepstakes entry and writes the log as a Cabrillo 3.0 file. Each
+    /// header box is named after its Cabrillo tag; a box of several lines gives several lines.
     /// </summary>
     public class frmCabrillo : Form
     {
         // Kept between runs (MainWorker.SavedSettings).
         public static string Address = "", Club = "", Email = "";
-
-        // HF band edges in kHz, for contacts logged without a frequency.
-        private static readonly Dictionary<string, string> BandKHz = new Dictionary<string, string>
-        {
-            { "160", "1800" }, { "80", "3500" }, { "40", "7000" }, { "20", "14000" }, { "15", "21000" }, { "10", "28000" },
-        };
-        private int row;
+        private int row = 12;
 
         public frmCabrillo()
         {
@@ -30,83 +24,65 @@ namespace ZalleDor
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = MinimizeBox = false;
             StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new Size(520, 570);
             // The precedence sent gives the categories: Q QRP, A low power, B high power,
             // U unlimited (assisted), M multi-operator, S school.
-            string precedence = Variables.userClass.ToUpper();
-            AddBox("txtCall", "Call sign", Variables.userCall);
-            AddBox("txtLocation", "Location (section)", Variables.userSection);
-            AddChoice("cboOperator", "Category operator", precedence == "M" ? "MULTI-OP" : "SINGLE-OP", "SINGLE-OP", "MULTI-OP", "CHECKLOG");
-            AddChoice("cboAssisted", "Category assisted", precedence == "U" || precedence == "M" ? "ASSISTED" : "NON-ASSISTED", "NON-ASSISTED", "ASSISTED");
-            AddChoice("cboPower", "Category power", precedence == "Q" ? "QRP" : precedence == "A" ? "LOW" : "HIGH", "HIGH", "LOW", "QRP");
-            AddChoice("cboStation", "Category station", precedence == "S" ? "SCHOOL" : "FIXED", "FIXED", "PORTABLE", "SCHOOL");
-            AddChoice("cboTransmitter", "Category transmitter", "ONE", "ONE", "TWO", "UNLIMITED");
-            AddBox("txtScore", "Claimed score", MainWorker.TotalQSOPoints.ToString("0", CultureInfo.InvariantCulture));
-            AddBox("txtName", "Name", Variables.userName);
-            AddBox("txtAddress", "Address", Address, 3);
-            AddBox("txtClub", "Club", Club);
-            AddBox("txtEmail", "Email", Email);
-            AddBox("txtOperators", "Operators", Variables.userOperator.Length > 0 ? Variables.userOperator : Variables.userCall);
-            AddBox("txtSoapbox", "Soapbox", "", 3);
-            AddBox("txtFile", "File", MainWorker.userPathSettings + @"\" + (Variables.userCall.Length > 0 ? Variables.userCall.Replace('/', '-') : "Cabrillo") + ".log");
-            Controls["txtFile"].Width = 270;
-            Button browse = new Button { Text = "...", Location = new Point(435, Controls["txtFile"].Top - 1), Width = 40 };
-            browse.Click += (s, e) =>
-            {
-                SaveFileDialog dialog = new SaveFileDialog { Filter = "Cabrillo files (*.log)|*.log|All files (*.*)|*.*", FileName = Controls["txtFile"].Text };
-                if (dialog.ShowDialog() == DialogResult.OK)
-                    Controls["txtFile"].Text = dialog.FileName;
-            };
-            Button write = new Button { Name = "btnWrite", Text = "&Write", Location = new Point(320, ClientSize.Height - 38) };
-            Button cancel = new Button { Name = "btnCancel", Text = "&Cancel", Location = new Point(410, ClientSize.Height - 38), DialogResult = DialogResult.Cancel };
+            string p = Variables.userClass.ToUpper();
+            bool phone = RigInterface.PH_CWorDig(Variables.ModeForThisContest) == "PH";
+            Add("CONTEST", phone ? "ARRL-SS-SSB" : "ARRL-SS-CW", 1).Enabled = false;
+            Add("CALLSIGN", Variables.userCall, 1);
+            Add("LOCATION", Variables.userSection, 1);
+            Add("CATEGORY-OPERATOR", p == "M" ? "MULTI-OP" : "SINGLE-OP", 1, "SINGLE-OP", "MULTI-OP", "CHECKLOG");
+            Add("CATEGORY-ASSISTED", p == "U" || p == "M" ? "ASSISTED" : "NON-ASSISTED", 1, "NON-ASSISTED", "ASSISTED");
+            Add("CATEGORY-BAND", "ALL", 1, "ALL");
+            Add("CATEGORY-MODE", phone ? "SSB" : "CW", 1, "CW", "SSB");
+            Add("CATEGORY-POWER", p == "Q" ? "QRP" : p == "A" ? "LOW" : "HIGH", 1, "HIGH", "LOW", "QRP");
+            Add("CATEGORY-STATION", p == "S" ? "SCHOOL" : "FIXED", 1, "FIXED", "PORTABLE", "SCHOOL");
+            Add("CATEGORY-TRANSMITTER", "ONE", 1, "ONE", "TWO", "UNLIMITED");
+            Add("CLAIMED-SCORE", MainWorker.TotalQSOPoints.ToString("0", CultureInfo.InvariantCulture), 1);
+            Add("CLUB", Club, 1);
+            Add("NAME", Variables.userName, 1);
+            Add("ADDRESS", Address, 3);
+            Add("EMAIL", Email, 1);
+            Add("OPERATORS", Variables.userOperator.Length > 0 ? Variables.userOperator : Variables.userCall, 1);
+            Add("SOAPBOX", "", 3);
+            Add("File", MainWorker.userPathSettings + @"\" + (Variables.userCall.Length > 0 ? Variables.userCall.Replace('/', '-') : "Cabrillo") + ".log", 1).Name = "txtFile";
+            ClientSize = new Size(520, row + 45);
+            Button write = new Button { Name = "btnWrite", Text = "&Write", Location = new Point(320, row + 8) };
+            Button cancel = new Button { Name = "btnCancel", Text = "&Cancel", Location = new Point(410, row + 8), DialogResult = DialogResult.Cancel };
             write.Click += Write_Click;
-            Controls.AddRange(new Control[] { browse, write, cancel });
+            Controls.AddRange(new Control[] { write, cancel });
             CancelButton = cancel;
         }
 
-        private void AddCaption(string caption, int lines)
+        /// <summary>
+        /// A box for one header tag: a text box, or a list when choices are given.
+        /// </summary>
+        private Control Add(string tag, string text, int lines, params string[] choices)
         {
-            Controls.Add(new Label { Text = caption, Location = new Point(12, 15 + row), AutoSize = true });
-            row += 22 * lines + 6;
-        }
-
-        private void AddBox(string name, string caption, string text, int lines = 1)
-        {
-            Controls.Add(new TextBox { Name = name, Text = text, Location = new Point(160, 12 + row), Width = 315, Multiline = lines > 1, Height = 22 * lines, ScrollBars = lines > 1 ? ScrollBars.Vertical : ScrollBars.None });
-            AddCaption(caption, lines);
-        }
-
-        private void AddChoice(string name, string caption, string chosen, params string[] choices)
-        {
-            ComboBox box = new ComboBox { Name = name, DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(160, 12 + row), Width = 200 };
-            box.Items.AddRange(choices);
-            box.SelectedItem = chosen;
+            Control box = choices.Length > 0 ? (Control)new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList }
+                : new TextBox { Multiline = lines > 1, Height = 22 * lines, ScrollBars = lines > 1 ? ScrollBars.Vertical : ScrollBars.None };
+            box.Name = tag;
+            box.Location = new Point(180, row);
+            box.Width = 325;
+            if (box is ComboBox)
+                ((ComboBox)box).Items.AddRange(choices);
+            box.Text = text;
+            Controls.Add(new Label { Text = tag, Location = new Point(12, row + 3), AutoSize = true });
             Controls.Add(box);
-            AddCaption(caption, 1);
-        }
-
-        private string Box(string name)
-        {
-            return Controls[name].Text.Trim();
-        }
-
-        private static IEnumerable<string> Lines(string text)
-        {
-            return text.Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()).Where(l => l.Length > 0);
+            row += 22 * lines + 6;
+            return box;
         }
 
         /// <summary>
-        /// One QSO: line after the Sweepstakes template: frequency in kHz, mode, date, time, then
-        /// the exchange sent (call, serial, precedence, check, section) and the one received.
+        /// A QSO: line after the Sweepstakes template: frequency in kHz (the band's edge when none
+        /// was logged), mode, date, time, then the exchange sent and the one received.
         /// </summary>
         private static string QSOLine(VariablesQSORecord r, string call)
         {
             double mhz;
-            string khz;
-            if (double.TryParse(r.fldFrequency, NumberStyles.Float, CultureInfo.CurrentCulture, out mhz) && mhz > 0)
-                khz = Math.Round(mhz * 1000).ToString(CultureInfo.InvariantCulture);
-            else if (!BandKHz.TryGetValue(r.fldBand, out khz))
-                khz = r.fldBand;
+            string[] bands = { "160", "80", "40", "20", "15", "10" };
+            string khz = double.TryParse(r.fldFrequency, NumberStyles.Float, CultureInfo.CurrentCulture, out mhz) && mhz > 0 ? Math.Round(mhz * 1000).ToString(CultureInfo.InvariantCulture)
+                : bands.Contains(r.fldBand) ? new[] { "1800", "3500", "7000", "14000", "21000", "28000" }[Array.IndexOf(bands, r.fldBand)] : r.fldBand;
             string mode = RigInterface.PH_CWorDig(r.fldMode);
             return string.Format(CultureInfo.InvariantCulture, "QSO: {0,5} {1,-2} {2} {3} {4,-10} {5,4} {6,-1} {7,-2} {8,-3} {9,-10} {10,4} {11,-1} {12,-2} {13}",
                 khz, mode == "DIG" ? "DG" : mode.Length > 0 ? mode : r.fldMode, r.fldDateStr.Replace('/', '-'), r.fldTimeOnStr.Replace(":", ""),
@@ -116,47 +92,32 @@ namespace ZalleDor
 
         private void Write_Click(object sender, EventArgs e)
         {
-            bool phone = RigInterface.PH_CWorDig(Variables.ModeForThisContest) == "PH";
-            StringBuilder log = new StringBuilder();
-            log.AppendLine("START-OF-LOG: 3.0");
-            log.AppendLine("CREATED-BY: " + Constants.FullTitle);
-            log.AppendLine("CONTEST: " + (phone ? "ARRL-SS-SSB" : "ARRL-SS-CW"));
-            log.AppendLine("CALLSIGN: " + Box("txtCall").ToUpper());
-            log.AppendLine("LOCATION: " + Box("txtLocation").ToUpper());
-            log.AppendLine("CATEGORY-OPERATOR: " + Box("cboOperator"));
-            log.AppendLine("CATEGORY-ASSISTED: " + Box("cboAssisted"));
-            log.AppendLine("CATEGORY-BAND: ALL");
-            log.AppendLine("CATEGORY-MODE: " + (phone ? "SSB" : "CW"));
-            log.AppendLine("CATEGORY-POWER: " + Box("cboPower"));
-            log.AppendLine("CATEGORY-STATION: " + Box("cboStation"));
-            log.AppendLine("CATEGORY-TRANSMITTER: " + Box("cboTransmitter"));
-            log.AppendLine("CLAIMED-SCORE: " + Box("txtScore"));
-            log.AppendLine("CLUB: " + Box("txtClub"));
-            log.AppendLine("NAME: " + Box("txtName"));
-            foreach (string line in Lines(Controls["txtAddress"].Text))
-                log.AppendLine("ADDRESS: " + line);
-            log.AppendLine("EMAIL: " + Box("txtEmail"));
-            log.AppendLine("OPERATORS: " + Box("txtOperators").ToUpper());
-            foreach (string line in Lines(Controls["txtSoapbox"].Text))
-                log.AppendLine("SOAPBOX: " + line);
+            StringBuilder log = new StringBuilder("START-OF-LOG: 3.0\r\nCREATED-BY: " + Constants.FullTitle + "\r\n");
+            foreach (Control box in Controls.OfType<Control>().Where(c => c.Name.Length > 0 && c.Name.ToUpper() == c.Name))
+            {
+                foreach (string line in box.Text.Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).DefaultIfEmpty(""))
+                    log.Append(box.Name + ": " + (box.Name == "CALLSIGN" || box.Name == "LOCATION" || box.Name == "OPERATORS" ? line.ToUpper() : line) + "\r\n");
+            }
+            string call = Controls["CALLSIGN"].Text.Trim().ToUpper();
             MainWorker.RetrieveTempRecordsQuery(MainWorker.userPathFile, "select * from tblcontacts order by fldDateStr, fldTimeOnStr, fldPrimaryKey");
             foreach (VariablesQSORecord r in QSOListTemp.QSOlistTemp)
-                log.AppendLine(QSOLine(r, Box("txtCall").ToUpper()));
-            log.AppendLine("END-OF-LOG:");
+                log.Append(QSOLine(r, call) + "\r\n");
+            log.Append("END-OF-LOG:\r\n");
+            string path = Controls["txtFile"].Text.Trim();
             try
             {
-                File.WriteAllText(Box("txtFile"), log.ToString().Replace("\r\n", "\n").Replace("\n", "\r\n"), Encoding.ASCII);
+                File.WriteAllText(path, log.ToString(), Encoding.ASCII);
             }
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message + "\r\n\r\nThe Cabrillo file could not be written.", "Write Cabrillo File", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
-            Address = Controls["txtAddress"].Text;
-            Club = Box("txtClub");
-            Email = Box("txtEmail");
+            Address = Controls["ADDRESS"].Text;
+            Club = Controls["CLUB"].Text.Trim();
+            Email = Controls["EMAIL"].Text.Trim();
             MainWorker.SaveSettings();
-            MessageBox.Show("The Cabrillo file was written to:\r\n\r\n" + Box("txtFile") + "\r\n\r\n" + QSOListTemp.QSOlistTemp.Count + " contacts.", "Cabrillo File Written", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            MessageBox.Show("The Cabrillo file of " + QSOListTemp.QSOlistTemp.Count + " contacts was written to:\r\n\r\n" + path, "Cabrillo File Written", MessageBoxButtons.OK, MessageBoxIcon.Information);
             DialogResult = DialogResult.OK;
         }
     }

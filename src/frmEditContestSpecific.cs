@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Mono.Data.Sqlite;
 
@@ -12,14 +13,9 @@ namespace ZalleDor
     /// </summary>
     public class frmEditContestSpecific : Form
     {
-        // The fields shown, with their captions; each box is named after its field.
-        private static readonly string[,] Fields =
-        {
-            { "fldCall", "Call" }, { "fldSerialNoR", "Serial received" }, { "fldPrecedence", "Precedence" },
-            { "fldCheck", "Check" }, { "fldSection", "Section" }, { "fldSerialNoS", "Serial sent" }, { "fldBand", "Band" },
-            { "fldMode", "Mode" }, { "fldFrequency", "Frequency (MHz)" }, { "fldDateStr", "Date (yyyy/mm/dd)" },
-            { "fldTimeOnStr", "Time on (hh:mm)" }, { "fldComments", "Comments" },
-        };
+        // The fields shown, each in a box named after it, and their captions.
+        private static readonly string[] Names = { "fldCall", "fldSerialNoR", "fldPrecedence", "fldCheck", "fldSection", "fldSerialNoS", "fldBand", "fldMode", "fldFrequency", "fldDateStr", "fldTimeOnStr", "fldComments" };
+        private static readonly string[] Captions = { "Call", "Serial received", "Precedence", "Check", "Section", "Serial sent", "Band", "Mode", "Frequency (MHz)", "Date (yyyy/mm/dd)", "Time on (hh:mm)", "Comments" };
         private readonly int primaryKey;
 
         public frmEditContestSpecific(int primaryKey)
@@ -29,11 +25,11 @@ namespace ZalleDor
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = MinimizeBox = false;
             StartPosition = FormStartPosition.CenterParent;
-            ClientSize = new Size(400, Fields.GetLength(0) * 28 + 60);
-            for (int i = 0; i < Fields.GetLength(0); i++)
+            ClientSize = new Size(400, Names.Length * 28 + 60);
+            for (int i = 0; i < Names.Length; i++)
             {
-                Controls.Add(new Label { Text = Fields[i, 1], Location = new Point(12, 15 + i * 28), AutoSize = true });
-                Controls.Add(new TextBox { Name = Fields[i, 0], Location = new Point(150, 12 + i * 28), Width = 235, CharacterCasing = i < 5 ? CharacterCasing.Upper : CharacterCasing.Normal });
+                Controls.Add(new Label { Text = Captions[i], Location = new Point(12, 15 + i * 28), AutoSize = true });
+                Controls.Add(new TextBox { Name = Names[i], Location = new Point(150, 12 + i * 28), Width = 235, CharacterCasing = i < 5 ? CharacterCasing.Upper : CharacterCasing.Normal });
             }
             Button save = new Button { Name = "btnSave", Text = "&Save", Location = new Point(220, ClientSize.Height - 38) };
             Button cancel = new Button { Name = "btnCancel", Text = "&Cancel", Location = new Point(310, ClientSize.Height - 38), DialogResult = DialogResult.Cancel };
@@ -41,62 +37,49 @@ namespace ZalleDor
             Controls.AddRange(new Control[] { save, cancel });
             AcceptButton = save;
             CancelButton = cancel;
-            LoadRecord();
-        }
-
-        private string Columns()
-        {
-            return string.Join(", ", Enumerable.Range(0, Fields.GetLength(0)).Select(i => Fields[i, 0]));
-        }
-
-        private void LoadRecord()
-        {
             using (SqliteConnection connection = AccessDatabaseManager.NewConnection(MainWorker.userPathFile))
-            using (SqliteCommand command = new SqliteCommand("select " + Columns() + " from tblcontacts where fldPrimaryKey = @key", connection))
+            using (SqliteCommand command = new SqliteCommand("select " + string.Join(", ", Names) + " from tblcontacts where fldPrimaryKey = @key", connection))
             {
                 command.Parameters.AddWithValue("@key", primaryKey);
                 using (SqliteDataReader reader = command.ExecuteReader())
                 {
-                    if (!reader.Read())
-                    {
-                        Text = "Contact " + primaryKey + " is no longer in the log";
-                        Controls["btnSave"].Enabled = false;
-                        return;
-                    }
-                    for (int i = 0; i < Fields.GetLength(0); i++)
-                        Controls[Fields[i, 0]].Text = Convert.ToString(reader[Fields[i, 0]]);
+                    save.Enabled = reader.Read();
+                    for (int i = 0; save.Enabled && i < Names.Length; i++)
+                        Controls[Names[i]].Text = Convert.ToString(reader[Names[i]]);
                 }
             }
         }
 
+        private static FieldInfo Field(string name)
+        {
+            return typeof(VariablesQSORecord).GetField(name);
+        }
+
         private void Save_Click(object sender, EventArgs e)
         {
-            // The boxes go through the same check as a new contact: band from the frequency when
-            // the band is cleared, date and time in the log's forms.
+            // The boxes pass the check a new contact passes: band from the frequency when the
+            // band is cleared, date and time in the log's forms.
             VariablesQSORecord edited = new VariablesQSORecord();
-            for (int i = 0; i < Fields.GetLength(0); i++)
-                typeof(VariablesQSORecord).GetField(Fields[i, 0]).SetValue(edited, Controls[Fields[i, 0]].Text.Trim());
+            foreach (string name in Names)
+                Field(name).SetValue(edited, Controls[name].Text.Trim());
             ADIF.FinalCheckBeforeAdding(ref edited);
             if (edited.fldCall.Length == 0)
             {
-                MessageBox.Show("A contact needs a call.", "Edit Contact", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                MessageBox.Show("A contact needs a call.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
             using (SqliteConnection connection = AccessDatabaseManager.NewConnection(MainWorker.userPathFile))
-            using (SqliteCommand command = new SqliteCommand("update tblcontacts set " + string.Join(", ", Enumerable.Range(0, Fields.GetLength(0)).Select(i => Fields[i, 0] + " = @" + Fields[i, 0])) + " where fldPrimaryKey = @key", connection))
+            using (SqliteCommand command = new SqliteCommand("update tblcontacts set " + string.Join(", ", Names.Select(n => n + " = @" + n)) + " where fldPrimaryKey = @key", connection))
             {
                 command.Parameters.AddWithValue("@key", primaryKey);
-                for (int i = 0; i < Fields.GetLength(0); i++)
-                    command.Parameters.AddWithValue("@" + Fields[i, 0], typeof(VariablesQSORecord).GetField(Fields[i, 0]).GetValue(edited));
+                foreach (string name in Names)
+                    command.Parameters.AddWithValue("@" + name, Field(name).GetValue(edited));
                 command.ExecuteNonQuery();
             }
-            // The loaded copy follows, as a TCP network station sends it on from the list.
+            // The loaded copy follows too: a TCP network station sends the edit on from it.
             VariablesQSORecord loaded = QSOList.QSOlist.Find(r => r.fldPrimaryKey == primaryKey);
-            if (loaded != null)
-            {
-                for (int i = 0; i < Fields.GetLength(0); i++)
-                    typeof(VariablesQSORecord).GetField(Fields[i, 0]).SetValue(loaded, typeof(VariablesQSORecord).GetField(Fields[i, 0]).GetValue(edited));
-            }
+            for (int i = 0; loaded != null && i < Names.Length; i++)
+                Field(Names[i]).SetValue(loaded, Field(Names[i]).GetValue(edited));
             MainWorker.WriteEditDeleteFile(MainWorker.userPathFile, false);
             Backup.needToBackup = true;
             DialogResult = DialogResult.OK;

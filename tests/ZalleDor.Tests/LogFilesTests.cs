@@ -145,7 +145,7 @@ namespace ZalleDor.Tests
                     string path = MainWorker.userPathSettings + "/ss.log", power = null;
                     Ui.Answer(f =>
                     {
-                        power = Ui.Find<ComboBox>(f, "cboPower").Text;
+                        power = Ui.Find<ComboBox>(f, "CATEGORY-POWER").Text;
                         Ui.Find<TextBox>(f, "txtFile").Text = path;
                         // Clicked after this answer returns, so the answer to the message it shows can run.
                         f.BeginInvoke(new Action(() => Ui.Click(f, "Write")));
