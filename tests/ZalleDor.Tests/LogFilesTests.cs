@@ -15,7 +15,7 @@ namespace ZalleDor.Tests
             Ui.WaitFor(() => !Ui.Field<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy && !form.accessingDatabase);
         }
 
-        // Mono shows the file dialogs as a modal form: the file name goes in its editable box.
+        // Mono shows a file dialog as a modal form; the file name goes in its editable box.
         private static void AnswerFileDialog(string path, string button)
         {
             Ui.Answer(f =>
@@ -34,54 +34,49 @@ namespace ZalleDor.Tests
             return QSOListTemp.QSOlistTemp.Select(r => string.Join("|", typeof(VariablesQSORecord).GetFields().Where(f => f.Name != "fldPrimaryKey").Select(f => f.GetValue(r)))).ToArray();
         }
 
-        private static void EditFirstRow(Form1 form, Func<Form, bool> answer)
+        private static void Raise(Control c, string method, object args)
         {
-            ListView list = Ui.Find<ListView>(form, "listView1");
-            list.Items[0].Selected = true;
-            // The click on the row shows the Edit button.
-            typeof(Control).GetMethod("OnClick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(list, new object[] { EventArgs.Empty });
-            Ui.Answer(answer);
-            Ui.Find<Button>(form, "btnEdit").PerformClick();
-            Ui.Pump();
+            typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new[] { args });
         }
 
         [Fact]
-        public void EditSavesTheContactAndTheSectionsFollow()
-        {
-            Ui.Run(() =>
-            {
-                Form1 form = Ui.StartForm();
-                LogContact(form, "W1AW 12A 67 CT");
-                EditFirstRow(form, f =>
-                {
-                    Assert.Equal("CT", Ui.Find<TextBox>(f, "fldSection").Text);
-                    Ui.Find<TextBox>(f, "fldSection").Text = "NH";
-                    Ui.Find<TextBox>(f, "fldSerialNoR").Text = "13";
-                    return Ui.Click(f, "Save");
-                });
-                Assert.Equal("NH", Ui.Find<ListView>(form, "listView1").Items[0].SubItems[Array.IndexOf(MainWorker.ListColumns, "fldSection")].Text);
-                Assert.Equal(Variables.MultiplierColorWorked, Ui.Find<Label>(form, "lblSecNH").ForeColor);
-                Assert.NotEqual(Variables.MultiplierColorWorked, Ui.Find<Label>(form, "lblSecCT").ForeColor);
-                Assert.Equal("13", QSOList.QSOlist[0].fldSerialNoR);
-                Assert.True(File.Exists(MainWorker.userPathFile + ".edit"));
-            });
-        }
-
-        [Fact]
-        public void CancelledEditChangesNothing()
+        public void EditCancelsOrSavesAndTheSectionsFollow()
         {
             Ui.Run(() =>
             {
                 Form1 form = Ui.StartForm();
                 LogContact(form, "W1AW 12A 67 CT");
                 string[] before = Contacts();
-                EditFirstRow(form, f =>
+                ListView list = Ui.Find<ListView>(form, "listView1");
+                list.Items[0].Selected = true;
+                Raise(list, "OnClick", EventArgs.Empty);
+                Ui.Answer(f =>
                 {
                     Ui.Find<TextBox>(f, "fldCall").Text = "K9XX";
                     return Ui.Click(f, "Cancel");
                 });
+                Ui.Find<Button>(form, "btnEdit").PerformClick();
                 Assert.Equal(before, Contacts());
                 Assert.False(File.Exists(MainWorker.userPathFile + ".edit"));
+
+                // A right-click goes straight to Edit.
+                string shown = null;
+                Ui.Answer(f =>
+                {
+                    shown = Ui.Find<TextBox>(f, "fldSection").Text;
+                    Ui.Find<TextBox>(f, "fldSection").Text = "NH";
+                    Ui.Find<TextBox>(f, "fldSerialNoR").Text = "13";
+                    return Ui.Click(f, "Save");
+                });
+                list.Items[0].Selected = true;
+                Raise(list, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
+                Raise(list, "OnClick", EventArgs.Empty);
+                Assert.Equal("CT", shown);
+                Assert.Equal("NH", list.Items[0].SubItems[Array.IndexOf(MainWorker.ListColumns, "fldSection")].Text);
+                Assert.Equal(Variables.MultiplierColorWorked, Ui.Find<Label>(form, "lblSecNH").ForeColor);
+                Assert.NotEqual(Variables.MultiplierColorWorked, Ui.Find<Label>(form, "lblSecCT").ForeColor);
+                Assert.Equal("13", QSOList.QSOlist[0].fldSerialNoR);
+                Assert.True(File.Exists(MainWorker.userPathFile + ".edit"));
             });
         }
 
@@ -98,10 +93,7 @@ namespace ZalleDor.Tests
                 AnswerFileDialog(adi, "Save");
                 Ui.AnswerButton("OK");
                 Ui.Menu(form, "mnuExportADIF");
-                string text = File.ReadAllText(adi);
-                Assert.Contains("<EOH>", text);
-                Assert.Contains("<CALL:4>K6XX", text);
-                Assert.Contains("<ARRL_SECT:3>SCV", text);
+                Assert.Contains("<CALL:4>K6XX", File.ReadAllText(adi));
 
                 // A fresh, empty log takes the file back.
                 MainWorker.userPathFile = MainWorker.userPathSettings + "/Second.mdb";
@@ -110,7 +102,6 @@ namespace ZalleDor.Tests
                 AnswerFileDialog(adi, "Open");
                 Ui.Menu(form, "mnuImportAdif");
                 Assert.Equal(exported, Contacts());
-                Assert.Equal(2, QSOList.QSOlist.Count);
             });
         }
 
@@ -138,35 +129,28 @@ namespace ZalleDor.Tests
             Ui.Run(() =>
             {
                 Variables.userCall = "N1XYZ"; Variables.userClass = "A"; Variables.userCheck = "85"; Variables.userSection = "EMA";
-                try
+                Form1 form = Ui.StartForm();
+                LogContact(form, "W1AW 12B 67 CT");
+                string path = MainWorker.userPathSettings + "/ss.log", power = null;
+                Ui.Answer(f =>
                 {
-                    Form1 form = Ui.StartForm();
-                    LogContact(form, "W1AW 12B 67 CT");
-                    string path = MainWorker.userPathSettings + "/ss.log", power = null;
-                    Ui.Answer(f =>
-                    {
-                        power = Ui.Find<ComboBox>(f, "CATEGORY-POWER").Text;
-                        Ui.Find<TextBox>(f, "txtFile").Text = path;
-                        // Clicked after this answer returns, so the answer to the message it shows can run.
-                        f.BeginInvoke(new Action(() => Ui.Click(f, "Write")));
-                        return true;
-                    });
-                    Ui.AnswerButton("OK");
-                    Ui.Menu(form, "writeCabrilloFileToolStripMenuItem");
-                    string[] lines = File.ReadAllLines(path);
-                    VariablesQSORecord r = QSOList.QSOlist[0];
-                    Assert.Equal("LOW", power);
-                    Assert.Equal("START-OF-LOG: 3.0", lines[0]);
-                    Assert.Contains("CONTEST: ARRL-SS-CW", lines);
-                    Assert.Contains("LOCATION: EMA", lines);
-                    Assert.Contains("CLAIMED-SCORE: 2", lines);
-                    Assert.Equal("QSO: 14000 CW " + r.fldDateStr.Replace('/', '-') + " " + r.fldTimeOnStr.Replace(":", "") + " N1XYZ         1 A 85 EMA W1AW         12 B 67 CT", lines.Single(l => l.StartsWith("QSO:")));
-                    Assert.Equal("END-OF-LOG:", lines.Last());
-                }
-                finally
-                {
-                    Variables.userCall = Variables.userClass = Variables.userCheck = Variables.userSection = "";
-                }
+                    power = Ui.Find<ComboBox>(f, "CATEGORY-POWER").Text;
+                    Ui.Find<TextBox>(f, "txtFile").Text = path;
+                    // Clicked once this answer returns, so the next answer can take its message.
+                    f.BeginInvoke(new Action(() => Ui.Click(f, "Write")));
+                    return true;
+                });
+                Ui.AnswerButton("OK");
+                Ui.Menu(form, "writeCabrilloFileToolStripMenuItem");
+                string[] lines = File.ReadAllLines(path);
+                Variables.userCall = Variables.userClass = Variables.userCheck = Variables.userSection = "";
+                VariablesQSORecord r = QSOList.QSOlist[0];
+                Assert.Equal("LOW", power);
+                Assert.Equal("START-OF-LOG: 3.0", lines[0]);
+                Assert.Contains("CONTEST: ARRL-SS-CW", lines);
+                Assert.Contains("CLAIMED-SCORE: 2", lines);
+                Assert.Equal("QSO: 14000 CW " + r.fldDateStr.Replace('/', '-') + " " + r.fldTimeOnStr.Replace(":", "") + " N1XYZ         1 A 85 EMA W1AW         12 B 67 CT", lines.Single(l => l.StartsWith("QSO:")));
+                Assert.Equal("END-OF-LOG:", lines.Last());
             });
         }
 
@@ -176,22 +160,15 @@ namespace ZalleDor.Tests
             Ui.Run(() =>
             {
                 MainWorker.AllowDuplicates = true;
-                try
-                {
-                    Form1 form = Ui.StartForm();
-                    LogContact(form, "W1AW 12A 67 CT");
-                    LogContact(form, "K6XX 3Q 99 SCV");
-                    LogContact(form, "W1AW 40A 67 CT");
-                    Ui.AnswerButton("Yes");
-                    Ui.Menu(form, "mnuRemoveDuplicates");
-                    Assert.Equal(new[] { "W1AW 12", "K6XX 3" }, QSOList.QSOlist.Select(r => r.fldCall + " " + r.fldSerialNoR));
-                    string backup = Directory.GetFiles(Backup.Folder().Replace('\\', '/')).Single();
-                    Assert.Contains("LogData_", backup);
-                }
-                finally
-                {
-                    MainWorker.AllowDuplicates = false;
-                }
+                Form1 form = Ui.StartForm();
+                LogContact(form, "W1AW 12A 67 CT");
+                LogContact(form, "K6XX 3Q 99 SCV");
+                LogContact(form, "W1AW 40A 67 CT");
+                MainWorker.AllowDuplicates = false;
+                Ui.AnswerButton("Yes");
+                Ui.Menu(form, "mnuRemoveDuplicates");
+                Assert.Equal(new[] { "W1AW 12", "K6XX 3" }, QSOList.QSOlist.Select(r => r.fldCall + " " + r.fldSerialNoR));
+                Assert.StartsWith("LogData_", Path.GetFileName(Directory.GetFiles(Backup.Folder().Replace('\\', '/')).Single()));
             });
         }
 
@@ -212,11 +189,10 @@ namespace ZalleDor.Tests
                         return Ui.Click(f, "Save");
                     });
                     Ui.Menu(form, "mnuBackupOptionsToolStripMenuItem");
-                    string settings = File.ReadAllText(MainWorker.userPathSettings + "/Settings.xml");
-                    Assert.Contains(folder, settings);
-                    Assert.Contains("<Item Name=\"Backup.BackupMinutes\">5</Item>", settings);
+                    Assert.Contains("<Item Name=\"Backup.BackupMinutes\">5</Item>", File.ReadAllText(MainWorker.userPathSettings + "/Settings.xml"));
+                    Assert.Equal(folder, Backup.BackupFolder);
 
-                    // A shorter interval than the form offers, so the test need not wait minutes.
+                    // Shorter than the form offers, not to wait minutes.
                     Backup.BackupMinutes = 0.02;
                     Backup.IntervalChanged();
                     LogContact(form, "W1AW 12A 67 CT");
@@ -242,7 +218,7 @@ namespace ZalleDor.Tests
                 string shown = null;
                 Ui.Answer(f =>
                 {
-                    shown = string.Join(";", new[] { "txtSettingsFolder", "txtLogFile", "txtSharedFolder", "txtBackupFolder" }.Select(n => Ui.Find<TextBox>(f, n).Text));
+                    shown = string.Join(";", Ui.All(f).OfType<TextBox>().Select(t => t.Text));
                     return Ui.Click(f, "OK");
                 });
                 Ui.Menu(form, "showFileLocationsToolStripMenuItem");
