@@ -140,8 +140,9 @@ namespace ZalleDor
                     {
                         string name = Map.ContainsKey(pair.Key) ? Map[pair.Key] : pair.Key.StartsWith(App) ? pair.Key.Substring(App.Length) : "";
                         FieldInfo field = Fields.FirstOrDefault(f => f.Name.ToUpper() == name.ToUpper());
+                        double number;
                         if (field != null && field.FieldType == typeof(double))
-                            field.SetValue(record, double.Parse(pair.Value, CultureInfo.InvariantCulture));
+                            field.SetValue(record, double.TryParse(pair.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out number) ? number : 0);
                         else if (field != null)
                             field.SetValue(record, Map.ContainsKey(pair.Key) ? FromAdif(pair.Key, pair.Value) : pair.Value);
                     }
