@@ -9,7 +9,7 @@ namespace ZalleDor
     /// </summary>
     public class frmBackupOptions : Form
     {
-        private readonly TextBox folder = new TextBox { Name = "txtBackupFolder", Location = new Point(12, 32), Width = 380 };
+        private readonly TextBox folder = new TextBox { Name = "txtBackupFolder", Location = new Point(12, 32), Width = 450 };
         private readonly NumericUpDown minutes = new NumericUpDown { Name = "numBackupMinutes", Location = new Point(250, 70), Width = 70, Minimum = 1, Maximum = 240 };
         private readonly CheckBox onClose = new CheckBox { Name = "chkBackupOnClose", Text = "Back up the log when the program closes", Location = new Point(12, 105), AutoSize = true };
 
@@ -23,20 +23,13 @@ namespace ZalleDor
             folder.Text = Backup.Folder();
             minutes.Value = (decimal)Math.Min(240, Math.Max(1, Math.Round(Backup.BackupMinutes)));
             onClose.Checked = Backup.BackupOnCloseEnabled;
-            Button browse = new Button { Text = "...", Location = new Point(400, 31), Width = 60 };
-            browse.Click += (s, e) =>
-            {
-                FolderBrowserDialog dialog = new FolderBrowserDialog { SelectedPath = folder.Text };
-                if (dialog.ShowDialog() == DialogResult.OK)
-                    folder.Text = dialog.SelectedPath;
-            };
             Button save = new Button { Name = "btnSave", Text = "&Save", Location = new Point(290, 145) };
             Button cancel = new Button { Name = "btnCancel", Text = "&Cancel", Location = new Point(380, 145), DialogResult = DialogResult.Cancel };
             save.Click += Save_Click;
             Controls.AddRange(new Control[]
             {
                 new Label { Text = "Backup folder (copies of the log under time-stamped names):", Location = new Point(12, 12), AutoSize = true },
-                folder, browse,
+                folder,
                 new Label { Text = "Back up a changed log every (minutes):", Location = new Point(12, 72), AutoSize = true },
                 minutes, onClose, save, cancel,
             });
