@@ -65,7 +65,7 @@ namespace ZalleDor
             "MainWorker.userPathFile", "MainWorker.userPathShared", "MainWorker.AllowDuplicates", "MainWorker.RefreshRate",
             "MainWorker.ContestSecondsElapsed",
             // Area log files
-
+            "Backup.BackupFolder", "Backup.BackupMinutes", "Backup.BackupOnCloseEnabled", "frmCabrillo.Address", "frmCabrillo.Club", "frmCabrillo.Email",
             // Area country and views
             "CountryList.DownloadAddress",
             // Area rig and keyers
