@@ -192,6 +192,7 @@ namespace ZalleDor
         private void UpdateBandAndModeStatus()
         {
             FormFunctions.SetTextToControl(this, lblBand, Variables.currentBand, 0, true);
+            NBaC.SendBandAndMode(Variables.currentBand, Variables.currentMode);
         }
 
         /// <summary>
@@ -369,8 +370,126 @@ namespace ZalleDor
         #endregion
 
         #region  ==== Network ==========================================================================================
+        /// <summary>
+        /// A log transaction. The server (TCP logging, not a client) writes ADD, EDIT and DELETE to
+        /// its log and passes each on to every client, an ADD with the key the log gave it; a
+        /// client takes what the server sends. Either way this station then lists it. CHECK carries
+        /// the server's count and last key: a client whose copy differs asks for the whole LOG.
+        /// </summary>
         private void NetworkTransactionFromServer(string transaction)
         {
+            if (InvokeRequired)
+            {
+                BeginInvoke(new Action<string>(NetworkTransactionFromServer), transaction);
+                return;
+            }
+            bool server = !NetworkLogging.TCPNetworkClient;
+            string kind = NetworkBandAndChat.Tag(transaction, "TRANSACTION");
+            string data = NetworkBandAndChat.Tag(transaction, "XMLDATA");
+            string path = MainWorker.userPathFile;
+            try
+            {
+                if (kind == "CHECK" || kind == "")
+                {
+                    // A client's timer asks with a bare <CHECK>; the server answers every client.
+                    if (server && kind == "")
+                        TellTCPClientsAboutFileChange();
+                    else if (server)
+                        NBaC.Broadcast(transaction);
+                    else if (NetworkBandAndChat.Tag(data, "COUNT") != MainWorker.CCounter.ToString() || NetworkBandAndChat.Tag(data, "LAST") != MainWorker.LastLoadedPrimaryKeyNumberIncrement.ToString())
+                        NBaC.SendFromClientToServer(NetworkLogMessage("LOG", ""));
+                    return;
+                }
+                if (kind == "LOG")
+                {
+                    if (server)
+                        NBaC.Broadcast(NetworkLogMessage("LOG", NetworkLogging.CreateStringLog(QSOList.QSOlist)));
+                    else
+                    {
+                        var log = NetworkLogging.ParseStringLog(data);
+                        lock (QSOList.QSOlist)
+                        {
+                            QSOList.QSOlist.Clear();
+                            QSOList.QSOlist.AddRange(log);
+                        }
+                        RelistAfterNetworkTransaction();
+                    }
+                    return;
+                }
+                if (kind == "DELETE")
+                {
+                    int key = int.Parse(data);
+                    if (server)
+                        NetworkLogging.DeleteRecord(path, key);
+                    lock (QSOList.QSOlist)
+                        QSOList.QSOlist.RemoveAll(r => r.fldPrimaryKey == key);
+                }
+                else if (kind == "ADD" || kind == "EDIT")
+                {
+                    VariablesQSORecord record = NetworkLogging.ParseStringRecord(data);
+                    if (server && kind == "ADD")
+                    {
+                        MainWorker.AddRecord(record, 0);
+                        record.fldPrimaryKey = MainWorker.DetermineLastIndexNumberEntered(path, record.fldCall, record.fldDateStr, record.fldTimeOnStr);
+                        transaction = NetworkLogMessage("ADD", NetworkLogging.CreateStringRecord(record));
+                    }
+                    else if (server)
+                        NetworkLogging.UpdateRecord(path, record);
+                    lock (QSOList.QSOlist)
+                    {
+                        int at = QSOList.QSOlist.FindIndex(r => r.fldPrimaryKey == record.fldPrimaryKey);
+                        if (at < 0)
+                            QSOList.QSOlist.Add(record);
+                        else
+                            QSOList.QSOlist[at] = record;
+                    }
+                    // This station's own contact came back from the server, so its entry is done.
+                    if (kind == "ADD" && record.fldStation == NetworkBandAndChat.thisClientName && record.fldCall == LastEnteredCall)
+                    {
+                        TCPEntryVerified = true;
+                        TCPSecondsElapsedForVerification = 0;
+                    }
+                }
+                else
+                    return;
+                if (server)
+                {
+                    // File-share stations on the same log see edits and deletes through the marker.
+                    if (kind != "ADD")
+                        MainWorker.WriteEditDeleteFile(path, false);
+                    NBaC.Broadcast(transaction);
+                }
+                RelistAfterNetworkTransaction();
+            }
+            catch (Exception ex)
+            {
+                FormFunctions.SetTextToControl(this, lblDialogue, "A network log transaction failed: " + ex.Message, 0, true);
+            }
+        }
+
+        private static string NetworkLogMessage(string kind, string data)
+        {
+            return "<BOR><NTWK><FROM>" + NetworkBandAndChat.thisClientName + "</FROM><TRANSACTION>" + kind + "</TRANSACTION><XMLDATA>" + data + "</XMLDATA><EOR>";
+        }
+
+        /// <summary>
+        /// Counts, multipliers, score and list anew from QSOList after a transaction changed it.
+        /// </summary>
+        private void RelistAfterNetworkTransaction()
+        {
+            MainWorker.CWContactCount = MainWorker.PHContactCount = MainWorker.DIGContactCount = 0;
+            MainWorker.LastLoadedPrimaryKey = 0;
+            foreach (VariablesQSORecord r in QSOList.QSOlist)
+            {
+                MainWorker.UpdateScoreTotals(r);
+                MainWorker.LastLoadedPrimaryKey = Math.Max(MainWorker.LastLoadedPrimaryKey, r.fldPrimaryKey);
+            }
+            MainWorker.LastLoadedPrimaryKeyNumberIncrement = MainWorker.LastLoadedPrimaryKey;
+            MainWorker.CCounter = QSOList.QSOlist.Count;
+            UpdateMultiplierListsOnLoad();
+            ColorSectionsWorkedOnLoad();
+            UpdateScoreLabels();
+            MainWorker.ListCallsInMainList(this, listView1, -1);
         }
         #endregion
     }

@@ -72,7 +72,8 @@ namespace ZalleDor
             // Area DX spotting
 
             // Area network
-
+            "NetworkBandAndChat.NetworkFunctionsEnabled", "NetworkBandAndChat.ServerName", "NetworkBandAndChat.ServerPort",
+            "NetworkBandAndChat.thisClientName", "NetworkLogging.TCPNetworkLogging", "NetworkLogging.TCPNetworkClient",
             // Area API and web
 
             // Area entry aids
