@@ -300,6 +300,7 @@ namespace ZalleDor
                         break;
                     link = c;
                     Status = "Client: connected to " + host + ":" + port + ".";
+                    Raise(() => NewMessage?.Invoke("Connected to " + host + " for band status and messaging.", StationName, host));
                     Write(c, StatusMessage(StationName, band, mode));
                     ReadLoop(c);
                 }

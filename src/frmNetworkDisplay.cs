@@ -8,7 +8,7 @@ namespace ZalleDor
 {
     /// <summary>
     /// Settings > Network: the network settings, the stations with their band and mode, and chat.
-    /// Making it starts the network as the saved settings say.
+    /// The first showing starts the network as the saved settings say.
     /// </summary>
     public class frmNetworkDisplay : Form
     {
@@ -72,7 +72,28 @@ namespace ZalleDor
                 }
             };
             ShowSettings();
-            network.Start();
+            // The network starts when Form1 first shows this form, right before it subscribes to
+            // the network's events, so the first band alert and message reach it.
+            bool started = false;
+            HandleCreated += (s, e) =>
+            {
+                if (!started)
+                {
+                    started = true;
+                    network.Start();
+                }
+                // Mono makes the window anew, and maps it, when the program sets ShowInTaskbar on
+                // the hidden form at start; a quick unseen show and hide takes it off the screen.
+                else if (!Visible)
+                    BeginInvoke(new Action(() =>
+                    {
+                        double opacity = Opacity;
+                        Opacity = 0;
+                        Show();
+                        Hide();
+                        Opacity = opacity;
+                    }));
+            };
         }
 
         private static FlowLayoutPanel Row(params Control[] controls)

@@ -105,6 +105,10 @@ namespace ZalleDor.Tests
                 mult.SendChat("need ND");
                 Assert.True(Ui.WaitFor(() => Ui.Find<TextBox>(net, "txtChatLog").Text.Contains("MULT2: need ND")));
                 Assert.Equal("need ND", Ui.Find<Label>(form, "lblDialogue").Text);
+                // This station goes to 40, where MULT2 is.
+                Ui.Menu(form, "mnuBand40");
+                Assert.True(Ui.WaitFor(() => mult.Stations["RUN1"][0] == "40"));
+                Assert.True(Ui.WaitFor(() => Ui.Find<Label>(form, "lblDialogue").Text == "Careful, MULT2 is also on 40!"));
             }));
         }
 
@@ -125,8 +129,9 @@ namespace ZalleDor.Tests
                 run.NewDXSpot += s => heard.Add("spot " + s);
                 mult.SendBandAndMode("40", "CW");
                 mult.Start(false, "127.0.0.1", port, "MULT");
-                Assert.True(Ui.WaitFor(() => run.Stations.ContainsKey("MULT") && mult.Stations.ContainsKey("RUN")));
-                Assert.Empty(heard);
+                Assert.True(Ui.WaitFor(() => run.Stations.ContainsKey("MULT") && mult.Stations.ContainsKey("RUN") && heard.Count == 1));
+                Assert.StartsWith("127.0.0.1 says Connected to 127.0.0.1", heard[0]);
+                heard.Clear();
 
                 mult.SendBandAndMode("20", "CW");
                 run.SendChat("73");
