@@ -165,12 +165,12 @@ namespace ZalleDor
 
         public void SendChat(string text, string to = "ALL")
         {
-            Send(BOR + "<MSG><FROM>" + Escape(StationName) + "</FROM><TO>" + Escape(to) + "</TO><TEXT>" + Escape(text) + "</TEXT>" + EOR);
+            Send(Message("MSG", StationName, "TO", to, "TEXT", text));
         }
 
         public void SendDXSpot(string spot)
         {
-            Send(BOR + "<DXSPOT><FROM>" + Escape(StationName) + "</FROM><TEXT>" + Escape(spot) + "</TEXT>" + EOR);
+            Send(Message("DXSPOT", StationName, "TEXT", spot));
         }
 
         public void StopService()
@@ -207,11 +207,6 @@ namespace ZalleDor
             return end < 0 ? "" : text.Substring(start, end - start);
         }
 
-        private static string Escape(string text)
-        {
-            return SecurityElement.Escape(text ?? "");
-        }
-
         private static string TagText(string text, string name)
         {
             return WebUtility.HtmlDecode(Tag(text, name));
@@ -223,9 +218,20 @@ namespace ZalleDor
             return data.EndsWith(EOR) ? data : data + EOR;
         }
 
+        /// <summary>
+        /// A framed message of this kind from name, with the tags and (escaped) values that follow.
+        /// </summary>
+        private static string Message(string kind, string name, params string[] tagsAndValues)
+        {
+            StringBuilder message = new StringBuilder(BOR + "<" + kind + "><FROM>" + SecurityElement.Escape(name) + "</FROM>");
+            for (int i = 0; i < tagsAndValues.Length; i += 2)
+                message.Append("<" + tagsAndValues[i] + ">" + SecurityElement.Escape(tagsAndValues[i + 1] ?? "") + "</" + tagsAndValues[i] + ">");
+            return message.Append(EOR).ToString();
+        }
+
         private static string StatusMessage(string name, string onBand, string onMode)
         {
-            return BOR + "<STATUS><FROM>" + Escape(name) + "</FROM><BAND>" + Escape(onBand) + "</BAND><MODE>" + Escape(onMode) + "</MODE>" + EOR;
+            return Message("STATUS", name, "BAND", onBand, "MODE", onMode);
         }
 
         private void Send(string data)

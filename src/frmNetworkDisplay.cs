@@ -25,6 +25,7 @@ namespace ZalleDor
         private readonly TextBox txtChatLog = new TextBox { Name = "txtChatLog", Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Size = new Size(400, 110) };
         private readonly TextBox txtChat = new TextBox { Name = "txtChat", Width = 320 };
         private readonly Timer refresh = new Timer { Interval = 1000 };
+        private string shownStations;
 
         public frmNetworkDisplay(NetworkBandAndChat network)
         {
@@ -146,8 +147,11 @@ namespace ZalleDor
             string[][] rows;
             lock (network.Stations)
                 rows = network.Stations.OrderBy(s => s.Key).Select(s => new[] { s.Key, s.Value[0], s.Value[1] }).ToArray();
-            if (rows.Length == lvStations.Items.Count && rows.All(r => lvStations.Items.Cast<ListViewItem>().Any(i => i.Text == r[0] && i.SubItems[1].Text == r[1] && i.SubItems[2].Text == r[2])))
+            // The list is drawn again only when it changed, so it does not flicker each second.
+            string shown = string.Join("\n", rows.Select(r => string.Join("\t", r)));
+            if (shown == shownStations)
                 return;
+            shownStations = shown;
             lvStations.BeginUpdate();
             lvStations.Items.Clear();
             lvStations.Items.AddRange(rows.Select(r => new ListViewItem(r)).ToArray());

@@ -53,6 +53,13 @@ namespace ZalleDor.Tests
             return link;
         }
 
+        // The band the link knows station to be on, or null.
+        private static string Band(NetworkBandAndChat link, string station)
+        {
+            lock (link.Stations)
+                return link.Stations.ContainsKey(station) ? link.Stations[station][0] : null;
+        }
+
         private static void Wait(Func<bool> condition)
         {
             Assert.True(Ui.WaitFor(condition));
@@ -112,7 +119,7 @@ namespace ZalleDor.Tests
                 Wait(() => Ui.Find<TextBox>(net, "txtChatLog").Text.Contains("MULT2: need ND"));
                 Assert.Equal("need ND", Ui.Find<Label>(form, "lblDialogue").Text);
                 Ui.Menu(form, "mnuBand40");
-                Wait(() => mult.Stations["RUN1"][0] == "40");
+                Wait(() => Band(mult, "RUN1") == "40");
                 Wait(() => Ui.Find<Label>(form, "lblDialogue").Text == "Careful, MULT2 is also on 40!");
             });
         }
@@ -128,7 +135,7 @@ namespace ZalleDor.Tests
                 run.SendBandAndMode("20", "CW");
                 mult.NewBandOverlap += heard.Add;
                 run.NewDXSpot += heard.Add;
-                Wait(() => mult.Stations.ContainsKey("RUN") && run.Stations.ContainsKey("MULT"));
+                Wait(() => Band(mult, "RUN") != null && Band(run, "MULT") != null);
                 mult.SendBandAndMode("20", "CW");
                 mult.SendDXSpot("K1AR 14025.0");
                 Wait(() => heard.Contains("RUN") && heard.Contains("K1AR 14025.0"));
@@ -136,9 +143,9 @@ namespace ZalleDor.Tests
                 run.StopService();
                 Wait(() => !mult.ClientConnectionStatus());
                 run.Start(true, "127.0.0.1", port, "RUN");
-                Wait(() => mult.ClientConnectionStatus() && run.Stations["MULT"][0] == "20");
+                Wait(() => mult.ClientConnectionStatus() && Band(run, "MULT") == "20");
                 mult.StopService();
-                Wait(() => !run.Stations.ContainsKey("MULT"));
+                Wait(() => Band(run, "MULT") == null);
             });
         }
 
@@ -181,7 +188,7 @@ namespace ZalleDor.Tests
                 List<string> got = new List<string>();
                 NetworkBandAndChat run = Link(true, port, "SERVER");
                 run.NewNetworkTransaction += got.Add;
-                Wait(() => run.Stations.ContainsKey("RUN"));
+                Wait(() => Band(run, "RUN") != null);
                 Ui.Type(form, "txtEntryCall", "W1AW 12A 67 CT\r");
                 Wait(() => got.Any(t => t.Contains("<TRANSACTION>ADD")));
                 Assert.False(Ui.Field<bool>(form, "TCPEntryVerified"));
