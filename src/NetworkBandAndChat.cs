@@ -341,6 +341,11 @@ namespace ZalleDor
                 while ((n = reader.Read(chars, 0, chars.Length)) > 0)
                 {
                     pending.Append(chars, 0, n);
+                    // Only the new text, with a tag cut at its start, can end a frame, so a long
+                    // frame (the whole log) is not searched again on every read.
+                    int from = Math.Max(0, pending.Length - n - EOR.Length + 1);
+                    if (pending.ToString(from, pending.Length - from).IndexOf(EOR, StringComparison.Ordinal) < 0)
+                        continue;
                     string text = pending.ToString();
                     int end;
                     while ((end = text.IndexOf(EOR, StringComparison.Ordinal)) >= 0)
