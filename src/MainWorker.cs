@@ -74,7 +74,9 @@ namespace ZalleDor
             // Area network
 
             // Area API and web
-
+            "N3FJPTCP.Port", "N3FJPTCP.ListenOnAllAddresses", "N3FJPAPIClient.Host", "N3FJPAPIClient.Port",
+            "N3FJPAPIClient.CheckEntityOnCallTab", "WebContestStatusUploader.Enabled", "WebContestStatusUploader.Url",
+            "WebContestStatusUploader.Station", "WebContestStatusUploader.IntervalMinutes",
             // Area entry aids
 
         };
