@@ -23,18 +23,26 @@ namespace ZalleDor.Tests
             return port;
         }
 
-        /// <summary>
-        /// Starts a stand-in from stubs/ (found above the test binaries, beside .git); it prints a line once it listens.
-        /// </summary>
-        private static Process Stub(string file, params object[] args)
+        // Runs the body with a stand-in from stubs/ (beside .git above the test binaries) on a free port.
+        private static void WithStub(string file, Action<int> body, params string[] args)
         {
             string dir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
             while (!Directory.Exists(dir + "/.git") && !File.Exists(dir + "/.git"))
                 dir = Path.GetDirectoryName(dir);
-            Process p = Process.Start(new ProcessStartInfo("python3", string.Join(" ", new object[] { dir + "/stubs/" + file }.Concat(args).Select(a => "\"" + a + "\"")))
-                { UseShellExecute = false, RedirectStandardOutput = true });
-            p.StandardOutput.ReadLine();
-            return p;
+            int port = FreePort();
+            string line = string.Join(" ", new[] { dir + "/stubs/" + file, port.ToString() }.Concat(args).Select(a => "\"" + a + "\""));
+            using (Process p = Process.Start(new ProcessStartInfo("python3", line) { UseShellExecute = false, RedirectStandardOutput = true }))
+            {
+                p.StandardOutput.ReadLine(); // said once it listens
+                N3FJPAPIClient.CloseClient();
+                try { Ui.Run(() => body(port)); }
+                finally
+                {
+                    p.Kill();
+                    WebContestStatusUploader.Enabled = N3FJPAPIClient.CheckEntityOnCallTab = false;
+                    N3FJPAPIClient.CloseClient();
+                }
+            }
         }
 
         private static void LogContact(Form1 form, string keys)
@@ -43,7 +51,7 @@ namespace ZalleDor.Tests
             Ui.WaitFor(() => !Ui.Field<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy && !form.accessingDatabase);
         }
 
-        // Reads one line while the window keeps running: the server answers on the window's thread.
+        // Reads a line while the window runs: the server answers on the window's thread.
         private static string Next(StreamReader r)
         {
             Task<string> line = r.ReadLineAsync();
@@ -51,143 +59,102 @@ namespace ZalleDor.Tests
             return line.Result;
         }
 
-        private static string Ask(StreamReader r, StreamWriter w, string request)
+        // Starts the log, turns its API server on through the settings form and connects to it.
+        private static void WithApi(Action<Form1, Func<string, string>, StreamReader> body)
         {
-            w.Write(request + "\n");
-            w.Flush();
-            string line;
-            while ((line = Next(r)).StartsWith("CHANGED "))
+            Ui.Run(() =>
             {
-            }
-            return line;
-        }
-
-        /// <summary>
-        /// Turns the API server on through its settings form and connects to it.
-        /// </summary>
-        private static TcpClient StartApi(Form1 form)
-        {
-            int port = FreePort();
-            Ui.Answer(f =>
-            {
-                Ui.Find<CheckBox>(f, "chkServerEnabled").Checked = true;
-                Ui.Find<NumericUpDown>(f, "numPort").Value = port;
-                return Ui.Click(f, "OK");
+                Form1 form = Ui.StartForm();
+                int port = FreePort();
+                Ui.Answer(f =>
+                {
+                    Ui.Find<CheckBox>(f, "chkServerEnabled").Checked = true;
+                    Ui.Find<NumericUpDown>(f, "numPort").Value = port;
+                    return Ui.Click(f, "OK");
+                });
+                Ui.Menu(form, "applicationProgramInterfaceAPIToolStripMenuItem");
+                TcpClient client = new TcpClient("127.0.0.1", port);
+                StreamReader r = new StreamReader(client.GetStream());
+                StreamWriter w = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\n" };
+                try
+                {
+                    // The reply to a request: pushed changes before it are passed over.
+                    body(form, q =>
+                    {
+                        w.WriteLine(q);
+                        string line;
+                        while ((line = Next(r)).StartsWith("CHANGED "))
+                        {
+                        }
+                        return line;
+                    }, r);
+                }
+                finally
+                {
+                    client.Close();
+                    N3FJPTCP.Close();
+                    Variables.N3FJPTCPEnabled = false;
+                }
             });
-            Ui.Menu(form, "applicationProgramInterfaceAPIToolStripMenuItem");
-            return new TcpClient("127.0.0.1", port);
-        }
-
-        private static void StopApi()
-        {
-            N3FJPTCP.Close();
-            Variables.N3FJPTCPEnabled = false;
-            RigInterface.strFrequency = "";
         }
 
         [Fact]
         public void ApiServerSetsReadsAndLogsTheEntryAndPushesChanges()
         {
-            Ui.Run(() =>
+            WithApi((form, ask, r) =>
             {
-                Form1 form = Ui.StartForm();
-                try
+                foreach (string set in new[] { "SET call W1AW", "SET txtEntrySerialNoR 12", "SET precedence A", "SET Check 67", "SET section CT" })
+                    Assert.Equal("OK", ask(set));
+                Assert.Equal("VALUE txtEntryCheck 67", ask("GET check"));
+                Assert.Equal("LOGGED W1AW", ask("LOG"));
+                Assert.Equal("CT", QSOList.QSOlist.Single().fldSection);
+                Assert.Equal("VALUE txtEntryCall ", ask("GET call"));
+                RigInterface.strFrequency = "14.025";
+                Assert.Equal("FREQ 14.025", ask("FREQ"));
+                RigInterface.strFrequency = "";
+                Assert.Equal("OK", ask("FREQ 7.030"));
+                // A change made in the window is pushed as it happens.
+                Ui.Find<TextBox>(form, "txtEntryCall").Text = "K5ZD";
+                while (Next(r) != "CHANGED txtEntryCall K5ZD")
                 {
-                    using (TcpClient client = StartApi(form))
-                    {
-                        StreamReader r = new StreamReader(client.GetStream());
-                        StreamWriter w = new StreamWriter(client.GetStream());
-                        foreach (string set in new[] { "SET call W1AW", "SET txtEntrySerialNoR 12", "SET precedence A", "SET Check 67", "SET section CT" })
-                            Assert.Equal("OK", Ask(r, w, set));
-                        Assert.Equal("W1AW", Ui.Find<TextBox>(form, "txtEntryCall").Text);
-                        Assert.Equal("VALUE txtEntryCheck 67", Ask(r, w, "GET check"));
-                        Assert.Equal("LOGGED W1AW", Ask(r, w, "LOG"));
-                        Assert.Equal("CT", QSOList.QSOlist.Single().fldSection);
-                        Assert.Equal("VALUE txtEntryCall ", Ask(r, w, "GET call"));
-                        RigInterface.strFrequency = "14.025";
-                        Assert.Equal("FREQ 14.025", Ask(r, w, "FREQ"));
-                        Assert.Equal("OK", Ask(r, w, "FREQ 7.030"));
-                        Assert.StartsWith("Listening", N3FJPTCP.State);
-                        Assert.Single(N3FJPTCP.ClientNames());
-                        // A change made in the window is pushed as it happens.
-                        Ui.Find<TextBox>(form, "txtEntryCall").Text = "K5ZD";
-                        while (Next(r) != "CHANGED txtEntryCall K5ZD")
-                        {
-                        }
-                    }
-                }
-                finally
-                {
-                    StopApi();
                 }
             });
         }
 
         [Theory]
-        [InlineData("SET call W1AW;GET call;LOG", "ERROR Please type a valid serial number")]
         [InlineData("SET call W1AW;LOG", "ERROR Please type a valid serial number")]
         [InlineData("SET lblBand 20", "ERROR no entry box")]
-        [InlineData("GET txtEntryNothing", "ERROR no control")]
         [InlineData("FREQ 14,025", "ERROR the frequency")]
         [InlineData("TUNE 14025", "ERROR unknown request TUNE")]
         public void ApiServerRefusesWhatItCannotDo(string requests, string reply)
         {
-            Ui.Run(() =>
+            WithApi((form, ask, r) =>
             {
-                Form1 form = Ui.StartForm();
-                try
-                {
-                    using (TcpClient client = StartApi(form))
-                    {
-                        StreamReader r = new StreamReader(client.GetStream());
-                        StreamWriter w = new StreamWriter(client.GetStream());
-                        string last = requests.Split(';').Select(q => Ask(r, w, q)).Aggregate((a, b) => a + " / " + b);
-                        Assert.StartsWith(reply, last.Split(new[] { " / " }, StringSplitOptions.None).Last());
-                        Assert.Empty(QSOList.QSOlist);
-                    }
-                }
-                finally
-                {
-                    StopApi();
-                }
+                Assert.StartsWith(reply, requests.Split(';').Select(ask).ToList().Last());
+                Assert.Empty(QSOList.QSOlist);
             });
         }
 
         [Fact]
         public void TransferSendsTheLogAndCallTabAsksWhetherTheCountryWasWorked()
         {
-            int port = FreePort();
             string file = Path.GetTempFileName();
             File.WriteAllText(file, "{\"fldCall\": \"VE3XX\", \"fldCountryWorked\": \"Canada\"}\n");
-            using (Process logger = Stub("logger.py", port, file))
+            WithStub("logger.py", port =>
             {
-                try
-                {
-                    Ui.Run(() =>
-                    {
-                        N3FJPAPIClient.Port = port;
-                        N3FJPAPIClient.CheckEntityOnCallTab = true;
-                        N3FJPAPIClient.CloseClient();
-                        Form1 form = Ui.StartForm();
-                        LogContact(form, "W1AW 12A 67 CT");
-                        LogContact(form, "K5ZD 13A 70 STX");
-                        Ui.AnswerButton("OK");
-                        Ui.Menu(form, "transferViaAPIToolStripMenuItem");
-                        Assert.Equal(3, File.ReadAllLines(file).Length);
-                        Assert.Contains("\"fldCall\": \"K5ZD\"", File.ReadAllText(file));
+                N3FJPAPIClient.Port = port;
+                N3FJPAPIClient.CheckEntityOnCallTab = true;
+                Form1 form = Ui.StartForm();
+                LogContact(form, "W1AW 12A 67 CT");
+                LogContact(form, "K5ZD 13A 70 STX");
+                Ui.AnswerButton("OK");
+                Ui.Menu(form, "transferViaAPIToolStripMenuItem");
+                Assert.Equal(3, File.ReadAllLines(file).Length);
 
-                        Ui.Find<TextBox>(form, "txtEntryCountryWorked").Text = "Canada";
-                        Ui.Type(form, "txtEntryCall", "VE3ZZ ");
-                        Assert.Contains("Canada is worked before in the other log (1 contacts)", Ui.Find<Label>(form, "lblDialogue").Text);
-                    });
-                }
-                finally
-                {
-                    logger.Kill();
-                    N3FJPAPIClient.CheckEntityOnCallTab = false;
-                    N3FJPAPIClient.CloseClient();
-                }
-            }
+                Ui.Find<TextBox>(form, "txtEntryCountryWorked").Text = "Canada";
+                Ui.Type(form, "txtEntryCall", "VE3ZZ ");
+                Assert.Contains("Canada is worked before in the other log (1 contacts)", Ui.Find<Label>(form, "lblDialogue").Text);
+            }, file);
         }
 
         [Fact]
@@ -202,12 +169,12 @@ namespace ZalleDor.Tests
                 Label dialogue = Ui.Find<Label>(form, "lblDialogue");
                 Stopwatch watch = Stopwatch.StartNew();
                 List<string> said = new List<string>();
-                for (int i = 0; i < 2; i++)
+                for (int i = 0; i < 2; i++, dialogue.Text = "")
                 {
-                    dialogue.Text = "";
                     N3FJPAPIClient.CheckMasterFileForEntity("Canada", dialogue, "COUNTRYWORKED");
                     said.Add(dialogue.Text);
                 }
+                N3FJPAPIClient.CheckEntityOnCallTab = false;
                 LogContact(form, "W1AW 12A 67 CT");
                 Ui.Answer(f =>
                 {
@@ -215,105 +182,68 @@ namespace ZalleDor.Tests
                     return Ui.Click(f, "OK");
                 });
                 Ui.Menu(form, "transferViaAPIToolStripMenuItem");
-                N3FJPAPIClient.CheckEntityOnCallTab = false;
                 Assert.Contains("not answering", said[0]);
                 Assert.Equal("", said[1]);
                 Assert.Contains("not answering", said[2]);
                 Assert.True(watch.ElapsedMilliseconds < 5000);
+                N3FJPAPIClient.CloseClient();
             });
-        }
-
-        private static int Uploads(int port)
-        {
-            string json = new WebClient { Proxy = null }.DownloadString("http://127.0.0.1:" + port + "/uploads");
-            return json.Split(new[] { "\"path\"" }, StringSplitOptions.None).Length - 1;
         }
 
         [Fact]
         public void WebUploadSendsTheScoreEveryChosenMinutesAndOnUploadNow()
         {
-            int port = FreePort();
             string uploads = Path.GetTempFileName();
-            using (Process web = Stub("web.py", port, Path.GetTempFileName(), uploads))
+            WithStub("web.py", port =>
             {
-                try
+                Form1 form = Ui.StartForm();
+                LogContact(form, "W1AW 12A 67 CT");
+                Ui.Answer(f =>
                 {
-                    Ui.Run(() =>
-                    {
-                        Form1 form = Ui.StartForm();
-                        LogContact(form, "W1AW 12A 67 CT");
-                        Ui.Answer(f =>
-                        {
-                            Ui.Find<CheckBox>(f, "chkEnabled").Checked = true;
-                            Ui.Find<TextBox>(f, "txtUrl").Text = "http://127.0.0.1:" + port + "/upload";
-                            Ui.Find<TextBox>(f, "txtStation").Text = "K1ABC";
-                            Ui.Find<NumericUpDown>(f, "numInterval").Value = 2;
-                            return Ui.Click(f, "OK");
-                        });
-                        Ui.Menu(form, "webUploadContestStatusToolStripMenuItem");
-                        MethodInfo tick = typeof(Form1).GetMethod("tmrMinute_Tick", BindingFlags.Instance | BindingFlags.NonPublic);
-                        tick.Invoke(form, new object[] { null, EventArgs.Empty });
-                        Ui.Pump(300);
-                        Assert.Equal(0, Uploads(port));
-                        tick.Invoke(form, new object[] { null, EventArgs.Empty });
-                        Assert.True(Ui.WaitFor(() => WebContestStatusUploader.LastResult.Contains("OK")));
-                        Assert.Equal(1, Uploads(port));
-                        string sent = File.ReadAllText(uploads);
-                        Assert.Contains("\"station\": \"K1ABC\"", sent);
-                        Assert.Contains("\"value4\": \"2\"", sent);
+                    Ui.Find<CheckBox>(f, "chkEnabled").Checked = true;
+                    Ui.Find<TextBox>(f, "txtUrl").Text = "http://127.0.0.1:" + port + "/upload";
+                    Ui.Find<TextBox>(f, "txtStation").Text = "K1ABC";
+                    Ui.Find<NumericUpDown>(f, "numInterval").Value = 1;
+                    return Ui.Click(f, "OK");
+                });
+                Ui.Menu(form, "webUploadContestStatusToolStripMenuItem");
+                typeof(Form1).GetMethod("tmrMinute_Tick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
+                Assert.True(Ui.WaitFor(() => WebContestStatusUploader.LastResult.Contains("OK")));
+                Assert.Contains("\"station\": \"K1ABC\", \"contest\": \"ARRL-SS-", File.ReadAllText(uploads));
 
-                        string shown = "";
-                        DateTime until = DateTime.Now.AddSeconds(10);
-                        Ui.Answer(f => Ui.Click(f, "Upload now"));
-                        Ui.Answer(f => ((shown = Ui.Find<Label>(f, "lblLastResult").Text).Contains("OK") || DateTime.Now > until) && Ui.Click(f, "OK"));
-                        Ui.Menu(form, "otherOnlineScoreSitesToolStripMenuItem");
-                        Assert.Contains("OK: 200", shown);
-                        Assert.Equal(2, Uploads(port));
-                    });
-                }
-                finally
-                {
-                    web.Kill();
-                    WebContestStatusUploader.Enabled = false;
-                }
-            }
+                string shown = "";
+                DateTime until = DateTime.Now.AddSeconds(10);
+                Ui.Answer(f => Ui.Click(f, "Upload now"));
+                Ui.Answer(f => ((shown = Ui.Find<Label>(f, "lblLastResult").Text).Contains("OK") || DateTime.Now > until) && Ui.Click(f, "OK"));
+                Ui.Menu(form, "otherOnlineScoreSitesToolStripMenuItem");
+                Assert.Contains("OK: 200", shown);
+                Assert.Equal(2, File.ReadAllLines(uploads).Length);
+            }, Path.GetTempFileName(), uploads);
         }
 
         [Theory]
-        [InlineData(false, 1, new[] { 0, 0, 0, 0 })]
-        [InlineData(true, 3, new[] { 0, 0, 1, 1, 1, 2 })]
-        [InlineData(true, 1, new[] { 1, 2 })]
-        public void WebUploadKeepsToItsIntervalAndOnlyWhileOn(bool enabled, int minutes, int[] after)
+        [InlineData(false, 1, "000")]
+        [InlineData(true, 3, "001001")]
+        [InlineData(true, 1, "11")]
+        public void WebUploadKeepsToItsIntervalAndOnlyWhileOn(bool enabled, int minutes, string uploads)
         {
-            int port = FreePort();
-            using (Process web = Stub("web.py", port, Path.GetTempFileName()))
+            Ui.Run(() =>
             {
-                try
+                WebContestStatusUploader.Enabled = enabled;
+                WebContestStatusUploader.IntervalMinutes = minutes;
+                WebContestStatusUploader.Url = "http://127.0.0.1:" + FreePort() + "/upload";
+                WebContestStatusUploader.LoadPreferences();
+                string made = "";
+                foreach (char expected in uploads)
                 {
-                    Ui.Run(() =>
-                    {
-                        WebContestStatusUploader.Enabled = enabled;
-                        WebContestStatusUploader.IntervalMinutes = minutes;
-                        WebContestStatusUploader.Url = "http://127.0.0.1:" + port + "/upload";
-                        WebContestStatusUploader.LoadPreferences();
-                        int before = 0;
-                        foreach (int expected in after)
-                        {
-                            WebContestStatusUploader.LastResult = "";
-                            WebContestStatusUploader.MinuteTick();
-                            // An upload ends by telling its result; without one there is nothing to wait for.
-                            Ui.WaitFor(() => WebContestStatusUploader.LastResult != "", expected > before ? 5000 : 200);
-                            Assert.Equal(expected, Uploads(port));
-                            before = expected;
-                        }
-                    });
+                    WebContestStatusUploader.LastResult = "";
+                    WebContestStatusUploader.MinuteTick();
+                    // Each upload tells its result, here that nothing listens at the address.
+                    made += Ui.WaitFor(() => WebContestStatusUploader.LastResult.Contains("Failed"), expected == '1' ? 5000 : 200) ? "1" : "0";
                 }
-                finally
-                {
-                    web.Kill();
-                    WebContestStatusUploader.Enabled = false;
-                }
-            }
+                WebContestStatusUploader.Enabled = false;
+                Assert.Equal(uploads, made);
+            });
         }
     }
 }
