@@ -125,7 +125,7 @@ namespace ZalleDor
                     dupes++;
             }
             Cursor.Current = Cursors.Default;
-            MessageBox.Show(added + " contacts sent to the other logging program; " + dupes + " it had already; "
+            MessageBox.Show("Contacts sent to the other logging program: " + added + " new, " + dupes + " it had already, "
                 + (records.Count - added - dupes) + " refused.", "Transfer via API");
         }
 
@@ -153,7 +153,7 @@ namespace ZalleDor
                 toldNotRunning = false;
                 string[] words = reply.Split(' ');
                 if (words[0] == "YES")
-                    answer = entity + " is worked before in the other log (" + (words.Length > 1 ? words[1] : "?") + " contacts).";
+                    answer = entity + " is worked before in the other log (contacts: " + (words.Length > 1 ? words[1] : "?") + ").";
                 else if (words[0] == "NO")
                     answer = entity + " is not in the other log yet: a new one!";
                 else

@@ -33,7 +33,7 @@ namespace ZalleDor
             Place(chkEnabled, 10, 12, 430);
             Place(new Label { Text = "Scoreboard address:" }, 10, 45, 130);
             Place(txtUrl, 140, 42, 305);
-            Place(new Label { Text = "Station (empty: " + Variables.userCall + "):" }, 10, 75, 130);
+            Place(new Label { Text = "Station (or your call):" }, 10, 75, 130);
             Place(txtStation, 140, 72, 120);
             Place(new Label { Text = "Upload every" }, 10, 105, 130);
             Place(numInterval, 140, 102, 60);

@@ -40,7 +40,6 @@ namespace ZalleDor.Tests
                 {
                     p.Kill();
                     WebContestStatusUploader.Enabled = N3FJPAPIClient.CheckEntityOnCallTab = false;
-                    N3FJPAPIClient.CloseClient();
                 }
             }
         }
@@ -153,7 +152,7 @@ namespace ZalleDor.Tests
 
                 Ui.Find<TextBox>(form, "txtEntryCountryWorked").Text = "Canada";
                 Ui.Type(form, "txtEntryCall", "VE3ZZ ");
-                Assert.Contains("Canada is worked before in the other log (1 contacts)", Ui.Find<Label>(form, "lblDialogue").Text);
+                Assert.Contains("Canada is worked before in the other log (contacts: 1)", Ui.Find<Label>(form, "lblDialogue").Text);
             }, file);
         }
 
@@ -186,7 +185,6 @@ namespace ZalleDor.Tests
                 Assert.Equal("", said[1]);
                 Assert.Contains("not answering", said[2]);
                 Assert.True(watch.ElapsedMilliseconds < 5000);
-                N3FJPAPIClient.CloseClient();
             });
         }
 
