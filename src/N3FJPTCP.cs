@@ -24,7 +24,7 @@ namespace ZalleDor
     /// </summary>
     public static class N3FJPTCP
     {
-        public static int Port = 1000;
+        public static int Port = 1200;
         // Off: only programs on this computer may connect.
         public static bool ListenOnAllAddresses;
         /// <summary>What the server is doing, for the settings form.</summary>
