@@ -24,7 +24,7 @@ namespace ZalleDor
         public static bool CheckEntityOnCallTab;
 
         // Short, so that a program that is not running never holds up the log window.
-        private const int ConnectTimeoutMs = 500, ReplyTimeoutMs = 3000;
+        private const int ConnectTimeoutMs = 500, ReplyTimeoutMs = 2000;
         private static readonly FieldInfo[] RecordFields = typeof(VariablesQSORecord).GetFields();
         private static TcpClient client;
         private static StreamReader reader;
@@ -65,7 +65,8 @@ namespace ZalleDor
         /// </summary>
         private static string Request(string line)
         {
-            // A kept link may have been dropped by the other side since the last request: one fresh try.
+            // A kept link that the other side has closed since the last request gets one fresh try;
+            // a program that does not answer in time gets none.
             for (int attempt = 0; attempt < 2; attempt++)
             {
                 if (!Connect())
@@ -78,8 +79,14 @@ namespace ZalleDor
                     if (reply != null)
                         return reply;
                 }
-                catch (IOException)
+                catch (IOException ex)
                 {
+                    SocketException timeout = ex.InnerException as SocketException;
+                    if (timeout != null && (timeout.SocketErrorCode == SocketError.TimedOut || timeout.SocketErrorCode == SocketError.WouldBlock))
+                    {
+                        Disconnect();
+                        return null;
+                    }
                 }
                 Disconnect();
             }
