@@ -40,13 +40,8 @@ namespace ZalleDor
             TcpClient c = new TcpClient();
             try
             {
-                IAsyncResult connecting = c.BeginConnect(Host, Port, null, null);
-                if (!connecting.AsyncWaitHandle.WaitOne(ConnectTimeoutMs))
-                {
-                    c.Close();
-                    return false;
-                }
-                c.EndConnect(connecting);
+                if (!c.ConnectAsync(Host, Port).Wait(ConnectTimeoutMs))
+                    throw new TimeoutException();
             }
             catch (Exception)
             {
@@ -56,7 +51,7 @@ namespace ZalleDor
             c.ReceiveTimeout = c.SendTimeout = ReplyTimeoutMs;
             client = c;
             reader = new StreamReader(c.GetStream(), Encoding.UTF8);
-            writer = new StreamWriter(c.GetStream(), new UTF8Encoding(false));
+            writer = new StreamWriter(c.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
             return true;
         }
 
@@ -74,7 +69,6 @@ namespace ZalleDor
                 try
                 {
                     writer.Write(line + "\n");
-                    writer.Flush();
                     string reply = reader.ReadLine();
                     if (reply != null)
                         return reply;
@@ -138,12 +132,28 @@ namespace ZalleDor
 
         /// <summary>
         /// Asks the other program whether the entity was worked before and adds its answer to the dialogue.
+        /// The call tab fills the entity's box after this call, so the question waits until the tab's work
+        /// is done and then takes the box (txtEntry + field); the entity given stands in for an empty box.
         /// </summary>
         public static void CheckMasterFileForEntity(string entity, Label dialogue, string field)
         {
-            entity = Clean(entity).Trim();
             // Not asked for, or the program did not answer a moment ago: the call tab must not wait.
-            if (!CheckEntityOnCallTab || entity.Length == 0 || DateTime.Now < nextCallTabTry)
+            if (!CheckEntityOnCallTab || DateTime.Now < nextCallTabTry)
+                return;
+            Form form = dialogue.FindForm();
+            if (form == null || !form.IsHandleCreated)
+            {
+                Ask(entity, dialogue, field);
+                return;
+            }
+            Control box = form.Controls.Find("txtEntry" + field, true).FirstOrDefault();
+            form.BeginInvoke(new Action(() => Ask(box != null && box.Text.Trim().Length > 0 ? box.Text : entity, dialogue, field)));
+        }
+
+        private static void Ask(string entity, Label dialogue, string field)
+        {
+            entity = Clean(entity).Trim();
+            if (entity.Length == 0 || dialogue.IsDisposed)
                 return;
             string reply = Request("CHECK " + field + " " + entity);
             string answer;

@@ -48,6 +48,7 @@ namespace ZalleDor
             public StreamWriter Writer;
             public string Name;
 
+            // Replies come from the connection's thread and pushes from the window's, so one at a time.
             public bool Send(string line)
             {
                 lock (this)
@@ -55,7 +56,6 @@ namespace ZalleDor
                     try
                     {
                         Writer.Write(line + "\n");
-                        Writer.Flush();
                         return true;
                     }
                     catch (Exception)
@@ -115,9 +115,7 @@ namespace ZalleDor
             }
         }
 
-        /// <summary>
-        /// Stops listening and drops every connected program.
-        /// </summary>
+        // Stops listening and drops every connected program.
         public static void Close()
         {
             if (listener != null)
@@ -132,18 +130,14 @@ namespace ZalleDor
             State = "Off";
         }
 
-        /// <summary>
-        /// The addresses of the programs connected now.
-        /// </summary>
+        // The addresses of the programs connected now.
         public static string[] ClientNames()
         {
             lock (connections)
                 return connections.Select(c => c.Name).ToArray();
         }
 
-        /// <summary>
-        /// Pushes the changed control's text to every connected program.
-        /// </summary>
+        // Pushes the changed control's text to every connected program.
         public static void UpdateAllTextboxChanges(object sender, EventArgs e)
         {
             Control c = sender as Control;
@@ -182,10 +176,10 @@ namespace ZalleDor
                 }
                 catch (Exception)
                 {
-                    return; // Close stopped the listener
+                    return; // Close stopped this listener
                 }
                 ApiConnection c = new ApiConnection { Client = client, Name = client.Client.RemoteEndPoint.ToString() };
-                c.Writer = new StreamWriter(client.GetStream(), new UTF8Encoding(false));
+                c.Writer = new StreamWriter(client.GetStream(), new UTF8Encoding(false)) { AutoFlush = true };
                 lock (connections)
                     connections.Add(c);
                 new Thread(() => Serve(c)) { IsBackground = true, Name = "API client " + c.Name }.Start();

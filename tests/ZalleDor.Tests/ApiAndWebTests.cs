@@ -152,7 +152,7 @@ namespace ZalleDor.Tests
 
                 Ui.Find<TextBox>(form, "txtEntryCountryWorked").Text = "Canada";
                 Ui.Type(form, "txtEntryCall", "VE3ZZ ");
-                Assert.Contains("Canada is worked before in the other log (contacts: 1)", Ui.Find<Label>(form, "lblDialogue").Text);
+                Assert.True(Ui.WaitFor(() => Ui.Find<Label>(form, "lblDialogue").Text.Contains("Canada is worked before in the other log (contacts: 1)")));
             }, file);
         }
 
@@ -171,6 +171,7 @@ namespace ZalleDor.Tests
                 for (int i = 0; i < 2; i++, dialogue.Text = "")
                 {
                     N3FJPAPIClient.CheckMasterFileForEntity("Canada", dialogue, "COUNTRYWORKED");
+                    Ui.Pump();
                     said.Add(dialogue.Text);
                 }
                 N3FJPAPIClient.CheckEntityOnCallTab = false;
