@@ -24,7 +24,7 @@ namespace ZalleDor
         public static string LastResult = "No upload yet.";
 
         private static int minutesSinceUpload;
-        private static Task running;
+        private static volatile bool uploading;
 
         /// <summary>
         /// Checks the upload settings read at start and starts counting minutes afresh.
@@ -55,13 +55,14 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// Posts the score now, off the window's thread; the task ends once LastResult tells how it went.
+        /// Posts the score now, off the window's thread; LastResult tells how it went.
         /// </summary>
-        public static Task Upload()
+        public static void Upload()
         {
             // One upload at a time: a slow scoreboard does not pile requests up.
-            if (running != null && !running.IsCompleted)
-                return running;
+            if (uploading)
+                return;
+            uploading = true;
             Dictionary<string, string> form = new Dictionary<string, string>
             {
                 { "station", Station.Length > 0 ? Station : Variables.userCall ?? "" },
@@ -71,27 +72,29 @@ namespace ZalleDor
                 { "q20", Q20 }, { "q60", Q60 }, { "time", DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss") + "Z" },
             };
             string url = Url;
-            running = Task.Run(() => Post(url, form));
-            return running;
+            Task.Run(() => Post(url, form));
         }
 
         private static async Task Post(string url, Dictionary<string, string> form)
         {
-            string when = DateTime.UtcNow.ToString("HH:mm") + "Z ";
+            string when = DateTime.UtcNow.ToString("HH:mm") + "Z ", result;
             try
             {
                 // The scoreboard is reached directly, never through a proxy from the environment.
                 using (HttpClient http = new HttpClient(new HttpClientHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(15) })
                 using (HttpResponseMessage response = await http.PostAsync(url, new FormUrlEncodedContent(form)).ConfigureAwait(false))
                 {
-                    LastResult = when + (response.IsSuccessStatusCode ? "OK: " : "Refused: ") + (int)response.StatusCode + " " + response.ReasonPhrase;
+                    result = (response.IsSuccessStatusCode ? "OK: " : "Refused: ") + (int)response.StatusCode + " " + response.ReasonPhrase;
                 }
             }
             catch (Exception ex)
             {
                 Exception inner = ex.GetBaseException();
-                LastResult = when + "Failed: " + (ex is TaskCanceledException ? "no answer in 15 seconds" : inner.Message);
+                result = "Failed: " + (ex is TaskCanceledException ? "no answer in 15 seconds" : inner.Message);
             }
+            // Free for the next upload before telling, so that whoever sees the result may upload again.
+            uploading = false;
+            LastResult = when + result;
         }
     }
 }
