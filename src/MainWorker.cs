@@ -76,7 +76,9 @@ namespace ZalleDor
             "NetworkBandAndChat.NetworkFunctionsEnabled", "NetworkBandAndChat.ServerName", "NetworkBandAndChat.ServerPort",
             "NetworkBandAndChat.thisClientName", "NetworkLogging.TCPNetworkLogging", "NetworkLogging.TCPNetworkClient",
             // Area API and web
-
+            "N3FJPTCP.Port", "N3FJPTCP.ListenOnAllAddresses", "N3FJPAPIClient.Host", "N3FJPAPIClient.Port",
+            "N3FJPAPIClient.CheckEntityOnCallTab", "WebContestStatusUploader.Enabled", "WebContestStatusUploader.Url",
+            "WebContestStatusUploader.Station", "WebContestStatusUploader.IntervalMinutes",
             // Area entry aids
             "HistoryFile.HistoryLookupEnabled", "HistoryFile.HistoryFilePath", "SuperCheckPartial.SCPEnabled",
             "SuperCheckPartial.showResultsOnSeperateForm", "SuperCheckPartial.MasterFilePath",
