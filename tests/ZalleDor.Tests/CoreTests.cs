@@ -381,6 +381,8 @@ namespace ZalleDor.Tests
                 LogContact(form, "W1AW 12A 67 CT");
                 Assert.True(splash);
                 Assert.True(form.IsDisposed || !form.Visible);
+                // LogTheContact turns the file timer on again after the close; only the program's end stops it.
+                Ui.Field<Timer>(form, "fileTimer").Enabled = false;
             });
         }
 

@@ -26,7 +26,7 @@ namespace ZalleDor.Tests
             Process radio = Process.Start(new ProcessStartInfo("python3", $"{root}/stubs/radio.py {link} --freq {hz} --mode {mode} --shim {shim}") { UseShellExecute = false });
             try
             {
-                for (int i = 0; i < 100 && !File.Exists(link); i++)
+                for (int i = 0; i < 400 && !File.Exists(link); i++)
                     System.Threading.Thread.Sleep(50);
                 Assert.True(File.Exists(link), "the radio stand-in did not start");
                 body(link, radio);
