@@ -14,8 +14,10 @@ namespace ZalleDor
 
         private static void ScaleChildren(Form form, float x, float y)
         {
+            form.SuspendLayout();
             foreach (Control c in form.Controls)
                 c.Scale(new SizeF(x, y));
+            form.ResumeLayout();
         }
 
         /// <summary>
