@@ -45,10 +45,24 @@ namespace ZalleDor.Tests
         /// <summary>
         /// Runs the test body on the UI thread, with a fresh settings and log folder.
         /// </summary>
+        private static List<KeyValuePair<FieldInfo, object>> startSettings;
+
+        // Each test starts from the program's own defaults: the static settings it had before the first test.
+        private static void RestoreStartSettings()
+        {
+            if (startSettings == null)
+                startSettings = typeof(Form1).Assembly.GetTypes().SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.Static))
+                    .Where(f => !f.IsInitOnly && !f.IsLiteral && (f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string) || f.FieldType == typeof(System.Drawing.Color) || f.FieldType == typeof(System.Drawing.Font)))
+                    .Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))).ToList();
+            foreach (KeyValuePair<FieldInfo, object> setting in startSettings)
+                setting.Key.SetValue(null, setting.Value);
+        }
+
         public static void Run(Action body)
         {
             work = () =>
             {
+                RestoreStartSettings();
                 answers.Clear();
                 string folder = Path.Combine(Path.GetTempPath(), "zalledor-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
