@@ -351,20 +351,106 @@ namespace ZalleDor
         #endregion
 
         #region  ==== DX spotting ======================================================================================
+        // A spot line another station of the network passes on; it comes on the network's thread.
         private void DXDataFromServer(string spot)
         {
+            if (!IsDisposed && IsHandleCreated)
+                BeginInvoke(new Action(() => ListSpotLine(spot)));
+        }
+
+        /// <summary>
+        /// Lists a cluster line that holds a spot; other lines are passed over.
+        /// </summary>
+        public void ListSpotLine(string line)
+        {
+            DXSpot spot = DXSpot.Parse(line);
+            if (spot == null)
+                return;
+            DXFiltering.AddSpot(spot);
+            RefreshDXSpotList();
+        }
+
+        /// <summary>
+        /// Lists the spots newest first, their status worked out afresh, and marks the needed
+        /// sections that have a station spotted.
+        /// </summary>
+        public void RefreshDXSpotList()
+        {
+            lvDXSpot.BeginUpdate();
+            lvDXSpot.Items.Clear();
+            lock (DXFiltering.Spots)
+            {
+                for (int i = 0; i < DXFiltering.Spots.Count; i++)
+                {
+                    DXSpot s = DXFiltering.Spots[i];
+                    ListViewItem item = new ListViewItem(new[] { (i + 1).ToString(), s.Call, s.Frequency.ToString("N4"), s.QTH, DXFiltering.Status(s.Call), s.Comment, s.Prefix, s.Time, s.Continent, s.Bearing, s.Distance });
+                    item.Tag = s;
+                    if (item.SubItems[4].Text.StartsWith("Worked"))
+                        item.ForeColor = System.Drawing.Color.Gray;
+                    lvDXSpot.Items.Add(item);
+                }
+            }
+            lvDXSpot.EndUpdate();
+            for (int i = 0; i < MainWorker.SectionCounter; i++)
+            {
+                Label section = MainWorker.lblSecCtl[i];
+                if (section.ForeColor != Variables.MultiplierColorWorked)
+                    section.ForeColor = DXFiltering.LastSpotForSection(MainWorker.lblSecAbbr[i]) != null ? Variables.MultiplierColorNeededSpot : Variables.MultiplierColorRemaining;
+            }
         }
 
         private void DisplaySpotOnMouseHover(string section)
         {
+            DXSpot s = DXFiltering.LastSpotForSection(section);
+            if (s != null)
+                lblPossibleDuplicates.Text += "   Spotted: " + s.Call + " on " + s.Frequency.ToString("N4") + " at " + s.Time + " by " + s.Spotter + "  " + s.Comment;
         }
 
         private void TuneToLastSpotAfterLblSectionClick(string section)
         {
+            DXSpot s = DXFiltering.LastSpotForSection(section);
+            if (s == null)
+                return;
+            TuneToSpot(s);
+            txtEntrySection.Text = section;
+        }
+
+        /// <summary>
+        /// Picks the spot in the spot list and takes it as a click on it would: call, band, mode
+        /// and frequency filled and the rig tuned.
+        /// </summary>
+        public void TuneToSpot(DXSpot spot)
+        {
+            foreach (ListViewItem item in lvDXSpot.Items)
+            {
+                item.Selected = item.Tag == spot;
+                if (item.Selected)
+                {
+                    lvDXSpot_Click(lvDXSpot, EventArgs.Empty);
+                    return;
+                }
+            }
+        }
+
+        /// <summary>
+        /// After a contact is stored: spots it when spotting on entry is on and a cluster is
+        /// connected, and moves to the next spot on the band when jumping is on.
+        /// </summary>
+        public void AfterEntrySpotAndJump()
+        {
+            if (Variables.SpotStationsOnEntry && MainWorker.telnetWorker.Connected)
+                MainWorker.SpotLast(lblDialogue);
+            RefreshDXSpotList();
+            if (!DXFiltering.JumpToNextDXSpotOnEntry || QSOList.QSOlist.Count == 0)
+                return;
+            DXSpot next = DXFiltering.NextSpot(Variables.currentBand, DXSpot.ToMHz(QSOList.QSOlist[QSOList.QSOlist.Count - 1].fldFrequency));
+            if (next != null)
+                TuneToSpot(next);
         }
 
         private void ShowSeparateDXForm()
         {
+            new frmLargeDXSpots(TuneToSpot) { Owner = this }.Show();
         }
         #endregion
 

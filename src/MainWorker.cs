@@ -70,7 +70,8 @@ namespace ZalleDor
             // Area rig and keyers
 
             // Area DX spotting
-
+            "TelnetWorker.Enabled", "TelnetWorker.Host", "TelnetWorker.Port", "TelnetWorker.LoginCall", "TelnetWorker.KeepAliveMinutes",
+            "TelnetWorker.DataSource", "DXFiltering.JumpToNextDXSpotOnEntry",
             // Area network
 
             // Area API and web
@@ -537,6 +538,7 @@ namespace ZalleDor
         public static void PostEnterProcessing(Form form, TextBox call, TextBox frequency)
         {
             Backup.needToBackup = true;
+            DXSpottingAfterEntry(form);
         }
 
         public static void UpdateClocks(Label localTime, Label amPm, Label utcTime, Label utcDate)
@@ -573,16 +575,45 @@ namespace ZalleDor
         #endregion
 
         #region DX spotting
+        /// <summary>
+        /// Sends the cluster "DX kHz call SS check section" for the last contact logged.
+        /// </summary>
         public static void SpotLast(Label dialogue)
         {
+            VariablesQSORecord last = QSOList.QSOlist.LastOrDefault();
+            double mhz = last == null ? 0 : DXSpot.ToMHz(last.fldFrequency);
+            string command = last == null ? "" : "DX " + (mhz * 1000).ToString("0.0", CultureInfo.InvariantCulture) + " " + last.fldCall + " SS " + (last.fldCheck + " " + last.fldSection).Trim();
+            if (last == null || mhz == 0)
+                dialogue.Text = last == null ? "There is no contact to spot yet." : last.fldCall + " was logged without a frequency, so it can not be spotted.";
+            else if (!telnetWorker.Send(command))
+                dialogue.Text = "Not connected to a DX cluster: connect under Settings > DX Spotting to spot " + last.fldCall + ".";
+            else
+                dialogue.Text = "Spotted: " + command.Substring(3);
         }
 
         public static void ToggleSpotStationsOnEntry(Form form, Label dialogue, ToolStripMenuItem item)
         {
+            Variables.SpotStationsOnEntry = !Variables.SpotStationsOnEntry;
+            FormFunctions.SetMenuItemSafe(form, item, Variables.SpotStationsOnEntry);
+            FormFunctions.SetTextToControl(form, dialogue, Variables.SpotStationsOnEntry ? "Each contact is spotted to the DX cluster once it is logged.  Turn this off when running a frequency." : "Contacts are no longer spotted on entry.", 0, true);
         }
 
         public static void ToggleJumpToNextDXSpotOnEntry(Form form, Label dialogue, ToolStripMenuItem item)
         {
+            DXFiltering.JumpToNextDXSpotOnEntry = !DXFiltering.JumpToNextDXSpotOnEntry;
+            FormFunctions.SetMenuItemSafe(form, item, DXFiltering.JumpToNextDXSpotOnEntry);
+            FormFunctions.SetTextToControl(form, dialogue, DXFiltering.JumpToNextDXSpotOnEntry ? "After each contact the next spot up the band not yet worked is taken.  Turn this off when running a frequency." : "No longer jumping to the next spot on entry.", 0, true);
+        }
+
+        /// <summary>
+        /// Runs on the saving thread after a contact is stored: the main form spots it and moves
+        /// to the next spot, as their toggles ask.
+        /// </summary>
+        public static void DXSpottingAfterEntry(Form form)
+        {
+            Form1 main = form as Form1;
+            if (main != null && !main.IsDisposed)
+                main.BeginInvoke(new Action(main.AfterEntrySpotAndJump));
         }
         #endregion
     }
