@@ -17,13 +17,14 @@ namespace ZalleDor
         private const int MaxSpots = 500;
 
         /// <summary>
-        /// Puts a spot on top; an older spot of the same call on the same band goes.
+        /// Puts a spot on top; an older spot of the same call on the same band goes, and so do
+        /// spots older than an hour, whose stations have most likely moved on.
         /// </summary>
         public static void AddSpot(DXSpot spot)
         {
             lock (Spots)
             {
-                Spots.RemoveAll(s => s.Call == spot.Call && s.Band == spot.Band);
+                Spots.RemoveAll(s => (s.Call == spot.Call && s.Band == spot.Band) || s.Received < spot.Received.AddHours(-1));
                 Spots.Insert(0, spot);
                 if (Spots.Count > MaxSpots)
                     Spots.RemoveRange(MaxSpots, Spots.Count - MaxSpots);

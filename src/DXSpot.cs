@@ -14,6 +14,7 @@ namespace ZalleDor
         public string QTH = "", Prefix = "", Continent = "", Bearing = "", Distance = "";
         // In MHz, as the entry boxes and the rig take it.
         public double Frequency;
+        public DateTime Received = DateTime.UtcNow;
 
         private static readonly Regex SpotLine = new Regex(@"^DX de\s+([^\s:]+):?\s+(\d+(?:\.\d+)?)\s+(\S+)\s*(.*?)\s*(?:(\d{4})Z)?\s*$", RegexOptions.IgnoreCase);
 

@@ -61,7 +61,7 @@ namespace ZalleDor
         /// </summary>
         public void StartDXSpottingFormInvisibly()
         {
-            Form();
+            SpottingForm();
             WatchList.OpenWatchListFile();
             if (Enabled && DataSource == 0)
                 OpenTelnet();
@@ -69,11 +69,11 @@ namespace ZalleDor
 
         public void ShowDXSpottingForm()
         {
-            Form().Show();
+            SpottingForm().Show();
             form.Activate();
         }
 
-        private frmDXSpotting Form()
+        private frmDXSpotting SpottingForm()
         {
             if (form == null || form.IsDisposed)
             {

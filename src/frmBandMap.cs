@@ -24,7 +24,7 @@ namespace ZalleDor
             ClientSize = new Size(420, 600);
             Font = new Font(Font.FontFamily, 11);
             foreach (string column in new[] { "Frequency", "Call", "Section", "Status", "Time" })
-                lvBandMap.Columns.Add(column, column == "Status" ? 100 : 75);
+                lvBandMap.Columns.Add(column, column == "Section" || column == "Time" ? 70 : 95);
             lvBandMap.Columns[0].TextAlign = HorizontalAlignment.Right;
             lvBandMap.Click += (s, e) => TakeSpot();
             lvBandMap.KeyPress += (s, e) =>

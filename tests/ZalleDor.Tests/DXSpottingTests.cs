@@ -45,6 +45,7 @@ namespace ZalleDor.Tests
             finally
             {
                 p.Kill();
+                File.Delete(file);
             }
         }
 
