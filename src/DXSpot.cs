@@ -36,8 +36,8 @@ namespace ZalleDor
             // A Canadian call names its province when the comment does not say.
             if (spot.Section.Length == 0)
                 spot.Section = BandSectionStateLookup.CanadianSectionFromCall(spot.Call, 0);
-            spot.Prefix = PrefixOf(spot.Call);
             spot.QTH = spot.Section;
+            spot.Prefix = PrefixOf(spot.Call);
             return spot;
         }
 
@@ -50,15 +50,11 @@ namespace ZalleDor
             return words.Reverse().FirstOrDefault(w => Array.IndexOf(MainWorker.lblSecAbbr, w, 0, MainWorker.SectionCounter) >= 0) ?? "";
         }
 
-        /// <summary>
-        /// The call up to and with its last digit, the part before a slash when it has one
-        /// (W1AW/7 gives W1AW's prefix W1).
-        /// </summary>
+        // The call up to its last digit, of the longest part when it has a slash: W1AW/7 gives W1.
         public static string PrefixOf(string call)
         {
             string main = call.Split('/').OrderByDescending(p => p.Length).First();
-            int lastDigit = main.LastIndexOfAny("0123456789".ToCharArray());
-            return lastDigit < 0 ? main : main.Substring(0, lastDigit + 1);
+            return main.Substring(0, main.LastIndexOfAny("0123456789".ToCharArray()) + 1);
         }
 
         /// <summary>

@@ -450,7 +450,7 @@ namespace ZalleDor
 
         private void ShowSeparateDXForm()
         {
-            new frmLargeDXSpots(TuneToSpot) { Owner = this }.Show();
+            new frmBandMap(TuneToSpot) { Owner = this }.Show();
         }
         #endregion
 

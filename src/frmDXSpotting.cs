@@ -43,17 +43,9 @@ namespace ZalleDor
             lblStatus = new Label { Name = "lblStatus", Bounds = new Rectangle(230, 96, 400, 22) };
             txtClusterText = new TextBox { Name = "txtClusterText", Multiline = true, ReadOnly = true, ScrollBars = ScrollBars.Vertical, Font = new Font(FontFamily.GenericMonospace, 9), Bounds = new Rectangle(10, 126, 620, 350) };
             txtCommand = new TextBox { Name = "txtCommand", Bounds = new Rectangle(10, 486, 510, 24) };
-            // Enter sends the typed command, as a terminal would.
-            txtCommand.KeyPress += (s, e) =>
-            {
-                if (e.KeyChar == '\r')
-                {
-                    e.Handled = true;
-                    SendCommand();
-                }
-            };
             Controls.AddRange(new Control[] { lblStatus, txtClusterText, txtCommand });
-            Button("btnSend", "Send", 530, 484, (s, e) => SendCommand());
+            // Enter sends the typed command, as a terminal would.
+            AcceptButton = Button("btnSend", "Send", 530, 484, (s, e) => SendCommand());
             FormClosing += (s, e) =>
             {
                 if (e.CloseReason == CloseReason.UserClosing)
@@ -72,11 +64,12 @@ namespace ZalleDor
             return box;
         }
 
-        private void Button(string name, string text, int x, int y, EventHandler click)
+        private Button Button(string name, string text, int x, int y, EventHandler click)
         {
             Button button = new Button { Name = name, Text = text, Bounds = new Rectangle(x, y, 100, 28) };
             button.Click += click;
             Controls.Add(button);
+            return button;
         }
 
         /// <summary>

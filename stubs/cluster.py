@@ -1,10 +1,7 @@
 # Stand-in for a DX cluster node (telnet): asks for a login call, sends spot lines, turns DX commands into spots.
-"""Usage: python3 stubs/cluster.py [--port 7300] [--spots FILE] [--interval 5]
-
-Prints "PORT <n>" once listening on 127.0.0.1 (--port 0 picks a free port). Every --interval seconds each
-logged-in client gets the next spot: a line of FILE (sent as written), or one made from a built-in list
-of calls and frequencies. A "DX <kHz> <call> <comment>" command from a client becomes a spot line to
-every client; an empty line (a keep-alive) gets a prompt back; "bye" ends the session."""
+"""python3 stubs/cluster.py [--port 7300] [--spots FILE] [--interval 5]: prints "PORT <n>" (--port 0 picks one).
+Spots go out every --interval seconds: the lines of FILE, or made from CALLS. "DX <kHz> <call> <comment>"
+becomes a spot to every client; an empty line (keep-alive) gets a prompt; "bye" ends the session."""
 import argparse
 import socketserver
 import threading

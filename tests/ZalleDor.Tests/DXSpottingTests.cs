@@ -230,8 +230,8 @@ namespace ZalleDor.Tests
                 Assert.Equal("K9CT 20 CW 14.03000", Entry(form, "Call Band Mode Frequency"));
 
                 Ui.Menu(form, "largeDXSpotsFormToolStripMenuItem");
-                ListView large = Ui.Find<ListView>(Window<frmLargeDXSpots>(), "lvSpots");
-                Assert.Equal("W7RN K6XX K9CT", Column(large, 0));
+                ListView large = Ui.Find<ListView>(Window<frmBandMap>(), "lvBandMap");
+                Assert.Equal("W7RN K6XX K9CT", Column(large, 1));
                 large.Items[1].Selected = true;
                 Raise(large, "OnClick", EventArgs.Empty);
                 Assert.Equal("K6XX 40", Entry(form, "Call Band"));
