@@ -55,7 +55,8 @@ namespace ZalleDor
             "Variables.FillFieldsWhenTabbingFromCall", "Variables.ListPreviousMatchesOnCallTab", "Variables.RecordRST",
             "Variables.LeapOverRSTFields", "Variables.RSTDefaultCW", "Variables.RSTDefaultPH", "Variables.RSTDefaultDIG",
             "Variables.SpotStationsOnEntry", "Variables.BearingAsCompassPoint", "Variables.N3FJPTCPEnabled",
-            "Variables.VoiceNavigationEnabled", "Variables.userFormSize", "Variables.ResetFormWidthandHeight",
+            "Variables.VoiceNavigationEnabled", "Variables.SerialFirstTabOrder", "Variables.BeginInNumberField",
+            "Variables.PostContestMode", "Variables.QSOsHrRateThisPCOnly", "Variables.userFormSize", "Variables.ResetFormWidthandHeight",
             "Variables.FormLocationX", "Variables.FormLocationY", "Variables.FormWidth", "Variables.FormHeight",
             "Variables.FormColor", "Variables.FormForeColor", "Variables.LabelBackColor", "Variables.LabelForeColor",
             "Variables.TextBoxBackColor", "Variables.TextBoxForeColor", "Variables.ActiveTextBoxBackColor",
@@ -66,7 +67,7 @@ namespace ZalleDor
             // Area log files
 
             // Area country and views
-
+            "CountryList.DownloadAddress",
             // Area rig and keyers
 
             // Area DX spotting
@@ -77,7 +78,8 @@ namespace ZalleDor
             // Area API and web
 
             // Area entry aids
-
+            "HistoryFile.HistoryLookupEnabled", "HistoryFile.HistoryFilePath", "SuperCheckPartial.SCPEnabled",
+            "SuperCheckPartial.showResultsOnSeperateForm", "SuperCheckPartial.MasterFilePath",
         };
 
         private static FieldInfo SettingField(string name)
@@ -553,24 +555,129 @@ namespace ZalleDor
         #endregion
 
         #region Country lookup and help
+        // The short path of the last call looked up; a bearing below 0 means there is none.
+        private static double pathBearing = -1, pathMiles;
+        private static bool showingLongPath;
+
+        private static Control FindOnForm(Control form, string name)
+        {
+            return form.Controls.Find(name, true).FirstOrDefault();
+        }
+
+        /// <summary>
+        /// Fills the country, prefix, continent and zone boxes from the call's entity (an
+        /// unknown call empties them), and the bearing, miles and continent labels from your
+        /// own call's entity to it.
+        /// </summary>
         public static void CallTab(TextBox call, Label dialogue, Label possibleDuplicates, Label smallDialogue)
         {
+            Form form = call.FindForm();
+            CountryEntity them = CountryList.Lookup(call.Text), us = CountryList.Lookup(Variables.userCall);
+            string[] values = them == null ? new[] { "", "", "", "", "" } : new[] { them.Name, CountryList.CallPrefix(call.Text), them.Continent, them.CQZone.ToString(), them.ITUZone.ToString() };
+            string[] boxes = { "txtEntryCountryWorked", "txtEntryPrefix", "txtEntryContinent", "txtEntryCQZone", "txtEntryITUz" };
+            for (int i = 0; i < boxes.Length; i++)
+                FindOnForm(form, boxes[i]).Text = values[i];
+            FindOnForm(form, "lblFormContinent").Text = "Continent: " + values[2];
+            pathBearing = -1;
+            showingLongPath = false;
+            if (them != null && us != null)
+                CountryList.BearingAndDistance(us, them, out pathBearing, out pathMiles);
+            ShowPath((Label)FindOnForm(form, "lblFormBearing"));
         }
+
+        /// <summary>
+        /// The short path goes in as a number, which the label's own handler turns into compass
+        /// letters when that option is on; the long path is marked LP and converted here.
+        /// </summary>
+        private static void ShowPath(Label bearing)
+        {
+            double degrees = showingLongPath ? (pathBearing + 180) % 360 : pathBearing;
+            double miles = showingLongPath ? 2 * Math.PI * CountryList.EarthRadiusMiles - pathMiles : pathMiles;
+            string lp = showingLongPath ? " LP" : "";
+            string shown = showingLongPath && Variables.BearingAsCompassPoint ? MiscellaneousFunctions.ConvertBearingToLetters(degrees) : ((int)Math.Round(degrees) % 360).ToString();
+            bearing.Text = pathBearing < 0 ? "Bearing:" : "Bearing: " + shown + lp;
+            FindOnForm(bearing.FindForm(), "lblFormMiles").Text = pathBearing < 0 ? "Miles:" : "Miles: " + Math.Round(miles).ToString("N0") + lp;
+        }
+
+        /// <summary>
+        /// Clicking the bearing turns it between the short and the long path.
+        /// </summary>
+        public static void LabelBearingLongPath(Label bearing)
+        {
+            showingLongPath = !showingLongPath && pathBearing >= 0;
+            ShowPath(bearing);
+        }
+
+        // The keys and clicks the main form answers.
+        private static readonly string[] Shortcuts =
+        {
+            "Space|Next field (in the country box it may belong to the name)", "Tab, Shift+Tab|Next, previous field",
+            "Enter|Logs the contact; in the DX spot list, takes the spot", "Esc|Clears the entry fields",
+            "Digit after a call|Starts the serial (the check in serial-first order)", "Letter in the serial|Starts the precedence",
+            "Digit in the precedence|Starts the check", "Letter in the check|Starts the section", "GTA in the section|Becomes GH",
+            "Click Bearing|Short or long path", "Click operating time|Sets the operating time",
+            "Click Call|Copies call, country, frequency, band and mode", "Click Needed|Copies the sections needed",
+            "Click Recent Contacts|Copies the last contact", "Click the dialogue|Logs the contact",
+            "Right-click the form|Backup options, download country files, file locations", "Alt+underlined letter|Opens that menu",
+        };
 
         public static void DisplayShortcutListForm(Form owner)
         {
+            Form form = new Form { Name = "frmShortcutList", Text = "Shortcut List", ClientSize = new Size(640, 420), StartPosition = FormStartPosition.CenterParent };
+            ListView list = new ListView { Name = "lvShortcuts", Dock = DockStyle.Fill, View = View.Details, FullRowSelect = true, GridLines = true };
+            list.Columns.Add("Key", 190);
+            list.Columns.Add("What it does", 430);
+            foreach (string shortcut in Shortcuts)
+                list.Items.Add(new ListViewItem(shortcut.Split('|')));
+            form.Controls.Add(list);
+            form.Show(owner);
         }
 
+        /// <summary>
+        /// Fetches the country file from CountryList.DownloadAddress; only a file that reads as
+        /// a country file replaces the local one, and the list is reloaded from it.
+        /// </summary>
         public static void DownloadCountryFilesFromAD1C()
         {
+            string fetched = CountryList.LocalFile + ".new";
+            try
+            {
+                Directory.CreateDirectory(userPathShared);
+                using (System.Net.WebClient client = new System.Net.WebClient())
+                    client.DownloadFile(CountryList.DownloadAddress, fetched);
+                // Load keeps the list it has when the file holds no entities.
+                int count = CountryList.Load(fetched);
+                if (count == 0)
+                    throw new InvalidDataException("What came back is not a country file.");
+                ApplicationPath.CopyFile(fetched, CountryList.LocalFile);
+                CountryList.Load(CountryList.LocalFile);
+                MessageBox.Show("The country file was downloaded from " + CountryList.DownloadAddress + " and holds " + count + " entities.", "Country Files Updated", MessageBoxButtons.OK, MessageBoxIcon.Information);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show("The country file could not be downloaded from " + CountryList.DownloadAddress + ".\r\n\r\n" + ex.Message + "\r\n\r\nThe country file in " + userPathShared + " is kept.", "Download Failed", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+            }
+            finally
+            {
+                ApplicationPath.DeleteFile(fetched);
+            }
         }
 
-        public static void LabelBearingLongPath(Label bearing)
-        {
-        }
-
+        /// <summary>
+        /// Asks for the operating time so far, as hours:minutes or hours:minutes:seconds, and sets it.
+        /// </summary>
         public static void UpdateOpTimeClockToRobotQuestion()
         {
+            string value = StringFunctions.FormatElapsedTime(TimeSpan.FromSeconds(ContestSecondsElapsed));
+            if (InputBox.Display("Operating Time", "Operating time so far, as hours:minutes (for example 12:30) or hours:minutes:seconds:", ref value) != DialogResult.OK)
+                return;
+            int[] parts = value.Trim().Split(':').Select(p => { int n; return int.TryParse(p, out n) && n >= 0 ? n : -1; }).ToArray();
+            if (parts.Length < 2 || parts.Length > 3 || parts[0] < 0 || parts.Skip(1).Any(n => n < 0 || n > 59))
+            {
+                MessageBox.Show(value + " is not an operating time.  Please give hours:minutes, for example 12:30.", "Invalid Operating Time", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+                return;
+            }
+            ContestSecondsElapsed = parts[0] * 3600 + parts[1] * 60 + (parts.Length > 2 ? parts[2] : 0);
         }
         #endregion
 
