@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -33,11 +34,23 @@ namespace ZalleDor
             spot.Band = BandSectionStateLookup.BandFromFrequency(spot.Frequency.ToString());
             spot.Mode = RigInterface.DetermineMode(spot.Frequency, "SSB", false);
             spot.Section = SectionFromComment(spot.Comment);
-            // A Canadian call names its province when the comment does not say.
+            // When the comment names no section, the history file or a Canadian call may.
+            if (spot.Section.Length == 0)
+                spot.Section = HistorySection(spot.Call);
             if (spot.Section.Length == 0)
                 spot.Section = BandSectionStateLookup.CanadianSectionFromCall(spot.Call, 0);
-            spot.QTH = spot.Section;
-            spot.Prefix = PrefixOf(spot.Call);
+            spot.Prefix = CountryList.CallPrefix(spot.Call);
+            CountryEntity them = CountryList.Lookup(spot.Call), us = CountryList.Lookup(Variables.userCall);
+            spot.QTH = string.Join(", ", new[] { spot.Section, them == null ? "" : them.Name }.Where(t => t.Length > 0));
+            if (them != null)
+                spot.Continent = them.Continent;
+            if (them != null && us != null)
+            {
+                double bearing, miles;
+                CountryList.BearingAndDistance(us, them, out bearing, out miles);
+                spot.Bearing = Variables.BearingAsCompassPoint ? MiscellaneousFunctions.ConvertBearingToLetters(bearing) : ((int)Math.Round(bearing) % 360).ToString();
+                spot.Distance = Math.Round(miles).ToString("N0");
+            }
             return spot;
         }
 
@@ -50,11 +63,21 @@ namespace ZalleDor
             return words.Reverse().FirstOrDefault(w => Array.IndexOf(MainWorker.lblSecAbbr, w, 0, MainWorker.SectionCounter) >= 0) ?? "";
         }
 
-        // The call up to its last digit, of the longest part when it has a slash: W1AW/7 gives W1.
-        public static string PrefixOf(string call)
+        private static Dictionary<string, string> history = new Dictionary<string, string>();
+        private static string historyFrom;
+
+        // The section the history file gives the call, when lookups are on; the file is read once.
+        private static string HistorySection(string call)
         {
-            string main = call.Split('/').OrderByDescending(p => p.Length).First();
-            return main.Substring(0, main.LastIndexOfAny("0123456789".ToCharArray()) + 1);
+            if (!HistoryFile.HistoryLookupEnabled || !ApplicationPath.FileExists(HistoryFile.FilePath))
+                return "";
+            if (historyFrom != HistoryFile.FilePath)
+            {
+                history = HistoryFile.Read(HistoryFile.FilePath).GroupBy(e => e[0]).ToDictionary(g => g.Key, g => g.Last()[3]);
+                historyFrom = HistoryFile.FilePath;
+            }
+            string section;
+            return history.TryGetValue(call, out section) ? section : "";
         }
 
         /// <summary>

@@ -15,7 +15,7 @@ namespace ZalleDor.Tests
         {
             MainWorker.telnetWorker.CloseTelnet();
             DXFiltering.Spots.Clear();
-            DXFiltering.JumpToNextDXSpotOnEntry = Variables.SpotStationsOnEntry = TelnetWorker.Enabled = false;
+            DXFiltering.JumpToNextDXSpotOnEntry = Variables.SpotStationsOnEntry = TelnetWorker.Enabled = HistoryFile.HistoryLookupEnabled = false;
             TelnetWorker.DataSource = 0;
         }
 
@@ -101,7 +101,7 @@ namespace ZalleDor.Tests
                 Ui.Find<TextBox>(dx, "txtKeepAlive").Text = "2";
                 Ui.Click(dx, "Connect");
                 Assert.True(Ui.WaitFor(() => form.lvDXSpot.Items.Count > 0) && form.lvDXSpot.Visible);
-                Assert.Equal("W1AW 14.0250 CT  SS 12 CT W1 2130Z", string.Join(" ", form.lvDXSpot.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Take(7).Select(s => s.Text)));
+                Assert.Equal("W1AW|14.0250|CT, United States||SS 12 CT|W1|2130Z|NA", string.Join("|", form.lvDXSpot.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Take(8).Select(s => s.Text)));
                 Assert.Contains("Hello N0CALL", Text(dx, "txtClusterText"));
                 Ui.Find<TextBox>(dx, "txtCommand").Text = "DX 7035.5 K6XX SS 85 SV";
                 Ui.Click(dx, "Send");
@@ -189,6 +189,22 @@ namespace ZalleDor.Tests
                 Assert.Equal("K9CT", Entry(form, "Call"));
                 Log(form, "14.03000", " 9A 12 IL");
                 Assert.Equal("W7RN", Entry(form, "Call"));
+            });
+        }
+
+        [Theory]
+        [InlineData("VE3XYZ", "SS 12 ONE", "ONE")]
+        [InlineData("VE7ABC", "cq test", "BC")]
+        [InlineData("K6XX", "cq test", "SV")]
+        [InlineData("W1AW", "cq CT?", "")]
+        public void SpotSectionComesFromCommentElseHistoryElseCanadianCall(string call, string comment, string section)
+        {
+            Ui.Run(() =>
+            {
+                File.WriteAllText(Path.Combine(MainWorker.userPathSettings, "History.csv"), "K6XX,85,B,SV,Bob\nVE3XYZ,1,A,ONS,Al\n");
+                HistoryFile.HistoryLookupEnabled = true;
+                Spot(Start(), "14025.0", call, comment);
+                Assert.Equal(section, DXFiltering.Spots[0].Section);
             });
         }
 
