@@ -47,10 +47,25 @@ namespace ZalleDor
                 return Spots.Where(s => s.Band == band).OrderBy(s => s.Frequency).ToList();
         }
 
+        private static HashSet<string> worked = new HashSet<string>();
+        private static int workedCount = -1;
+        private static VariablesQSORecord workedLast;
+
+        // Every spot and section asks, so the log's calls are gathered again only when its
+        // size or its last record changes.
         public static bool Worked(string call)
         {
             lock (QSOList.QSOlist)
-                return QSOList.QSOlist.Any(r => r.fldCall == call);
+            {
+                VariablesQSORecord last = QSOList.QSOlist.LastOrDefault();
+                if (workedCount != QSOList.QSOlist.Count || workedLast != last)
+                {
+                    worked = new HashSet<string>(QSOList.QSOlist.Select(r => r.fldCall));
+                    workedCount = QSOList.QSOlist.Count;
+                    workedLast = last;
+                }
+                return worked.Contains(call);
+            }
         }
 
         /// <summary>

@@ -447,11 +447,12 @@ namespace ZalleDor
         /// </summary>
         public void TuneToSpot(DXSpot spot)
         {
+            lvDXSpot.SelectedItems.Clear();
             foreach (ListViewItem item in lvDXSpot.Items)
             {
-                item.Selected = item.Tag == spot;
-                if (item.Selected)
+                if (item.Tag == spot)
                 {
+                    item.Selected = true;
                     lvDXSpot_Click(lvDXSpot, EventArgs.Empty);
                     return;
                 }
