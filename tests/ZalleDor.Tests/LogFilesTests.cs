@@ -1,0 +1,230 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace ZalleDor.Tests
+{
+    public class LogFilesTests
+    {
+        private static void LogContact(Form1 form, string keys)
+        {
+            Ui.Type(form, "txtEntryCall", keys + "\r");
+            Ui.WaitFor(() => !Ui.Field<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy && !form.accessingDatabase);
+        }
+
+        // Mono shows a file dialog as a modal form; the file name goes in its editable box.
+        private static void AnswerFileDialog(string path, string button)
+        {
+            Ui.Answer(f =>
+            {
+                ComboBox name = Ui.All(f).OfType<ComboBox>().FirstOrDefault(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
+                if (name == null)
+                    return false;
+                name.Text = path;
+                return Ui.Click(f, button);
+            });
+        }
+
+        private static string[] Contacts()
+        {
+            MainWorker.RetrieveTempRecordsQuery(MainWorker.userPathFile, "select * from tblcontacts order by fldPrimaryKey");
+            return QSOListTemp.QSOlistTemp.Select(r => string.Join("|", typeof(VariablesQSORecord).GetFields().Where(f => f.Name != "fldPrimaryKey").Select(f => f.GetValue(r)))).ToArray();
+        }
+
+        private static void Raise(Control c, string method, object args)
+        {
+            typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new[] { args });
+        }
+
+        [Fact]
+        public void EditCancelsOrSavesAndTheSectionsFollow()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                LogContact(form, "W1AW 12A 67 CT");
+                string[] before = Contacts();
+                ListView list = Ui.Find<ListView>(form, "listView1");
+                list.Items[0].Selected = true;
+                Raise(list, "OnClick", EventArgs.Empty);
+                Ui.Answer(f =>
+                {
+                    Ui.Find<TextBox>(f, "fldCall").Text = "K9XX";
+                    return Ui.Click(f, "Cancel");
+                });
+                Ui.Find<Button>(form, "btnEdit").PerformClick();
+                Assert.Equal(before, Contacts());
+                Assert.False(File.Exists(MainWorker.userPathFile + ".edit"));
+
+                // A right-click goes straight to Edit.
+                string shown = null;
+                Ui.Answer(f =>
+                {
+                    shown = Ui.Find<TextBox>(f, "fldSection").Text;
+                    Ui.Find<TextBox>(f, "fldSection").Text = "NH";
+                    Ui.Find<TextBox>(f, "fldSerialNoR").Text = "13";
+                    return Ui.Click(f, "Save");
+                });
+                list.Items[0].Selected = true;
+                Raise(list, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
+                Raise(list, "OnClick", EventArgs.Empty);
+                Assert.Equal("CT", shown);
+                Assert.Equal("NH", list.Items[0].SubItems[Array.IndexOf(MainWorker.ListColumns, "fldSection")].Text);
+                Assert.Equal(Variables.MultiplierColorWorked, Ui.Find<Label>(form, "lblSecNH").ForeColor);
+                Assert.NotEqual(Variables.MultiplierColorWorked, Ui.Find<Label>(form, "lblSecCT").ForeColor);
+                Assert.Equal("13", QSOList.QSOlist[0].fldSerialNoR);
+                Assert.True(File.Exists(MainWorker.userPathFile + ".edit"));
+            });
+        }
+
+        [Fact]
+        public void ExportedLogImportsAsTheSameContacts()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                LogContact(form, "W1AW 12A 67 CT");
+                LogContact(form, "K6XX 3Q 99 SCV");
+                string[] exported = Contacts();
+                string adi = MainWorker.userPathSettings + "/out.adi";
+                AnswerFileDialog(adi, "Save");
+                Ui.AnswerButton("OK");
+                Ui.Menu(form, "mnuExportADIF");
+                Assert.Contains("<CALL:4>K6XX", File.ReadAllText(adi));
+
+                // A fresh, empty log takes the file back.
+                MainWorker.userPathFile = MainWorker.userPathSettings + "/Second.mdb";
+                MainWorker.OpenLogFile(MainWorker.userPathFile);
+                Ui.AnswerButton("OK");
+                AnswerFileDialog(adi, "Open");
+                Ui.Menu(form, "mnuImportAdif");
+                Assert.Equal(exported, Contacts());
+            });
+        }
+
+        [Theory]
+        [InlineData("<call:4>w1aw <Freq:6>14.025 <QSO_DATE:8:d>20261107 <time_on:4>2102 <srx:2>12 <eor>", "W1AW", "20", "2026/11/07", "21:02")]
+        [InlineData("header\n<eoh>\n<TIME_ON:6>090500<CALL:4>K6XX<BAND:3>40M<QSO_DATE:10>2026-11-08<EOR>", "K6XX", "40", "2026/11/08", "09:05")]
+        public void ImportReadsAnyOrderCaseAndForm(string adif, string call, string band, string date, string time)
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                string adi = MainWorker.userPathSettings + "/in.adi";
+                File.WriteAllText(adi, adif);
+                Ui.AnswerButton("OK");
+                AnswerFileDialog(adi, "Open");
+                Ui.Menu(form, "mnuImportAdif");
+                VariablesQSORecord r = QSOList.QSOlist.Single();
+                Assert.Equal(new[] { call, band, date, time, "" }, new[] { r.fldCall, r.fldBand, r.fldDateStr, r.fldTimeOnStr, r.fldComments });
+            });
+        }
+
+        [Fact]
+        public void CabrilloHoldsTheHeaderAndOneLineAContact()
+        {
+            Ui.Run(() =>
+            {
+                Variables.userCall = "N1XYZ"; Variables.userClass = "A"; Variables.userCheck = "85"; Variables.userSection = "EMA";
+                Form1 form = Ui.StartForm();
+                LogContact(form, "W1AW 12B 67 CT");
+                string path = MainWorker.userPathSettings + "/ss.log", power = null;
+                Ui.Answer(f =>
+                {
+                    power = Ui.Find<ComboBox>(f, "CATEGORY-POWER").Text;
+                    Ui.Find<TextBox>(f, "txtFile").Text = path;
+                    // Clicked once this answer returns, so the next answer can take its message.
+                    f.BeginInvoke(new Action(() => Ui.Click(f, "Write")));
+                    return true;
+                });
+                Ui.AnswerButton("OK");
+                Ui.Menu(form, "writeCabrilloFileToolStripMenuItem");
+                string[] lines = File.ReadAllLines(path);
+                Variables.userCall = Variables.userClass = Variables.userCheck = Variables.userSection = "";
+                VariablesQSORecord r = QSOList.QSOlist[0];
+                Assert.Equal("LOW", power);
+                Assert.Equal("START-OF-LOG: 3.0", lines[0]);
+                Assert.Contains("CONTEST: ARRL-SS-CW", lines);
+                Assert.Contains("CLAIMED-SCORE: 2", lines);
+                Assert.Equal("QSO: 14000 CW " + r.fldDateStr.Replace('/', '-') + " " + r.fldTimeOnStr.Replace(":", "") + " N1XYZ         1 A 85 EMA W1AW         12 B 67 CT", lines.Single(l => l.StartsWith("QSO:")));
+                Assert.Equal("END-OF-LOG:", lines.Last());
+            });
+        }
+
+        [Fact]
+        public void RemoveDuplicatesKeepsTheFirstAndBacksUpFirst()
+        {
+            Ui.Run(() =>
+            {
+                MainWorker.AllowDuplicates = true;
+                Form1 form = Ui.StartForm();
+                LogContact(form, "W1AW 12A 67 CT");
+                LogContact(form, "K6XX 3Q 99 SCV");
+                LogContact(form, "W1AW 40A 67 CT");
+                MainWorker.AllowDuplicates = false;
+                Ui.AnswerButton("Yes");
+                Ui.Menu(form, "mnuRemoveDuplicates");
+                Assert.Equal(new[] { "W1AW 12", "K6XX 3" }, QSOList.QSOlist.Select(r => r.fldCall + " " + r.fldSerialNoR));
+                Assert.StartsWith("LogData_", Path.GetFileName(Directory.GetFiles(Backup.Folder().Replace('\\', '/')).Single()));
+            });
+        }
+
+        [Fact]
+        public void BackupOptionsAreSavedAndTheTimerCopiesAChangedLog()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                string folder = MainWorker.userPathSettings + "/copies";
+                try
+                {
+                    Ui.Answer(f =>
+                    {
+                        Ui.Find<TextBox>(f, "txtBackupFolder").Text = folder;
+                        Ui.Find<NumericUpDown>(f, "numBackupMinutes").Value = 5;
+                        Ui.Find<CheckBox>(f, "chkBackupOnClose").Checked = false;
+                        return Ui.Click(f, "Save");
+                    });
+                    Ui.Menu(form, "mnuBackupOptionsToolStripMenuItem");
+                    Assert.Contains("<Item Name=\"Backup.BackupMinutes\">5</Item>", File.ReadAllText(MainWorker.userPathSettings + "/Settings.xml"));
+                    Assert.Equal(folder, Backup.BackupFolder);
+
+                    // Shorter than the form offers, not to wait minutes.
+                    Backup.BackupMinutes = 0.02;
+                    Backup.IntervalChanged();
+                    LogContact(form, "W1AW 12A 67 CT");
+                    Assert.True(Ui.WaitFor(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length == 1));
+                    Assert.False(Backup.needToBackup);
+                }
+                finally
+                {
+                    Backup.StopBackupTimer();
+                    Backup.BackupFolder = "";
+                    Backup.BackupMinutes = 10;
+                    Backup.BackupOnCloseEnabled = true;
+                }
+            });
+        }
+
+        [Fact]
+        public void FileLocationsShowsWhereTheFilesAre()
+        {
+            Ui.Run(() =>
+            {
+                Form1 form = Ui.StartForm();
+                string shown = null;
+                Ui.Answer(f =>
+                {
+                    shown = string.Join(";", Ui.All(f).OfType<TextBox>().Select(t => t.Text));
+                    return Ui.Click(f, "OK");
+                });
+                Ui.Menu(form, "showFileLocationsToolStripMenuItem");
+                string s = MainWorker.userPathSettings;
+                Assert.Equal(s + ";" + MainWorker.userPathFile + ";" + s + ";" + s + @"\Backup", shown);
+            });
+        }
+    }
+}
