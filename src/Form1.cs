@@ -417,13 +417,16 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// Lists a cluster line that holds a spot; other lines are passed over.
+        /// Lists a cluster line that holds a spot; other lines are passed over. A spot from this
+        /// station's own cluster link (passOn) goes on to the other stations of the network.
         /// </summary>
-        public void ListSpotLine(string line)
+        public void ListSpotLine(string line, bool passOn = false)
         {
             DXSpot spot = DXSpot.Parse(line);
             if (spot == null)
                 return;
+            if (passOn && NetworkBandAndChat.NetworkFunctionsEnabled)
+                NBaC.SendDXSpot(line);
             DXFiltering.AddSpot(spot);
             RefreshDXSpotList();
         }

@@ -174,7 +174,7 @@ namespace ZalleDor
             Show(line);
             Form1 main = ResizeDXSpotting.f as Form1;
             if (line.StartsWith("DX de", StringComparison.OrdinalIgnoreCase) && main != null)
-                OnThread(main, () => main.ListSpotLine(line));
+                OnThread(main, () => main.ListSpotLine(line, true));
         }
 
         private void Show(string text)
