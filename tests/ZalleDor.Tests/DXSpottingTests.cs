@@ -10,13 +10,20 @@ namespace ZalleDor.Tests
 {
     public class DXSpottingTests : IDisposable
     {
-        // Each test leaves spotting off and disconnected, as the other tests expect it.
+        // Each test leaves spotting off and disconnected, on 20 m CW, as the other tests expect it.
         public void Dispose()
         {
+            Reset();
             MainWorker.telnetWorker.CloseTelnet();
             DXFiltering.Spots.Clear();
             DXFiltering.JumpToNextDXSpotOnEntry = Variables.SpotStationsOnEntry = TelnetWorker.Enabled = HistoryFile.HistoryLookupEnabled = false;
             TelnetWorker.DataSource = 0;
+        }
+
+        private static void Reset()
+        {
+            Variables.currentBand = "20";
+            Variables.currentMode = Variables.ModeForThisContest = "CW";
         }
 
         // Spotting on with spots from the network: the spot list shows and no cluster is dialled.
@@ -24,8 +31,7 @@ namespace ZalleDor.Tests
         {
             TelnetWorker.Enabled = true;
             TelnetWorker.DataSource = 1;
-            Variables.currentBand = "20";
-            Variables.currentMode = Variables.ModeForThisContest = "CW";
+            Reset();
             return Ui.StartForm();
         }
 
