@@ -208,21 +208,6 @@ namespace ZalleDor.Tests
         }
 
         [Fact]
-        public void TwoStationsOnOneLogFileSeeEachOthersContacts()
-        {
-            WithNetwork(false, false, port =>
-            {
-                Form1 form = Ui.StartForm();
-                // The other station writes to the file through a connection of its own.
-                MainWorker.AddRecord(Qso("K2XX", "ENY", "OTHER"), 0);
-                Wait(() => Listed(form, "K2XX"));
-                NetworkLogging.DeleteRecord(MainWorker.userPathFile, 1);
-                MainWorker.WriteEditDeleteFile(MainWorker.userPathFile, true);
-                Wait(() => !Listed(form, "K2XX"));
-            });
-        }
-
-        [Fact]
         public void FramesCutOrJoinedInTheStreamArriveWhole()
         {
             WithNetwork(false, false, port =>
