@@ -2,6 +2,8 @@
 XUNIT = $(HOME)/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe
 # Lets Mono's SerialPort open the radio stand-in's pseudo-terminal (see stubs/radio.py).
 SHIM = /tmp/serialshim.so
+# These machines have no sound card: a beep would leave Mono's player spinning, so ALSA is given a null device.
+export ALSA_CONFIG_PATH = $(CURDIR)/stubs/asound.conf
 
 build:
 	dotnet build src/ZalleDor.csproj

@@ -392,6 +392,7 @@ namespace ZalleDor.Tests
             Ui.Run(() =>
             {
                 Form1 form = Ui.StartForm();
+                Ui.Field<Timer>(form, "tmrSecond").Enabled = false;
                 MainWorker.ContestSecondsElapsed = 3599;
                 Ui.Find<Button>(form, "btnOpTime").PerformClick();
                 Handler(form, "tmrSecond_Tick");

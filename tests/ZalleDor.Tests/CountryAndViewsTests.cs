@@ -3,27 +3,13 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Xunit;
-
-namespace System.Runtime.CompilerServices
-{
-    // net48 lacks the attribute; the compiler only needs one to exist.
-    internal sealed class ModuleInitializerAttribute : Attribute { }
-}
 
 namespace ZalleDor.Tests
 {
     public class CountryAndViewsTests
     {
-        // Every test starts Form1 and so the logo; here it closes after a moment.
-        [ModuleInitializer]
-        internal static void ShortLogo()
-        {
-            frmFENVIDEXLogo.DisplayMilliseconds = 200;
-        }
-
         private static Form1 Start()
         {
             Variables.userCall = "W1AW";

@@ -3,11 +3,18 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace System.Runtime.CompilerServices
+{
+    // net48 lacks the attribute; the compiler only needs one to exist.
+    internal sealed class ModuleInitializerAttribute : Attribute { }
+}
 
 namespace ZalleDor.Tests
 {
@@ -47,22 +54,22 @@ namespace ZalleDor.Tests
         /// </summary>
         private static List<KeyValuePair<FieldInfo, object>> startSettings;
 
-        // Each test starts from the program's own defaults: the static settings it had before the first test.
-        private static void RestoreStartSettings()
+        // Every test starts Form1 and so the logo, which here closes after a moment; and each test
+        // leaves the program's static settings as they were before the first.
+        [ModuleInitializer]
+        internal static void KeepStartSettings()
         {
-            if (startSettings == null)
-                startSettings = typeof(Form1).Assembly.GetTypes().SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.Static))
-                    .Where(f => !f.IsInitOnly && !f.IsLiteral && (f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string) || f.FieldType == typeof(System.Drawing.Color) || f.FieldType == typeof(System.Drawing.Font)))
-                    .Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))).ToList();
-            foreach (KeyValuePair<FieldInfo, object> setting in startSettings)
-                setting.Key.SetValue(null, setting.Value);
+            frmFENVIDEXLogo.DisplayMilliseconds = 200;
+            // Static events too: a closed test's Form1 must not go on handling them.
+            startSettings = typeof(Form1).Assembly.GetTypes().SelectMany(t => t.GetFields(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static))
+                .Where(f => !f.IsInitOnly && !f.IsLiteral && (f.IsPublic && (f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string) || f.FieldType == typeof(System.Drawing.Color) || f.FieldType == typeof(System.Drawing.Font)) || typeof(Delegate).IsAssignableFrom(f.FieldType)))
+                .Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))).ToList();
         }
 
         public static void Run(Action body)
         {
             work = () =>
             {
-                RestoreStartSettings();
                 answers.Clear();
                 string folder = Path.Combine(Path.GetTempPath(), "zalledor-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(folder);
@@ -77,6 +84,8 @@ namespace ZalleDor.Tests
                     answerer.Stop();
                     foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                         f.Dispose();
+                    foreach (KeyValuePair<FieldInfo, object> setting in startSettings)
+                        setting.Key.SetValue(null, setting.Value);
                 }
             };
             unanswered = null;
@@ -121,10 +130,14 @@ namespace ZalleDor.Tests
         private static void AnswerDialog()
         {
             Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible);
-            if (dialog == null)
+            if (dialog == null || dialog is frmFENVIDEXLogo)
                 unansweredSince = DateTime.MaxValue;
-            else if (answers.Count > 0 && answers.Peek()(dialog))
+            if (dialog == null)
+                return;
+            if (answers.Count > 0 && answers.Peek()(dialog))
                 answers.Dequeue();
+            else if (dialog is frmFENVIDEXLogo)
+                return;
             else if (unansweredSince == DateTime.MaxValue)
                 unansweredSince = DateTime.Now;
             else if (DateTime.Now - unansweredSince > TimeSpan.FromSeconds(8))
