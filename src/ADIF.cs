@@ -147,6 +147,7 @@ namespace ZalleDor
                             field.SetValue(record, Map.ContainsKey(pair.Key) ? FromAdif(pair.Key, pair.Value) : pair.Value);
                     }
                     FinalCheckBeforeAdding(ref record);
+                    record.fldModeContest = RigInterface.PH_CWorDig(record.fldMode);
                     MainWorker.AddRecord(record, 1);
                     progress.Value++;
                 }

@@ -123,9 +123,9 @@ namespace ZalleDor
             headers1.Add("Rec"); widths1.Add(000);
             headers1.Add("Call"); widths1.Add(180);
             headers1.Add("Frequency"); widths1.Add(150);
-            headers1.Add("QTH"); widths1.Add(180);
-            headers1.Add("Status"); widths1.Add(180);
             headers1.Add("Comments"); widths1.Add(450);
+            headers1.Add("Status"); widths1.Add(180);
+            headers1.Add("QTH"); widths1.Add(180);
             headers1.Add("Prefix"); widths1.Add(90);
             headers1.Add("Time"); widths1.Add(90);
             headers1.Add("Continent"); widths1.Add(70);
@@ -554,6 +554,7 @@ namespace ZalleDor
             txtEntrySerialNoR.Text = "";
             txtEntryPrecedence.Text = "";
             txtEntryCheck.Text = "";
+            txtEntryCountryWorked.Text = txtEntryPrefix.Text = txtEntryContinent.Text = txtEntryCQZone.Text = txtEntryITUz.Text = "";
         }
         private void OpenTelnet() ////////////////// TOP OPEN TELNET
         {

@@ -151,7 +151,7 @@ namespace ZalleDor
         private ToolStripMenuItem mnuStartANewContestWithANewDatabaseFileToolStripMenuItem;
         private ToolStripMenuItem openToolStripMenuItem;
         private ToolStripSeparator toolStripSeparator8;
-        private System.Windows.Forms.Timer fileTimer;
+        private System.Timers.Timer fileTimer;
         private ToolStripMenuItem mnuRemoveDuplicates;
         private ToolStripSeparator toolStripSeparator9;
         private ToolStripMenuItem mnuDownloadCountryFiles;
@@ -549,10 +549,12 @@ namespace ZalleDor
 
             // ---- timers / worker ----
             System.Windows.Forms.Timer Tm(int i, bool en = false) => new System.Windows.Forms.Timer(components) { Interval = i, Enabled = en };
-            tmrSecond = Tm(1000, true); tmrMinute = Tm(60000, true); fileTimer = Tm(1000); tmrWinkeyStatus = Tm(50);
+            tmrSecond = Tm(1000, true); tmrMinute = Tm(60000, true); tmrWinkeyStatus = Tm(50);
             tmrTCPCheckRequest = Tm(5000); tmrTest = Tm(1000); tmrOnStartAfterLoad = Tm(100); LooptimerDelay = Tm(1000);
-            tmrSecond.Tick += tmrSecond_Tick; tmrMinute.Tick += tmrMinute_Tick; fileTimer.Tick += fileTimer_Tick;
-            tmrWinkeyStatus.Tick += tmrWinkeyStatus_Tick; tmrTCPCheckRequest.Tick += tmrTCPCheckRequest_Tick; tmrTest.Tick += tmrTest_Tick;
+            // A worker thread switches the file timer too; it ticks on the form's thread.
+            fileTimer = new System.Timers.Timer(1000) { SynchronizingObject = this };
+            tmrSecond.Tick += tmrSecond_Tick; tmrMinute.Tick += tmrMinute_Tick; fileTimer.Elapsed += fileTimer_Tick;
+            tmrWinkeyStatus.Tick += tmrWinkeyStatus_Tick; tmrTCPCheckRequest.Tick += tmrTCPCheckRequest_Tick; tmrTest.Tick += tmrTest_Tick; tmrOnStartAfterLoad.Tick += tmrOnStartAfterLoad_Tick;
             backgroundWorker1 = new BackgroundWorker();
             backgroundWorker1.DoWork += backgroundWorker1_DoWork;
             backgroundWorker1.RunWorkerCompleted += backgroundWorker1_RunWorkerCompleted;
@@ -600,9 +602,10 @@ namespace ZalleDor
             C<Button>("btnSpotLast", 880, 325, 100, 26, "Spot Last");
             C<Button>("btnEdit", 990, 325, 120, 26, "Edit").Visible = false;
             C<Button>("btnDelete", 1120, 325, 120, 26, "Delete").Visible = false;
-            var dx = C<ListView>("lvDXSpot", 12, 700, 1230, 304, "", 10);
+            // The lists end at 956: the form's 1014 holds its title bar and frame too.
+            var dx = C<ListView>("lvDXSpot", 12, 700, 1230, 256, "", 10);
             dx.View = View.Details; dx.FullRowSelect = true; dx.HideSelection = false; dx.Visible = false;
-            var lv = C<ListView>("listView1", 12, 358, 1230, 646, "", 10);
+            var lv = C<ListView>("listView1", 12, 358, 1230, 598, "", 10);
             lv.View = View.Details; lv.FullRowSelect = true; lv.AllowColumnReorder = true; lv.HideSelection = false; lv.MultiSelect = true; lv.GridLines = true;
 
             // ---- right: band/mode, clocks, score, exchange ----
@@ -652,7 +655,7 @@ namespace ZalleDor
             L("labelSectionBottom", 1256, 712, 560, 3).BorderStyle = BorderStyle.Fixed3D;
             C<ListBox>("lstCountryWorked", 1822, 266, 74, 446, "", 10).IntegralHeight = false;
             C<ProgressBar>("progressBar1", 1256, 722, 640, 22).Visible = false;
-            C<RichTextBox>("rtbSuperCP", 1256, 750, 640, 254, "", 11).Visible = false;
+            C<RichTextBox>("rtbSuperCP", 1256, 750, 640, 206, "", 11).Visible = false;
 
             // ---- events ----
             foreach (var n in "Call Class RSTR RSTS SerialNoR Section 1010 State SpcNum Age ARCI Band Category Check Comments Continent CountryWorked CountyR CQZone Fists Frequency Grid IARUzone IOTA ITUz LightHouse Mode NameR Other1 Other2 Other3 Other4 Other5 Other6 Other7 Other8 Points Power Precedence Prefix PropMode QSLConfByR QSLConfByS QSLR QSLS QTHGroup SatName SPC TimeOff".Split(' '))

@@ -149,7 +149,7 @@ namespace ZalleDor
         #region  ==== Start, fields and core menu items ==============================================================
         RigInterface RFI;
         public bool LoadingForm1 = true;
-        string LastEnteredCall = "";
+        public string LastEnteredCall = "";
         string LastBandOverlapAlert = "";
         bool TCPEntryVerified = true;
         int sortColumn = -1;
@@ -217,16 +217,19 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// The saved text box and label fonts go on the entry boxes and labels.
+        /// Each saved font goes on the controls designed with the font it was taken from (see Form1_Load).
         /// </summary>
         private void UpdateCustomizedColorsAndFonts()
         {
+            System.Drawing.Font textBox = txtEntryCall.Font, label = lblScore.Font, form = lblScorePoints.Font;
             foreach (Control c in Controls)
             {
-                if (c is TextBox && Variables.TextBoxFont != null)
-                    c.Font = Variables.TextBoxFont;
-                else if (c is Label && !c.Name.StartsWith("lblSec") && Variables.LabelFont != null)
-                    c.Font = Variables.LabelFont;
+                if (c.Font.Equals(textBox))
+                    c.Font = Variables.TextBoxFont ?? c.Font;
+                else if (c.Font.Equals(label))
+                    c.Font = Variables.LabelFont ?? c.Font;
+                else if (c.Font.Equals(form))
+                    c.Font = Variables.FormFont ?? c.Font;
             }
         }
 
@@ -313,19 +316,29 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// Asks your call, precedence, section and check, the exchange you send.
+        /// Asks your call, precedence, section and check, the exchange you send; Cancel keeps each as it was.
         /// </summary>
         private void setupToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            InputBox.Display("Your Call?", "Please enter your call sign.", ref Variables.userCall);
-            InputBox.Display("Your Precedence?", "Please enter your precedence (Q, A, B, U, M or S).", ref Variables.userClass);
-            InputBox.Display("Your Section?", "Please enter your ARRL section abbreviation.", ref Variables.userSection);
-            InputBox.Display("Your Check?", "Please enter your check (the last two digits of the year you were first licensed).", ref Variables.userCheck);
-            Variables.userCall = Variables.userCall.ToUpper();
-            Variables.userClass = Variables.userClass.ToUpper();
-            Variables.userSection = Variables.userSection.ToUpper();
+            void Ask(string title, string prompt, ref string setting)
+            {
+                string answer = setting;
+                if (InputBox.Display(title, prompt, ref answer) == DialogResult.OK)
+                    setting = answer.ToUpper();
+            }
+            Ask("Your Call?", "Please enter your call sign.", ref Variables.userCall);
+            Ask("Your Precedence?", "Please enter your precedence (Q, A, B, U, M or S).", ref Variables.userClass);
+            Ask("Your Section?", "Please enter your ARRL section abbreviation.", ref Variables.userSection);
+            Ask("Your Check?", "Please enter your check (the last two digits of the year you were first licensed).", ref Variables.userCheck);
             PopulateExchangeLabels();
             MainWorker.SaveSettings();
+        }
+
+        private void tmrOnStartAfterLoad_Tick(object sender, EventArgs e)
+        {
+            tmrOnStartAfterLoad.Enabled = false;
+            if (lblDialogue.Text == "Loading Log Data!")
+                lblDialogue.Text = "";
         }
 
         private void mnuShowRigInterface_Click(object sender, EventArgs e)
@@ -444,7 +457,7 @@ namespace ZalleDor
                 for (int i = 0; i < DXFiltering.Spots.Count; i++)
                 {
                     DXSpot s = DXFiltering.Spots[i];
-                    ListViewItem item = new ListViewItem(new[] { (i + 1).ToString(), s.Call, s.Frequency.ToString("N4"), s.QTH, DXFiltering.Status(s.Call), s.Comment, s.Prefix, s.Time, s.Continent, s.Bearing, s.Distance });
+                    ListViewItem item = new ListViewItem(new[] { (i + 1).ToString(), s.Call, s.Frequency.ToString("N4"), s.Comment, DXFiltering.Status(s.Call), s.QTH, s.Prefix, s.Time, s.Continent, s.Bearing, s.Distance });
                     item.Tag = s;
                     if (item.SubItems[4].Text.StartsWith("Worked"))
                         item.ForeColor = System.Drawing.Color.Gray;

@@ -41,7 +41,7 @@ namespace ZalleDor
             OnFormThread(form, () => item.Checked = isChecked);
         }
 
-        public static void SetTimerEnableSafe(Form form, Timer timer, bool enabled)
+        public static void SetTimerEnableSafe(Form form, System.Timers.Timer timer, bool enabled)
         {
             OnFormThread(form, () => timer.Enabled = enabled);
         }

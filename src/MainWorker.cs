@@ -50,7 +50,7 @@ namespace ZalleDor
         private static readonly string[] SavedSettings =
         {
             "Variables.userCall", "Variables.userClass", "Variables.userSection", "Variables.userCheck", "Variables.userName",
-            "Variables.userOperator", "Variables.userInitials", "Variables.userTransmitterID", "Variables.userPasswordStatus",
+            "Variables.userOperator", "Variables.userInitials", "Variables.userTransmitterID",
             "Variables.RegistrationCall", "Variables.currentBand", "Variables.currentMode", "Variables.ModeForThisContest",
             "Variables.FillFieldsWhenTabbingFromCall", "Variables.ListPreviousMatchesOnCallTab", "Variables.RecordRST",
             "Variables.LeapOverRSTFields", "Variables.RSTDefaultCW", "Variables.RSTDefaultPH", "Variables.RSTDefaultDIG",

@@ -268,18 +268,20 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// Logs the entry boxes as Enter does; the boxes are cleared only when the contact was taken.
+        /// Logs the entry boxes as Enter does. Only a contact that was taken sets LastEnteredCall; a
+        /// refused duplicate empties the boxes too.
         /// </summary>
         private static string LogContact()
         {
             Form1 main = form as Form1;
-            Control call = FindControl("txtEntryCall");
-            if (main == null || call == null)
+            if (main == null)
                 return "ERROR this window cannot log";
-            string callSign = call.Text.Trim().ToUpperInvariant();
+            string last = main.LastEnteredCall;
+            main.LastEnteredCall = null;
             main.LogTheContact();
-            if (callSign.Length > 0 && call.Text.Length == 0)
-                return "LOGGED " + callSign;
+            if (main.LastEnteredCall != null)
+                return "LOGGED " + main.LastEnteredCall;
+            main.LastEnteredCall = last;
             return "ERROR " + Flat(dialogue != null ? dialogue.Text : "not logged");
         }
     }

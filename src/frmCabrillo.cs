@@ -113,6 +113,7 @@ namespace ZalleDor
                 MessageBox.Show(ex.Message + "\r\n\r\nThe Cabrillo file could not be written.", "Write Cabrillo File", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                 return;
             }
+            Variables.userName = Controls["NAME"].Text.Trim();
             Address = Controls["ADDRESS"].Text;
             Club = Controls["CLUB"].Text.Trim();
             Email = Controls["EMAIL"].Text.Trim();

@@ -8,8 +8,9 @@ using Mono.Data.Sqlite;
 namespace ZalleDor
 {
     /// <summary>
-    /// Edits one contact of the log file. Save writes it back and stamps the edit marker so the
-    /// other stations sharing the file reload; Cancel leaves it as it was.
+    /// Edits one loaded contact. Save writes it back to the log file (a TCP network client's is kept
+    /// by the server) and stamps the edit marker so the other stations sharing the file reload;
+    /// Cancel leaves it as it was.
     /// </summary>
     public class frmEditContestSpecific : Form
     {
@@ -37,17 +38,11 @@ namespace ZalleDor
             Controls.AddRange(new Control[] { save, cancel });
             AcceptButton = save;
             CancelButton = cancel;
-            using (SqliteConnection connection = AccessDatabaseManager.NewConnection(MainWorker.userPathFile))
-            using (SqliteCommand command = new SqliteCommand("select " + string.Join(", ", Names) + " from tblcontacts where fldPrimaryKey = @key", connection))
-            {
-                command.Parameters.AddWithValue("@key", primaryKey);
-                using (SqliteDataReader reader = command.ExecuteReader())
-                {
-                    save.Enabled = reader.Read();
-                    for (int i = 0; save.Enabled && i < Names.Length; i++)
-                        Controls[Names[i]].Text = Convert.ToString(reader[Names[i]]);
-                }
-            }
+            // The contact as this station loaded it: a TCP network client has it only there.
+            VariablesQSORecord loaded = QSOList.QSOlist.Find(r => r.fldPrimaryKey == primaryKey);
+            save.Enabled = loaded != null;
+            for (int i = 0; save.Enabled && i < Names.Length; i++)
+                Controls[Names[i]].Text = Convert.ToString(Field(Names[i]).GetValue(loaded));
         }
 
         private static FieldInfo Field(string name)
@@ -68,6 +63,7 @@ namespace ZalleDor
                 MessageBox.Show("A contact needs a call.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
+            if (!NetworkLogging.TCPNetworkLogging || !NetworkLogging.TCPNetworkClient)
             using (SqliteConnection connection = AccessDatabaseManager.NewConnection(MainWorker.userPathFile))
             using (SqliteCommand command = new SqliteCommand("update tblcontacts set " + string.Join(", ", Names.Select(n => n + " = @" + n)) + " where fldPrimaryKey = @key", connection))
             {

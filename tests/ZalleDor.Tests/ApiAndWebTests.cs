@@ -9,12 +9,13 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
+using static ZalleDor.Tests.Ui;
 
 namespace ZalleDor.Tests
 {
     public class ApiAndWebTests
     {
-        private static int FreePort()
+        public static int FreePort()
         {
             TcpListener l = new TcpListener(IPAddress.Loopback, 0);
             l.Start();
@@ -42,12 +43,6 @@ namespace ZalleDor.Tests
                     WebContestStatusUploader.Enabled = N3FJPAPIClient.CheckEntityOnCallTab = false;
                 }
             }
-        }
-
-        private static void LogContact(Form1 form, string keys)
-        {
-            Ui.Type(form, "txtEntryCall", keys + "\r");
-            Ui.WaitFor(() => !Ui.Field<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy && !form.accessingDatabase);
         }
 
         // Reads a line while the window runs: the server answers on the window's thread.
@@ -102,10 +97,14 @@ namespace ZalleDor.Tests
         {
             WithApi((form, ask, r) =>
             {
-                foreach (string set in new[] { "SET call W1AW", "SET txtEntrySerialNoR 12", "SET precedence A", "SET Check 67", "SET section CT" })
+                string[] entry = { "SET call W1AW", "SET txtEntrySerialNoR 12", "SET precedence A", "SET Check 67", "SET section CT" };
+                foreach (string set in entry)
                     Assert.Equal("OK", ask(set));
                 Assert.Equal("VALUE txtEntryCheck 67", ask("GET check"));
                 Assert.Equal("LOGGED W1AW", ask("LOG"));
+                foreach (string set in entry)
+                    ask(set);
+                Assert.StartsWith("ERROR W1AW is a duplicate", ask("LOG"));
                 Assert.Equal("CT", QSOList.QSOlist.Single().fldSection);
                 Assert.Equal("VALUE txtEntryCall ", ask("GET call"));
                 RigInterface.strFrequency = "14.025";

@@ -1,19 +1,13 @@
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
+using static ZalleDor.Tests.Ui;
 
 namespace ZalleDor.Tests
 {
     public class CoreTests
     {
-        public static void LogContact(Form1 form, string keys)
-        {
-            Ui.Type(form, "txtEntryCall", keys + "\r");
-            Ui.WaitFor(() => !Ui.Field<BackgroundWorker>(form, "backgroundWorker1").IsBusy && !form.accessingDatabase);
-        }
-
         // Runs one of the form's event handlers, as its control's event does.
         public static void Handler(Form1 form, string name, object e = null)
         {
@@ -35,7 +29,9 @@ namespace ZalleDor.Tests
                 Assert.True(File.Exists(MainWorker.userPathFile));
                 Assert.Equal(85, Ui.All(form).Count(c => c is Label && c.Name.StartsWith("lblSec")));
                 Assert.Equal("85", Ui.Find<Label>(form, "lblQSO3").Text);
+                Assert.True(Ui.WaitFor(() => Dialogue(form) == ""));
                 ListView list = Ui.Find<ListView>(form, "listView1");
+                Assert.True(System.Math.Max(list.Bottom, form.lvDXSpot.Bottom) <= form.ClientSize.Height);
                 list.Columns[4].Width = 222;
                 list.Columns[4].DisplayIndex = 0;
                 Handler(form, "listView1_ColumnReordered", new ColumnReorderedEventArgs(4, 0, list.Columns[4]));
@@ -52,6 +48,7 @@ namespace ZalleDor.Tests
                 Assert.Equal(0, list.Columns[4].DisplayIndex);
                 Assert.True(Ui.Field<ToolStripMenuItem>(form, "allowDuplicatesToolStripMenuItem").Checked);
                 Assert.Equal(new System.Drawing.Point(40, 30), form.Location);
+                Assert.Equal(new[] { 18f, 8f, 14f }, new[] { "lblBand", "capClass", "txtEntryCall" }.Select(n => Ui.Find<Control>(form, n).Font.Size));
                 Ui.Menu(form, "allowDuplicatesToolStripMenuItem");
                 Ui.AnswerButton("Yes");
                 Ui.AnswerButton("OK");
@@ -350,10 +347,14 @@ namespace ZalleDor.Tests
                 foreach (string answer in new[] { "w9xyz", "a", "wi", "71" })
                     Ui.AnswerInput(answer);
                 Ui.Menu(form, "setupToolStripMenuItem");
+                for (int i = 0; i < 4; i++)
+                    Ui.AnswerButton("Cancel");
+                Variables.userPasswordStatus = "3.3";
+                Ui.Menu(form, "setupToolStripMenuItem");
                 Assert.Equal("W9XYZ A 71 WI", string.Join(" ", new[] { "lblUrCall", "lblUrClass", "lblUrCk", "lblUrSec" }.Select(n => Ui.Find<Label>(form, n).Text)));
-                Variables.currentBand = Variables.currentMode = Variables.RSTDefaultPH = Variables.userCall = "";
+                Variables.currentBand = Variables.currentMode = Variables.RSTDefaultPH = Variables.userCall = Variables.userPasswordStatus = "";
                 MainWorker.LoadSettings();
-                Assert.Equal("40 PH 55 W9XYZ", string.Join(" ", Variables.currentBand, Variables.currentMode, Variables.RSTDefaultPH, Variables.userCall));
+                Assert.Equal("40 PH 55 W9XYZ ", string.Join(" ", Variables.currentBand, Variables.currentMode, Variables.RSTDefaultPH, Variables.userCall, Variables.userPasswordStatus));
                 Ui.Menu(form, "mnuModeCW");
                 Ui.Field<ToolStripMenuItem>(form, "mnuBand20").PerformClick();
                 Ui.Menu(form, "serialFirstTabOrderToolStripMenuItem");
@@ -382,7 +383,7 @@ namespace ZalleDor.Tests
                 Assert.True(splash);
                 Assert.True(form.IsDisposed || !form.Visible);
                 // LogTheContact turns the file timer on again after the close; only the program's end stops it.
-                Ui.Field<Timer>(form, "fileTimer").Enabled = false;
+                Ui.Field<System.Timers.Timer>(form, "fileTimer").Enabled = false;
             });
         }
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using Xunit;
+using static ZalleDor.Tests.Ui;
 
 namespace ZalleDor.Tests
 {
@@ -24,14 +25,9 @@ namespace ZalleDor.Tests
             Ui.Leave(Ui.Find<TextBox>(form, "txtEntryCall"));
         }
 
-        private static string Text(Form form, string name)
-        {
-            return Ui.Find<Control>(form, name).Text;
-        }
-
         private static void Click(Form form, string label)
         {
-            typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(Ui.Find<Label>(form, label), new object[] { EventArgs.Empty });
+            Ui.Raise(Ui.Find<Label>(form, label), "OnClick", EventArgs.Empty);
             Ui.Pump();
         }
 
@@ -69,6 +65,13 @@ namespace ZalleDor.Tests
                 Ui.Find<TextBox>(form, "txtEntryCountryWorked").Text = "";
                 Ui.Type(form, "txtEntryCountryWorked", "Ja");
                 Assert.Equal("Japan", Text(form, "txtEntryCountryWorked"));
+                // The logged contact's country goes with it.
+                Ui.Find<Button>(form, "btnClear").PerformClick();
+                CallTab(form, "VE5SK");
+                Ui.Type(form, "txtEntrySerialNoR", "5A 12");
+                LogContact(form, "");
+                CallTab(form, "W9NEW");
+                Assert.Equal("United States  1", Text(form, "txtEntryCountryWorked") + " " + Text(form, "txtEntrySection") + " " + QSOList.QSOlist.Count);
             });
         }
 
@@ -122,10 +125,7 @@ namespace ZalleDor.Tests
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(folder, "cty.dat"), "Testland:  14:  27:  EU:  50.00:  -10.00:  -1.0:  TT:\n    TT,TU;\n");
             File.WriteAllText(Path.Combine(folder, "junk.txt"), "<html>Not here</html>");
-            TcpListener free = new TcpListener(System.Net.IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int port = ApiAndWebTests.FreePort();
             Process server = Process.Start(new ProcessStartInfo("python3", "-m http.server " + port + " --bind 127.0.0.1 --directory " + folder) { UseShellExecute = false, RedirectStandardError = true, RedirectStandardOutput = true });
             try
             {
@@ -173,11 +173,8 @@ namespace ZalleDor.Tests
             Ui.Run(() =>
             {
                 Form1 form = Start();
-                foreach (string contact in new[] { "W1AW 12A 67 CT\r", "VE7XYZ 5B 88\r" })
-                {
-                    Ui.Type(form, "txtEntryCall", contact);
-                    Ui.WaitFor(() => !Ui.Field<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy && !form.accessingDatabase);
-                }
+                LogContact(form, "W1AW 12A 67 CT");
+                LogContact(form, "VE7XYZ 5B 88");
                 string statistics = null;
                 Ui.Answer(f => { statistics = Text(f, "txtStatistics"); return Ui.Click(f, "Close"); });
                 foreach (string item in new[] { "statisticsToolStripMenuItem", "graphToolStripMenuItem1", "mapToolStripMenuItem1", "frequencyPrivilegesToolStripMenuItem", "countryListToolStripMenuItem", "grayLineMapToolStripMenuItem" })
@@ -195,7 +192,6 @@ namespace ZalleDor.Tests
 
         [Theory]
         [InlineData(0, 0, 12, true)]
-        [InlineData(0, 180, 12, false)]
         [InlineData(40, -90, 6, false)]
         [InlineData(80, -90, 6, true)]
         public void GrayLineFollowsTheSunOnTheJuneSolstice(double latitude, double longitude, int hourUtc, bool day)

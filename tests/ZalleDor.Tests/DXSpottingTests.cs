@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using static ZalleDor.Tests.Ui;
 
 namespace ZalleDor.Tests
 {
@@ -57,26 +58,20 @@ namespace ZalleDor.Tests
 
         private static void Raise(Control c, string method, object args)
         {
-            typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new[] { args });
+            Ui.Raise(c, method, args);
             Ui.Pump();
         }
 
         private static void Log(Form1 form, string frequency, string keys)
         {
             Ui.Find<TextBox>(form, "txtEntryFrequency").Text = frequency;
-            Ui.Type(form, "txtEntryCall", keys + "\r");
-            Ui.WaitFor(() => !Ui.Field<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy && !form.accessingDatabase);
+            LogContact(form, keys);
             Ui.Pump(200);
         }
 
         private static void Spot(Form1 form, string kHz, string call, string comment)
         {
             form.ListSpotLine("DX de K1TTT:  " + kHz + "  " + call + "  " + comment + "  2130Z");
-        }
-
-        private static string Text(Control parent, string name)
-        {
-            return Ui.Find<Control>(parent, name).Text;
         }
 
         private static string Entry(Form1 form, string fields)
@@ -107,7 +102,7 @@ namespace ZalleDor.Tests
                 Ui.Find<TextBox>(dx, "txtKeepAlive").Text = "2";
                 Ui.Click(dx, "Connect");
                 Assert.True(Ui.WaitFor(() => form.lvDXSpot.Items.Count > 0) && form.lvDXSpot.Visible);
-                Assert.Equal("W1AW|14.0250|CT, United States||SS 12 CT|W1|2130Z|NA", string.Join("|", form.lvDXSpot.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Take(8).Select(s => s.Text)));
+                Assert.Equal("W1AW|14.0250|SS 12 CT||CT, United States|W1|2130Z|NA", string.Join("|", form.lvDXSpot.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Take(8).Select(s => s.Text)));
                 Assert.Contains("Hello N0CALL", Text(dx, "txtClusterText"));
                 Ui.Find<TextBox>(dx, "txtCommand").Text = "DX 7035.5 K6XX SS 85 SV";
                 Ui.Click(dx, "Send");
@@ -149,7 +144,7 @@ namespace ZalleDor.Tests
                 form.lvDXSpot.Items[0].Selected = true;
                 Raise(form.lvDXSpot, "OnKeyPress", new KeyPressEventArgs('\r'));
                 Assert.Equal("K6XX 40 CW 7.03550", Entry(form, "Call Band Mode Frequency"));
-                Assert.Equal("40", Variables.currentBand);
+                Assert.Equal("40 K6XX: SS 85 SV on 7.0355!", Variables.currentBand + " " + Text(form, "lblDialogue"));
             });
         }
 

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Xunit;
+using static ZalleDor.Tests.Ui;
 
 namespace ZalleDor.Tests
 {
@@ -30,17 +31,6 @@ namespace ZalleDor.Tests
         private static string InFolder(string name)
         {
             return Path.Combine(MainWorker.userPathSettings, name);
-        }
-
-        private static void LogContact(Form1 form, string keys)
-        {
-            Ui.Type(form, "txtEntryCall", keys + "\r");
-            Ui.WaitFor(() => !Ui.Field<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy && !form.accessingDatabase);
-        }
-
-        private static string Text(Form form, string name)
-        {
-            return Ui.Find<Control>(form, name).Text;
         }
 
         [Fact]

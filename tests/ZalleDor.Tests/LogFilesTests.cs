@@ -1,20 +1,14 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using static ZalleDor.Tests.Ui;
 
 namespace ZalleDor.Tests
 {
     public class LogFilesTests
     {
-        private static void LogContact(Form1 form, string keys)
-        {
-            Ui.Type(form, "txtEntryCall", keys + "\r");
-            Ui.WaitFor(() => !Ui.Field<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy && !form.accessingDatabase);
-        }
-
         // Mono shows a file dialog as a modal form; the file name goes in its editable box.
         private static void AnswerFileDialog(string path, string button)
         {
@@ -34,11 +28,6 @@ namespace ZalleDor.Tests
             return QSOListTemp.QSOlistTemp.Select(r => string.Join("|", typeof(VariablesQSORecord).GetFields().Where(f => f.Name != "fldPrimaryKey").Select(f => f.GetValue(r)))).ToArray();
         }
 
-        private static void Raise(Control c, string method, object args)
-        {
-            typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new[] { args });
-        }
-
         [Fact]
         public void EditCancelsOrSavesAndTheSectionsFollow()
         {
@@ -49,7 +38,7 @@ namespace ZalleDor.Tests
                 string[] before = Contacts();
                 ListView list = Ui.Find<ListView>(form, "listView1");
                 list.Items[0].Selected = true;
-                Raise(list, "OnClick", EventArgs.Empty);
+                Ui.Raise(list, "OnClick", EventArgs.Empty);
                 Ui.Answer(f =>
                 {
                     Ui.Find<TextBox>(f, "fldCall").Text = "K9XX";
@@ -69,8 +58,8 @@ namespace ZalleDor.Tests
                     return Ui.Click(f, "Save");
                 });
                 list.Items[0].Selected = true;
-                Raise(list, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
-                Raise(list, "OnClick", EventArgs.Empty);
+                Ui.Raise(list, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
+                Ui.Raise(list, "OnClick", EventArgs.Empty);
                 Assert.Equal("CT", shown);
                 Assert.Equal("NH", list.Items[0].SubItems[Array.IndexOf(MainWorker.ListColumns, "fldSection")].Text);
                 Assert.Equal(Variables.MultiplierColorWorked, Ui.Find<Label>(form, "lblSecNH").ForeColor);
@@ -106,9 +95,9 @@ namespace ZalleDor.Tests
         }
 
         [Theory]
-        [InlineData("<call:4>w1aw <Freq:6>14.025 <QSO_DATE:8:d>20261107 <time_on:4>2102 <srx:2>12 <eor>", "W1AW", "20", "2026/11/07", "21:02")]
-        [InlineData("header\n<eoh>\n<TIME_ON:6>090500<CALL:4>K6XX<BAND:3>40M<QSO_DATE:10>2026-11-08<EOR>", "K6XX", "40", "2026/11/08", "09:05")]
-        public void ImportReadsAnyOrderCaseAndForm(string adif, string call, string band, string date, string time)
+        [InlineData("<call:4>w1aw <Freq:6>14.025 <QSO_DATE:8:d>20261107 <time_on:4>2102 <srx:2>12 <mode:2>cw <eor>", "W1AW", "20", "2026/11/07", "21:02", "CW")]
+        [InlineData("header\n<eoh>\n<TIME_ON:6>090500<CALL:4>K6XX<BAND:3>40M<QSO_DATE:10>2026-11-08<MODE:3>SSB<EOR>", "K6XX", "40", "2026/11/08", "09:05", "PH")]
+        public void ImportReadsAnyOrderCaseAndForm(string adif, string call, string band, string date, string time, string mode)
         {
             Ui.Run(() =>
             {
@@ -119,7 +108,7 @@ namespace ZalleDor.Tests
                 AnswerFileDialog(adi, "Open");
                 Ui.Menu(form, "mnuImportAdif");
                 VariablesQSORecord r = QSOList.QSOlist.Single();
-                Assert.Equal(new[] { call, band, date, time, "" }, new[] { r.fldCall, r.fldBand, r.fldDateStr, r.fldTimeOnStr, r.fldComments });
+                Assert.Equal(new[] { call, band, date, time, "", mode }, new[] { r.fldCall, r.fldBand, r.fldDateStr, r.fldTimeOnStr, r.fldComments, r.fldModeContest });
             });
         }
 
@@ -135,6 +124,7 @@ namespace ZalleDor.Tests
                 Ui.Answer(f =>
                 {
                     power = Ui.Find<ComboBox>(f, "CATEGORY-POWER").Text;
+                    Ui.Find<TextBox>(f, "NAME").Text = "Hiram";
                     Ui.Find<TextBox>(f, "txtFile").Text = path;
                     // Clicked once this answer returns, so the next answer can take its message.
                     f.BeginInvoke(new Action(() => Ui.Click(f, "Write")));
@@ -145,7 +135,7 @@ namespace ZalleDor.Tests
                 string[] lines = File.ReadAllLines(path);
                 Variables.userCall = Variables.userClass = Variables.userCheck = Variables.userSection = "";
                 VariablesQSORecord r = QSOList.QSOlist[0];
-                Assert.Equal("LOW", power);
+                Assert.Equal("LOW Hiram", power + " " + Variables.userName);
                 Assert.Equal("START-OF-LOG: 3.0", lines[0]);
                 Assert.Contains("CONTEST: ARRL-SS-CW", lines);
                 Assert.Contains("CLAIMED-SCORE: 2", lines);

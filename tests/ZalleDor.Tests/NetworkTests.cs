@@ -16,10 +16,7 @@ namespace ZalleDor.Tests
         // The body runs with the network settings on a free 127.0.0.1 port; after it every link stops.
         private static void WithNetwork(bool tcpLogging, bool client, Action<int> body)
         {
-            TcpListener free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            int port = ((IPEndPoint)free.LocalEndpoint).Port;
-            free.Stop();
+            int port = ApiAndWebTests.FreePort();
             NetworkLogging.TCPNetworkLogging = tcpLogging;
             NetworkLogging.TCPNetworkClient = client;
             NetworkBandAndChat.ServerName = "127.0.0.1";
@@ -204,6 +201,17 @@ namespace ZalleDor.Tests
                 Wait(() => got.Any(t => t.Contains("<TRANSACTION>LOG")));
                 run.Broadcast(Ntwk("LOG", NetworkLogging.CreateStringLog(new[] { w1aw, Qso("K2XX", "ENY", "SERVER", 2) })));
                 Wait(() => Listed(form, "K2XX") && MainWorker.CCounter == 2);
+
+                // Edit on a client: the loaded contact goes to the server.
+                Ui.Answer(f =>
+                {
+                    Ui.Find<TextBox>(f, "fldSection").Text = "NLI";
+                    return Ui.Click(f, "Save");
+                });
+                Ui.Find<ListView>(form, "listView1").Items[0].Selected = true;
+                CoreTests.Handler(form, "listView1_Click");
+                Ui.Find<Button>(form, "btnEdit").PerformClick();
+                Wait(() => got.Any(t => t.Contains("<TRANSACTION>EDIT") && Record(t).fldCall + Record(t).fldSection == "K2XXNLI"));
             });
         }
 

@@ -119,7 +119,7 @@ namespace ZalleDor.Tests
                 spots.Visible = true;
                 spots.Items.Add(new ListViewItem(new[] { "K1ABC", "K1ABC", "14.25000", "CQ SS" }));
                 spots.Items[0].Selected = true;
-                typeof(Control).GetMethod("OnClick", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(spots, new object[] { EventArgs.Empty });
+                Ui.Raise(spots, "OnClick", EventArgs.Empty);
                 // The next poll reads back what the radio was told: 14.25 MHz, upper sideband.
                 Assert.True(Ui.WaitFor(() => RigInterface.strFrequency == "14.25000"));
                 Assert.True(Ui.WaitFor(() => Variables.currentMode == "SSB"));

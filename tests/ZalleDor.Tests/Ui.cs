@@ -171,6 +171,17 @@ namespace ZalleDor.Tests
             return (T)parent.Controls.Find(name, true).FirstOrDefault();
         }
 
+        public static void LogContact(Form1 form, string keys)
+        {
+            Type(form, "txtEntryCall", keys + "\r");
+            WaitFor(() => !Field<System.ComponentModel.BackgroundWorker>(form, "backgroundWorker1").IsBusy && !form.accessingDatabase);
+        }
+
+        public static string Text(Control parent, string name)
+        {
+            return Find<Control>(parent, name).Text;
+        }
+
         public static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).GetValue(owner);
@@ -205,7 +216,7 @@ namespace ZalleDor.Tests
             return condition();
         }
 
-        private static void Raise(Control c, string method, object args)
+        public static void Raise(Control c, string method, object args)
         {
             typeof(Control).GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic).Invoke(c, new[] { args });
         }
