@@ -268,8 +268,7 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// Logs the entry boxes as Enter does. Only a contact that was taken sets LastEnteredCall; a
-        /// refused duplicate empties the boxes too.
+        /// Logs the entry boxes as Enter does; only a contact that was taken sets LastEnteredCall.
         /// </summary>
         private static string LogContact()
         {

@@ -38,7 +38,7 @@ namespace ZalleDor
             Controls.AddRange(new Control[] { save, cancel });
             AcceptButton = save;
             CancelButton = cancel;
-            // The contact as this station loaded it: a TCP network client has it only there.
+            // As loaded: a TCP network client has the contact only there.
             VariablesQSORecord loaded = QSOList.QSOlist.Find(r => r.fldPrimaryKey == primaryKey);
             save.Enabled = loaded != null;
             for (int i = 0; save.Enabled && i < Names.Length; i++)
@@ -63,21 +63,23 @@ namespace ZalleDor
                 MessageBox.Show("A contact needs a call.", Text, MessageBoxButtons.OK, MessageBoxIcon.Information);
                 return;
             }
-            if (!NetworkLogging.TCPNetworkLogging || !NetworkLogging.TCPNetworkClient)
-            using (SqliteConnection connection = AccessDatabaseManager.NewConnection(MainWorker.userPathFile))
-            using (SqliteCommand command = new SqliteCommand("update tblcontacts set " + string.Join(", ", Names.Select(n => n + " = @" + n)) + " where fldPrimaryKey = @key", connection))
-            {
-                command.Parameters.AddWithValue("@key", primaryKey);
-                foreach (string name in Names)
-                    command.Parameters.AddWithValue("@" + name, Field(name).GetValue(edited));
-                command.ExecuteNonQuery();
-            }
             // The loaded copy follows too: a TCP network station sends the edit on from it.
             VariablesQSORecord loaded = QSOList.QSOlist.Find(r => r.fldPrimaryKey == primaryKey);
             for (int i = 0; loaded != null && i < Names.Length; i++)
                 Field(Names[i]).SetValue(loaded, Field(Names[i]).GetValue(edited));
-            MainWorker.WriteEditDeleteFile(MainWorker.userPathFile, false);
-            Backup.needToBackup = true;
+            if (!NetworkLogging.TCPNetworkLogging || !NetworkLogging.TCPNetworkClient)
+            {
+                using (SqliteConnection connection = AccessDatabaseManager.NewConnection(MainWorker.userPathFile))
+                using (SqliteCommand command = new SqliteCommand("update tblcontacts set " + string.Join(", ", Names.Select(n => n + " = @" + n)) + " where fldPrimaryKey = @key", connection))
+                {
+                    command.Parameters.AddWithValue("@key", primaryKey);
+                    foreach (string name in Names)
+                        command.Parameters.AddWithValue("@" + name, Field(name).GetValue(edited));
+                    command.ExecuteNonQuery();
+                }
+                MainWorker.WriteEditDeleteFile(MainWorker.userPathFile, false);
+                Backup.needToBackup = true;
+            }
             DialogResult = DialogResult.OK;
         }
     }
