@@ -551,9 +551,10 @@ namespace ZalleDor
             System.Windows.Forms.Timer Tm(int i, bool en = false) => new System.Windows.Forms.Timer(components) { Interval = i, Enabled = en };
             tmrSecond = Tm(1000, true); tmrMinute = Tm(60000, true); tmrWinkeyStatus = Tm(50);
             tmrTCPCheckRequest = Tm(5000); tmrTest = Tm(1000); tmrOnStartAfterLoad = Tm(100); LooptimerDelay = Tm(1000);
-            // A worker thread switches the file timer too; it ticks on the form's thread.
+            // Switched from a worker thread too; ticks on the form's thread, none once off.
             fileTimer = new System.Timers.Timer(1000) { SynchronizingObject = this };
-            tmrSecond.Tick += tmrSecond_Tick; tmrMinute.Tick += tmrMinute_Tick; fileTimer.Elapsed += fileTimer_Tick;
+            fileTimer.Elapsed += (s, e) => { if (fileTimer.Enabled) fileTimer_Tick(s, e); };
+            tmrSecond.Tick += tmrSecond_Tick; tmrMinute.Tick += tmrMinute_Tick;
             tmrWinkeyStatus.Tick += tmrWinkeyStatus_Tick; tmrTCPCheckRequest.Tick += tmrTCPCheckRequest_Tick; tmrTest.Tick += tmrTest_Tick; tmrOnStartAfterLoad.Tick += tmrOnStartAfterLoad_Tick;
             backgroundWorker1 = new BackgroundWorker();
             backgroundWorker1.DoWork += backgroundWorker1_DoWork;
@@ -602,7 +603,7 @@ namespace ZalleDor
             C<Button>("btnSpotLast", 880, 325, 100, 26, "Spot Last");
             C<Button>("btnEdit", 990, 325, 120, 26, "Edit").Visible = false;
             C<Button>("btnDelete", 1120, 325, 120, 26, "Delete").Visible = false;
-            // The lists end at 956: the form's 1014 holds its title bar and frame too.
+            // Lists end at 956: the form's 1014 holds its title bar and frame.
             var dx = C<ListView>("lvDXSpot", 12, 700, 1230, 256, "", 10);
             dx.View = View.Details; dx.FullRowSelect = true; dx.HideSelection = false; dx.Visible = false;
             var lv = C<ListView>("listView1", 12, 358, 1230, 598, "", 10);

@@ -217,7 +217,7 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// Each saved font goes on the controls designed with the font it was taken from (see Form1_Load).
+        /// Each saved font goes on the controls designed with the font it was taken from.
         /// </summary>
         private void UpdateCustomizedColorsAndFonts()
         {
@@ -316,7 +316,7 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// Asks your call, precedence, section and check, the exchange you send; Cancel keeps each as it was.
+        /// Asks your call, precedence, section and check, the exchange you send.
         /// </summary>
         private void setupToolStripMenuItem_Click(object sender, EventArgs e)
         {

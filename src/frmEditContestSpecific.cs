@@ -38,7 +38,7 @@ namespace ZalleDor
             Controls.AddRange(new Control[] { save, cancel });
             AcceptButton = save;
             CancelButton = cancel;
-            // As loaded: a TCP network client has the contact only there.
+            // A TCP network client has the contact only as loaded.
             VariablesQSORecord loaded = QSOList.QSOlist.Find(r => r.fldPrimaryKey == primaryKey);
             save.Enabled = loaded != null;
             for (int i = 0; save.Enabled && i < Names.Length; i++)

@@ -202,7 +202,7 @@ namespace ZalleDor.Tests
                 run.Broadcast(Ntwk("LOG", NetworkLogging.CreateStringLog(new[] { w1aw, Qso("K2XX", "ENY", "SERVER", 2) })));
                 Wait(() => Listed(form, "K2XX") && MainWorker.CCounter == 2);
 
-                // Edit on a client: the loaded contact goes to the server.
+                // An edit on a client goes to the server.
                 Ui.Answer(f =>
                 {
                     Ui.Find<TextBox>(f, "fldSection").Text = "NLI";

@@ -75,6 +75,7 @@ namespace ZalleDor.Tests
                 Directory.CreateDirectory(folder);
                 MainWorker.userPathSettings = MainWorker.userPathShared = folder;
                 MainWorker.userPathFile = folder + "/LogData.mdb";
+                QSOList.QSOlist.Clear();
                 System.Windows.Forms.Timer answerer = new System.Windows.Forms.Timer { Interval = 50 };
                 answerer.Tick += (s, e) => AnswerDialog();
                 answerer.Start();
