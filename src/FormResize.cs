@@ -14,9 +14,16 @@ namespace ZalleDor
 
         private static void ScaleChildren(Form form, float x, float y)
         {
+            // The fonts follow the boxes; a control with no font of its own follows the form's.
+            float f = Math.Min(x, y);
             form.SuspendLayout();
             foreach (Control c in form.Controls)
+            {
                 c.Scale(new SizeF(x, y));
+                if (c.Font != form.Font)
+                    c.Font = new Font(c.Font.FontFamily, c.Font.Size * f, c.Font.Style);
+            }
+            form.Font = new Font(form.Font.FontFamily, form.Font.Size * f, form.Font.Style);
             form.ResumeLayout();
         }
 

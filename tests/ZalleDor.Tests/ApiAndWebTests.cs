@@ -36,7 +36,7 @@ namespace ZalleDor.Tests
             {
                 p.StandardOutput.ReadLine(); // said once it listens
                 N3FJPAPIClient.CloseClient();
-                try { Ui.Run(() => body(port)); }
+                try { Run(() => body(port)); }
                 finally
                 {
                     p.Kill();
@@ -49,24 +49,24 @@ namespace ZalleDor.Tests
         private static string Next(StreamReader r)
         {
             Task<string> line = r.ReadLineAsync();
-            Assert.True(Ui.WaitFor(() => line.IsCompleted), "no line from the API server");
+            Assert.True(WaitFor(() => line.IsCompleted), "no line from the API server");
             return line.Result;
         }
 
         // Starts the log, turns its API server on through the settings form and connects to it.
         private static void WithApi(Action<Form1, Func<string, string>, StreamReader> body)
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 int port = FreePort();
-                Ui.Answer(f =>
+                Answer(f =>
                 {
-                    Ui.Find<CheckBox>(f, "chkServerEnabled").Checked = true;
-                    Ui.Find<NumericUpDown>(f, "numPort").Value = port;
-                    return Ui.Click(f, "OK");
+                    Find<CheckBox>(f, "chkServerEnabled").Checked = true;
+                    Find<NumericUpDown>(f, "numPort").Value = port;
+                    return Click(f, "OK");
                 });
-                Ui.Menu(form, "applicationProgramInterfaceAPIToolStripMenuItem");
+                Menu(form, "applicationProgramInterfaceAPIToolStripMenuItem");
                 TcpClient client = new TcpClient("127.0.0.1", port);
                 StreamReader r = new StreamReader(client.GetStream());
                 StreamWriter w = new StreamWriter(client.GetStream()) { AutoFlush = true, NewLine = "\n" };
@@ -112,7 +112,7 @@ namespace ZalleDor.Tests
                 RigInterface.strFrequency = "";
                 Assert.Equal("OK", ask("FREQ 7.030"));
                 // A change made in the window is pushed as it happens.
-                Ui.Find<TextBox>(form, "txtEntryCall").Text = "K5ZD";
+                Find<TextBox>(form, "txtEntryCall").Text = "K5ZD";
                 while (Next(r) != "CHANGED txtEntryCall K5ZD")
                 {
                 }
@@ -142,45 +142,45 @@ namespace ZalleDor.Tests
             {
                 N3FJPAPIClient.Port = port;
                 N3FJPAPIClient.CheckEntityOnCallTab = true;
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 LogContact(form, "W1AW 12A 67 CT");
                 LogContact(form, "K5ZD 13A 70 STX");
-                Ui.AnswerButton("OK");
-                Ui.Menu(form, "transferViaAPIToolStripMenuItem");
+                AnswerButton("OK");
+                Menu(form, "transferViaAPIToolStripMenuItem");
                 Assert.Equal(3, File.ReadAllLines(file).Length);
 
-                Ui.Find<TextBox>(form, "txtEntryCountryWorked").Text = "Canada";
+                Find<TextBox>(form, "txtEntryCountryWorked").Text = "Canada";
                 Ui.Type(form, "txtEntryCall", "VE3ZZ ");
-                Assert.True(Ui.WaitFor(() => Ui.Find<Label>(form, "lblDialogue").Text.Contains("Canada is worked before in the other log (contacts: 1)")));
+                Assert.True(WaitFor(() => Find<Label>(form, "lblDialogue").Text.Contains("Canada is worked before in the other log (contacts: 1)")));
             }, file);
         }
 
         [Fact]
         public void ApiClientSaysOnceAndQuicklyWhenTheOtherProgramIsNotRunning()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 N3FJPAPIClient.Port = FreePort();
                 N3FJPAPIClient.CheckEntityOnCallTab = true;
                 N3FJPAPIClient.CloseClient();
-                Form1 form = Ui.StartForm();
-                Label dialogue = Ui.Find<Label>(form, "lblDialogue");
+                Form1 form = StartForm();
+                Label dialogue = Find<Label>(form, "lblDialogue");
                 Stopwatch watch = Stopwatch.StartNew();
                 List<string> said = new List<string>();
                 for (int i = 0; i < 2; i++, dialogue.Text = "")
                 {
                     N3FJPAPIClient.CheckMasterFileForEntity("Canada", dialogue, "COUNTRYWORKED");
-                    Ui.Pump();
+                    Pump();
                     said.Add(dialogue.Text);
                 }
                 N3FJPAPIClient.CheckEntityOnCallTab = false;
                 LogContact(form, "W1AW 12A 67 CT");
-                Ui.Answer(f =>
+                Answer(f =>
                 {
                     said.Add((string)f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(f));
-                    return Ui.Click(f, "OK");
+                    return Click(f, "OK");
                 });
-                Ui.Menu(form, "transferViaAPIToolStripMenuItem");
+                Menu(form, "transferViaAPIToolStripMenuItem");
                 Assert.Contains("not answering", said[0]);
                 Assert.Equal("", said[1]);
                 Assert.Contains("not answering", said[2]);
@@ -194,26 +194,26 @@ namespace ZalleDor.Tests
             string uploads = Path.GetTempFileName();
             WithStub("web.py", port =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 LogContact(form, "W1AW 12A 67 CT");
-                Ui.Answer(f =>
+                Answer(f =>
                 {
-                    Ui.Find<CheckBox>(f, "chkEnabled").Checked = true;
-                    Ui.Find<TextBox>(f, "txtUrl").Text = "http://127.0.0.1:" + port + "/upload";
-                    Ui.Find<TextBox>(f, "txtStation").Text = "K1ABC";
-                    Ui.Find<NumericUpDown>(f, "numInterval").Value = 1;
-                    return Ui.Click(f, "OK");
+                    Find<CheckBox>(f, "chkEnabled").Checked = true;
+                    Find<TextBox>(f, "txtUrl").Text = "http://127.0.0.1:" + port + "/upload";
+                    Find<TextBox>(f, "txtStation").Text = "K1ABC";
+                    Find<NumericUpDown>(f, "numInterval").Value = 1;
+                    return Click(f, "OK");
                 });
-                Ui.Menu(form, "webUploadContestStatusToolStripMenuItem");
+                Menu(form, "webUploadContestStatusToolStripMenuItem");
                 typeof(Form1).GetMethod("tmrMinute_Tick", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { null, EventArgs.Empty });
-                Assert.True(Ui.WaitFor(() => WebContestStatusUploader.LastResult.Contains("OK")));
+                Assert.True(WaitFor(() => WebContestStatusUploader.LastResult.Contains("OK")));
                 Assert.Contains("\"station\": \"K1ABC\", \"contest\": \"ARRL-SS-", File.ReadAllText(uploads));
 
                 string shown = "";
                 DateTime until = DateTime.Now.AddSeconds(10);
-                Ui.Answer(f => Ui.Click(f, "Upload now"));
-                Ui.Answer(f => ((shown = Ui.Find<Label>(f, "lblLastResult").Text).Contains("OK") || DateTime.Now > until) && Ui.Click(f, "OK"));
-                Ui.Menu(form, "otherOnlineScoreSitesToolStripMenuItem");
+                Answer(f => Click(f, "Upload now"));
+                Answer(f => ((shown = Find<Label>(f, "lblLastResult").Text).Contains("OK") || DateTime.Now > until) && Click(f, "OK"));
+                Menu(form, "otherOnlineScoreSitesToolStripMenuItem");
                 Assert.Contains("OK: 200", shown);
                 Assert.Equal(2, File.ReadAllLines(uploads).Length);
             }, Path.GetTempFileName(), uploads);
@@ -225,7 +225,7 @@ namespace ZalleDor.Tests
         [InlineData(true, 1, "11")]
         public void WebUploadKeepsToItsIntervalAndOnlyWhileOn(bool enabled, int minutes, string uploads)
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 WebContestStatusUploader.Enabled = enabled;
                 WebContestStatusUploader.IntervalMinutes = minutes;
@@ -237,7 +237,7 @@ namespace ZalleDor.Tests
                     WebContestStatusUploader.LastResult = "";
                     WebContestStatusUploader.MinuteTick();
                     // Each upload tells its result, here that nothing listens at the address.
-                    made += Ui.WaitFor(() => WebContestStatusUploader.LastResult.Contains("Failed"), expected == '1' ? 5000 : 200) ? "1" : "0";
+                    made += WaitFor(() => WebContestStatusUploader.LastResult.Contains("Failed"), expected == '1' ? 5000 : 200) ? "1" : "0";
                 }
                 WebContestStatusUploader.Enabled = false;
                 Assert.Equal(uploads, made);

@@ -12,47 +12,49 @@ namespace ZalleDor.Tests
         public static void Handler(Form1 form, string name, object e = null)
         {
             typeof(Form1).GetMethod(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance).Invoke(form, new object[] { null, e ?? System.EventArgs.Empty });
-            Ui.Pump();
+            Pump();
         }
 
         private static string Dialogue(Form1 form)
         {
-            return Ui.Find<Label>(form, "lblDialogue").Text;
+            return Find<Label>(form, "lblDialogue").Text;
         }
 
         [Fact]
         public void StartCreatesTheLogAndCloseKeepsSettingsColumnsAndPlace()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 Assert.True(File.Exists(MainWorker.userPathFile));
-                Assert.Equal(85, Ui.All(form).Count(c => c is Label && c.Name.StartsWith("lblSec")));
-                Assert.Equal("85", Ui.Find<Label>(form, "lblQSO3").Text);
-                Assert.True(Ui.WaitFor(() => Dialogue(form) == ""));
-                ListView list = Ui.Find<ListView>(form, "listView1");
+                Assert.Equal(85, All(form).Count(c => c is Label && c.Name.StartsWith("lblSec")));
+                Assert.Equal("85", Find<Label>(form, "lblQSO3").Text);
+                Assert.True(WaitFor(() => Dialogue(form) == ""));
+                ListView list = Find<ListView>(form, "listView1");
                 Assert.True(System.Math.Max(list.Bottom, form.lvDXSpot.Bottom) <= form.ClientSize.Height);
                 list.Columns[4].Width = 222;
                 list.Columns[4].DisplayIndex = 0;
                 Handler(form, "listView1_ColumnReordered", new ColumnReorderedEventArgs(4, 0, list.Columns[4]));
                 form.Location = new System.Drawing.Point(40, 30);
-                Ui.Menu(form, "allowDuplicatesToolStripMenuItem");
+                Menu(form, "allowDuplicatesToolStripMenuItem");
+                System.Func<Form1, double[]> fonts = f => new[] { "lblBand", "capClass", "txtEntryCall" }.Select(n => System.Math.Round(Find<Control>(f, n).Font.Size, 3)).ToArray();
+                double[] first = fonts(form);
                 form.Close();
-                Ui.Pump();
+                Pump();
 
                 MainWorker.AllowDuplicates = false;
                 MainWorker.LoadSettings();
                 Assert.True(MainWorker.AllowDuplicates);
-                form = Ui.StartForm();
-                list = Ui.Find<ListView>(form, "listView1");
+                form = StartForm();
+                list = Find<ListView>(form, "listView1");
                 Assert.Equal(0, list.Columns[4].DisplayIndex);
-                Assert.True(Ui.Field<ToolStripMenuItem>(form, "allowDuplicatesToolStripMenuItem").Checked);
+                Assert.True(Field<ToolStripMenuItem>(form, "allowDuplicatesToolStripMenuItem").Checked);
                 Assert.Equal(new System.Drawing.Point(40, 30), form.Location);
-                Assert.Equal(new[] { 18f, 8f, 14f }, new[] { "lblBand", "capClass", "txtEntryCall" }.Select(n => Ui.Find<Control>(form, n).Font.Size));
-                Ui.Menu(form, "allowDuplicatesToolStripMenuItem");
-                Ui.AnswerButton("Yes");
-                Ui.AnswerButton("OK");
-                Ui.Menu(form, "orderToolStripMenuItem");
+                Assert.Equal(first, fonts(form));
+                Menu(form, "allowDuplicatesToolStripMenuItem");
+                AnswerButton("Yes");
+                AnswerButton("OK");
+                Menu(form, "orderToolStripMenuItem");
                 Assert.False(File.Exists(MainWorker.userPathSettings + "/MainListColumnOrder.xml"));
             });
         }
@@ -60,18 +62,29 @@ namespace ZalleDor.Tests
         [Fact]
         public void LogAContactStoresListsAndScoresIt()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 LogContact(form, "W1AW 12A 67 CT");
                 LogContact(form, "K6XX 3B 88 SCV");
                 Assert.Equal(2, MainWorker.CheckQSOCount(MainWorker.userPathFile));
-                ListView list = Ui.Find<ListView>(form, "listView1");
+                ListView list = Find<ListView>(form, "listView1");
                 Assert.Equal("K6XX", list.Items[0].SubItems[4].Text);
-                Assert.Equal(new[] { "2", "2", "83", "8", "3" }, new[] { "lblQSO1", "lblQSO2", "lblQSO3", "lblQSOPoints", "lblSerialNext" }.Select(n => Ui.Find<Label>(form, n).Text));
-                Assert.Equal("6", Ui.Find<Label>(form, "lblQSO20").Text);
-                Assert.Equal(Variables.MultiplierColorWorked, Ui.Find<Label>(form, "lblSecCT").ForeColor);
-                Assert.Equal(Variables.MultiplierColorRemaining, Ui.Find<Label>(form, "lblSecEMA").ForeColor);
+                Assert.Equal(new[] { "2", "2", "83", "8", "3" }, new[] { "lblQSO1", "lblQSO2", "lblQSO3", "lblQSOPoints", "lblSerialNext" }.Select(n => Find<Label>(form, n).Text));
+                Assert.Equal("6", Find<Label>(form, "lblQSO20").Text);
+                Assert.Equal(Variables.MultiplierColorWorked, Find<Label>(form, "lblSecCT").ForeColor);
+                Assert.Equal(Variables.MultiplierColorRemaining, Find<Label>(form, "lblSecEMA").ForeColor);
+            });
+        }
+
+        [Fact]
+        public void AtASmallerFormSizeEachLabelsFontFitsItsBox()
+        {
+            Run(() =>
+            {
+                Variables.userFormSize = 0.7;
+                Form1 form = StartForm();
+                Assert.All(All(form).OfType<Label>().Where(l => l.Text != ""), l => Assert.True(l.Font.Height <= l.Height, l.Name));
             });
         }
 
@@ -83,9 +96,9 @@ namespace ZalleDor.Tests
         [InlineData("W1A#W 12A 67 CT\r", "not a valid call")]
         public void EachMissingOrWrongFieldSaysWhy(string keys, string message)
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 Ui.Type(form, "txtEntryCall", keys);
                 Assert.Contains(message, Dialogue(form));
                 Assert.Empty(QSOList.QSOlist);
@@ -95,17 +108,17 @@ namespace ZalleDor.Tests
         [Fact]
         public void ADuplicateIsRefusedUnlessDuplicatesAreAllowed()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 LogContact(form, "W1AW 12A 67 CT");
                 Ui.Type(form, "txtEntryCall", "W1AW ");
                 Assert.Contains("duplicate", Dialogue(form));
-                Assert.Equal("", Ui.Find<TextBox>(form, "txtEntryCall").Text);
+                Assert.Equal("", Find<TextBox>(form, "txtEntryCall").Text);
                 Assert.Single(QSOList.QSOlist);
-                Ui.Menu(form, "allowDuplicatesToolStripMenuItem");
+                Menu(form, "allowDuplicatesToolStripMenuItem");
                 LogContact(form, "W1AW 13A 67 CT");
-                Ui.Menu(form, "allowDuplicatesToolStripMenuItem");
+                Menu(form, "allowDuplicatesToolStripMenuItem");
                 Assert.Equal(2, QSOList.QSOlist.Count);
             });
         }
@@ -117,12 +130,12 @@ namespace ZalleDor.Tests
         [InlineData("AA", "number before the letter")]
         public void LeavingTheClassBoxChecksIt(string value, string message)
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
-                TextBox box = Ui.Find<TextBox>(form, "txtEntryClass");
+                Form1 form = StartForm();
+                TextBox box = Find<TextBox>(form, "txtEntryClass");
                 box.Text = value;
-                Ui.Leave(box);
+                Leave(box);
                 Assert.Contains(message, Dialogue(form));
             });
         }
@@ -130,76 +143,76 @@ namespace ZalleDor.Tests
         [Fact]
         public void PostContestModeTakesTheTypedDateAndTime()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
-                Ui.Menu(form, "postContestModeToolStripMenuItem");
-                Assert.True(Ui.Find<TextBox>(form, "txtEntryDate").Visible);
-                Ui.Find<TextBox>(form, "txtEntryDate").Text = "2026/11/07";
-                Ui.Find<TextBox>(form, "txtEntryTimeOn").Text = "99:99";
-                Ui.AnswerButton("OK");
+                Form1 form = StartForm();
+                Menu(form, "postContestModeToolStripMenuItem");
+                Assert.True(Find<TextBox>(form, "txtEntryDate").Visible);
+                Find<TextBox>(form, "txtEntryDate").Text = "2026/11/07";
+                Find<TextBox>(form, "txtEntryTimeOn").Text = "99:99";
+                AnswerButton("OK");
                 LogContact(form, "W1AW 12A 67 CT");
                 Assert.Empty(QSOList.QSOlist);
-                Ui.Find<Button>(form, "btnClear").PerformClick();
-                Ui.Find<TextBox>(form, "txtEntryDate").Text = "2026/11/07";
-                Ui.Find<TextBox>(form, "txtEntryTimeOn").Text = "2130";
+                Find<Button>(form, "btnClear").PerformClick();
+                Find<TextBox>(form, "txtEntryDate").Text = "2026/11/07";
+                Find<TextBox>(form, "txtEntryTimeOn").Text = "2130";
                 LogContact(form, "W1AW 12A 67 CT");
                 Assert.Equal("2026/11/07 21:30", QSOList.QSOlist[0].fldDateStr + " " + QSOList.QSOlist[0].fldTimeOnStr);
-                Ui.Menu(form, "postContestModeToolStripMenuItem");
+                Menu(form, "postContestModeToolStripMenuItem");
             });
         }
 
         [Fact]
         public void FastEntryJumpsBetweenFields()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 Ui.Type(form, "txtEntryCall", "w1aw12a67ct");
-                Assert.Equal(new[] { "W1AW", "12", "A", "67", "CT" }, new[] { "txtEntryCall", "txtEntrySerialNoR", "txtEntryPrecedence", "txtEntryCheck", "txtEntrySection" }.Select(n => Ui.Find<TextBox>(form, n).Text));
-                Ui.Find<Button>(form, "btnClear").PerformClick();
-                Assert.Equal("", Ui.Find<TextBox>(form, "txtEntryCall").Text + Ui.Find<TextBox>(form, "txtEntrySection").Text);
+                Assert.Equal(new[] { "W1AW", "12", "A", "67", "CT" }, new[] { "txtEntryCall", "txtEntrySerialNoR", "txtEntryPrecedence", "txtEntryCheck", "txtEntrySection" }.Select(n => Find<TextBox>(form, n).Text));
+                Find<Button>(form, "btnClear").PerformClick();
+                Assert.Equal("", Find<TextBox>(form, "txtEntryCall").Text + Find<TextBox>(form, "txtEntrySection").Text);
             });
         }
 
         [Fact]
         public void CallTabFillsTheExchangeFromAnEarlierContactAndListsIt()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
-                Ui.Menu(form, "allowDuplicatesToolStripMenuItem");
+                Form1 form = StartForm();
+                Menu(form, "allowDuplicatesToolStripMenuItem");
                 LogContact(form, "W1AW 12A 67 CT");
-                Ui.Menu(form, "listPreviousContactsToolStripMenuItem");
-                Ui.Menu(form, "fillFieldsWhenTabbingFromCallToolStripMenuItem");
-                Ui.Find<TextBox>(form, "txtEntryCall").Text = "W1AW";
-                Ui.Find<TextBox>(form, "txtEntrySerialNoR").Focus();
-                Ui.Leave(Ui.Find<TextBox>(form, "txtEntryCall"));
-                Assert.Equal(new[] { "CT", "A", "67", "20", "599" }, new[] { "txtEntrySection", "txtEntryPrecedence", "txtEntryCheck", "txtEntryBand", "txtEntryRSTR" }.Select(n => Ui.Find<TextBox>(form, n).Text));
+                Menu(form, "listPreviousContactsToolStripMenuItem");
+                Menu(form, "fillFieldsWhenTabbingFromCallToolStripMenuItem");
+                Find<TextBox>(form, "txtEntryCall").Text = "W1AW";
+                Find<TextBox>(form, "txtEntrySerialNoR").Focus();
+                Leave(Find<TextBox>(form, "txtEntryCall"));
+                Assert.Equal(new[] { "CT", "A", "67", "20", "599" }, new[] { "txtEntrySection", "txtEntryPrecedence", "txtEntryCheck", "txtEntryBand", "txtEntryRSTR" }.Select(n => Find<TextBox>(form, n).Text));
                 Assert.Contains("duplicate", Dialogue(form));
-                Assert.Equal(System.Drawing.Color.Red, Ui.Find<Label>(form, "lblDialogue").BackColor);
-                Assert.Single(Ui.Find<ListView>(form, "listView1").Items);
-                Ui.Menu(form, "allowDuplicatesToolStripMenuItem");
-                Ui.Menu(form, "listPreviousContactsToolStripMenuItem");
-                Ui.Menu(form, "fillFieldsWhenTabbingFromCallToolStripMenuItem");
+                Assert.Equal(System.Drawing.Color.Red, Find<Label>(form, "lblDialogue").BackColor);
+                Assert.Single(Find<ListView>(form, "listView1").Items);
+                Menu(form, "allowDuplicatesToolStripMenuItem");
+                Menu(form, "listPreviousContactsToolStripMenuItem");
+                Menu(form, "fillFieldsWhenTabbingFromCallToolStripMenuItem");
             });
         }
 
         [Fact]
         public void DeleteRemovesTheRecordsAndResequences()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 LogContact(form, "W1AW 12A 67 CT");
                 LogContact(form, "K6XX 3B 88 SCV");
                 LogContact(form, "N5KO 7U 70 STX");
-                ListView list = Ui.Find<ListView>(form, "listView1");
+                ListView list = Find<ListView>(form, "listView1");
                 list.Items[1].Selected = true;
                 Handler(form, "listView1_Click");
-                Ui.AnswerButton("Yes");
-                Ui.AnswerButton("Yes");
-                Ui.Find<Button>(form, "btnDelete").PerformClick();
+                AnswerButton("Yes");
+                AnswerButton("Yes");
+                Find<Button>(form, "btnDelete").PerformClick();
                 Assert.Equal(new[] { "W1AW 1", "N5KO 2" }, QSOList.QSOlist.Select(r => r.fldCall + " " + r.fldPrimaryKey));
                 Assert.Equal(2, MainWorker.CheckQSOCount(MainWorker.userPathFile));
                 LogContact(form, "K1ZZ 8A 90 ME");
@@ -210,32 +223,32 @@ namespace ZalleDor.Tests
         [Fact]
         public void RecentContactsListSortsFiltersAndCopies()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 for (int i = 1; i <= 22; i++)
                     LogContact(form, "W" + (i % 10) + "A" + (char)('A' + i) + " " + i + "A 67 CT");
-                ListView list = Ui.Find<ListView>(form, "listView1");
+                ListView list = Find<ListView>(form, "listView1");
                 Assert.Equal(20, list.Items.Count);
-                Ui.Find<RadioButton>(form, "radioButtonAl").Checked = true;
+                Find<RadioButton>(form, "radioButtonAl").Checked = true;
                 Assert.Equal(22, list.Items.Count);
                 Handler(form, "listView1_ColumnClick", new ColumnClickEventArgs(0));
                 Assert.Equal(new[] { "1", "2", "3" }, list.Items.Cast<ListViewItem>().Take(3).Select(i => i.Text));
                 Handler(form, "listView1_ColumnClick", new ColumnClickEventArgs(0));
                 Assert.Equal("22", list.Items[0].Text);
                 Variables.currentBand = "40";
-                Ui.Find<CheckBox>(form, "checkBox1").Checked = true;
+                Find<CheckBox>(form, "checkBox1").Checked = true;
                 Assert.Empty(list.Items);
-                Ui.Find<CheckBox>(form, "checkBox1").Checked = false;
+                Find<CheckBox>(form, "checkBox1").Checked = false;
                 Variables.currentBand = "20";
-                Ui.Find<RadioButton>(form, "radioButtonLast20").Checked = true;
+                Find<RadioButton>(form, "radioButtonLast20").Checked = true;
                 MainWorker.listAll = false;
                 Handler(form, "lblQSO3_Click");
                 Assert.StartsWith("I need: AB AK AL", Clipboard.GetText());
                 Handler(form, "lblRecentContacts_Click");
                 Assert.StartsWith("W2AW 22 A 67 CT", Clipboard.GetText());
-                Ui.AnswerButton("OK");
-                Ui.Menu(form, "copyListedItemsToClipboardToolStripMenuItem");
+                AnswerButton("OK");
+                Menu(form, "copyListedItemsToClipboardToolStripMenuItem");
                 Assert.StartsWith("Rec\t# S\t# R\tPrec\tCall", Clipboard.GetText());
                 Assert.Contains("\tW2AW\t", Clipboard.GetText());
             });
@@ -244,15 +257,15 @@ namespace ZalleDor.Tests
         [Fact]
         public void TheFileTimerLoadsWhatAnotherStationLogged()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 LogContact(form, "W1AW 12A 67 CT");
                 VariablesQSORecord other = new VariablesQSORecord { fldCall = "K6XX", fldSection = "SCV", fldMode = "CW", fldBand = "20" };
                 MainWorker.AddRecord(other, 0);
                 form.fileTimer_Tick(null, null);
                 Assert.Equal(new[] { "W1AW", "K6XX" }, QSOList.QSOlist.Select(r => r.fldCall));
-                Assert.Equal("K6XX", Ui.Find<ListView>(form, "listView1").Items[0].SubItems[4].Text);
+                Assert.Equal("K6XX", Find<ListView>(form, "listView1").Items[0].SubItems[4].Text);
 
                 AccessDatabaseManager.SendSQLCommandResetCounter(MainWorker.userPathFile, "delete from tblcontacts where fldCall = 'W1AW'");
                 System.Threading.Thread.Sleep(1100);
@@ -265,15 +278,15 @@ namespace ZalleDor.Tests
         [Fact]
         public void NewContestOnTheCurrentFileNeedsYes()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 LogContact(form, "W1AW 12A 67 CT");
-                Ui.AnswerInput("no");
-                Ui.Menu(form, "mnuStartANewContestUsingTheCurrentDatabaseToolStripMenuItem");
+                AnswerInput("no");
+                Menu(form, "mnuStartANewContestUsingTheCurrentDatabaseToolStripMenuItem");
                 Assert.Single(QSOList.QSOlist);
-                Ui.AnswerInput("yes");
-                Ui.Menu(form, "mnuStartANewContestUsingTheCurrentDatabaseToolStripMenuItem");
+                AnswerInput("yes");
+                Menu(form, "mnuStartANewContestUsingTheCurrentDatabaseToolStripMenuItem");
                 Assert.Empty(QSOList.QSOlist);
                 Assert.Equal(0, MainWorker.CheckQSOCount(MainWorker.userPathFile));
             });
@@ -282,34 +295,34 @@ namespace ZalleDor.Tests
         // Answers the program's Open or Save file dialog with the path.
         public static void AnswerFile(string path)
         {
-            Ui.Answer(f =>
+            Answer(f =>
             {
-                ComboBox name = Ui.All(f).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox));
+                ComboBox name = All(f).OfType<ComboBox>().FirstOrDefault(c => c.DropDownStyle == ComboBoxStyle.DropDown && c.GetType() == typeof(ComboBox));
                 if (name == null)
                     return false;
                 name.Text = path;
-                return Ui.Click(f, "Save") || Ui.Click(f, "Open");
+                return Click(f, "Save") || Click(f, "Open");
             });
         }
 
         [Fact]
         public void NewOpenAndArchiveMoveTheLogToTheChosenFile()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 string first = MainWorker.userPathFile;
                 LogContact(form, "W1AW 12A 67 CT");
                 AnswerFile(MainWorker.userPathSettings + "/Second.mdb");
-                Ui.Menu(form, "mnuStartANewContestWithANewDatabaseFileToolStripMenuItem");
+                Menu(form, "mnuStartANewContestWithANewDatabaseFileToolStripMenuItem");
                 Assert.EndsWith("Second.mdb", MainWorker.userPathFile);
                 Assert.Empty(QSOList.QSOlist);
                 AnswerFile(first);
-                Ui.Menu(form, "openToolStripMenuItem");
+                Menu(form, "openToolStripMenuItem");
                 Assert.Equal(first, MainWorker.userPathFile);
                 Assert.Single(QSOList.QSOlist);
                 AnswerFile(MainWorker.userPathSettings + "/Copy.mdb");
-                Ui.Menu(form, "archiveLogToolStripMenuItem");
+                Menu(form, "archiveLogToolStripMenuItem");
                 Assert.EndsWith("Copy.mdb", MainWorker.userPathFile);
                 Assert.Equal(1, MainWorker.CheckQSOCount(MainWorker.userPathFile));
                 Assert.Equal(1, MainWorker.CheckQSOCount(first));
@@ -319,14 +332,14 @@ namespace ZalleDor.Tests
         [Fact]
         public void SortLogOnDateRewritesTheLogInTimeOrder()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 MainWorker.AddRecord(new VariablesQSORecord { fldCall = "LATE", fldDateStr = "2026/11/08", fldTimeOnStr = "01:00", fldMode = "CW" }, 0);
                 MainWorker.AddRecord(new VariablesQSORecord { fldCall = "EARLY", fldDateStr = "2026/11/07", fldTimeOnStr = "21:00", fldMode = "CW" }, 0);
                 MainWorker.OpenLogFile(MainWorker.userPathFile);
-                Ui.AnswerButton("OK");
-                Ui.Menu(form, "sortLogOnDateToolStripMenuItem");
+                AnswerButton("OK");
+                Menu(form, "sortLogOnDateToolStripMenuItem");
                 Assert.Equal(new[] { "EARLY 1", "LATE 2" }, QSOList.QSOlist.Select(r => r.fldCall + " " + r.fldPrimaryKey));
             });
         }
@@ -334,72 +347,72 @@ namespace ZalleDor.Tests
         [Fact]
         public void SettingsMenusChangeAndSaveTheirSetting()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
-                Ui.Menu(form, "mnuModePH");
-                Assert.Equal("PH", Ui.Find<Label>(form, "lblMode").Text);
-                Ui.Field<ToolStripMenuItem>(form, "mnuBand40").PerformClick();
-                Assert.Equal("40", Ui.Find<Label>(form, "lblBand").Text);
-                Assert.True(Ui.Field<ToolStripMenuItem>(form, "mnuBand40").Checked);
-                Ui.AnswerInput("55");
-                Ui.Menu(form, "phoneToolStripMenuItem");
+                Form1 form = StartForm();
+                Menu(form, "mnuModePH");
+                Assert.Equal("PH", Find<Label>(form, "lblMode").Text);
+                Field<ToolStripMenuItem>(form, "mnuBand40").PerformClick();
+                Assert.Equal("40", Find<Label>(form, "lblBand").Text);
+                Assert.True(Field<ToolStripMenuItem>(form, "mnuBand40").Checked);
+                AnswerInput("55");
+                Menu(form, "phoneToolStripMenuItem");
                 foreach (string answer in new[] { "w9xyz", "a", "wi", "71" })
-                    Ui.AnswerInput(answer);
-                Ui.Menu(form, "setupToolStripMenuItem");
+                    AnswerInput(answer);
+                Menu(form, "setupToolStripMenuItem");
                 for (int i = 0; i < 4; i++)
-                    Ui.AnswerButton("Cancel");
+                    AnswerButton("Cancel");
                 Variables.userPasswordStatus = "3.3";
-                Ui.Menu(form, "setupToolStripMenuItem");
-                Assert.Equal("W9XYZ A 71 WI", string.Join(" ", new[] { "lblUrCall", "lblUrClass", "lblUrCk", "lblUrSec" }.Select(n => Ui.Find<Label>(form, n).Text)));
+                Menu(form, "setupToolStripMenuItem");
+                Assert.Equal("W9XYZ A 71 WI", string.Join(" ", new[] { "lblUrCall", "lblUrClass", "lblUrCk", "lblUrSec" }.Select(n => Find<Label>(form, n).Text)));
                 Variables.currentBand = Variables.currentMode = Variables.RSTDefaultPH = Variables.userCall = Variables.userPasswordStatus = "";
                 MainWorker.LoadSettings();
                 Assert.Equal("40 PH 55 W9XYZ ", string.Join(" ", Variables.currentBand, Variables.currentMode, Variables.RSTDefaultPH, Variables.userCall, Variables.userPasswordStatus));
-                Ui.Menu(form, "mnuModeCW");
-                Ui.Field<ToolStripMenuItem>(form, "mnuBand20").PerformClick();
-                Ui.Menu(form, "serialFirstTabOrderToolStripMenuItem");
+                Menu(form, "mnuModeCW");
+                Field<ToolStripMenuItem>(form, "mnuBand20").PerformClick();
+                Menu(form, "serialFirstTabOrderToolStripMenuItem");
                 form.Close();
                 Variables.SerialFirstTabOrder = false;
                 MainWorker.LoadSettings();
-                form = Ui.StartForm();
-                Assert.True(Ui.Field<ToolStripMenuItem>(form, "serialFirstTabOrderToolStripMenuItem").Checked);
-                Assert.Equal(0, Ui.Find<TextBox>(form, "txtEntrySerialNoR").TabIndex);
-                Ui.Menu(form, "serialFirstTabOrderToolStripMenuItem");
+                form = StartForm();
+                Assert.True(Field<ToolStripMenuItem>(form, "serialFirstTabOrderToolStripMenuItem").Checked);
+                Assert.Equal(0, Find<TextBox>(form, "txtEntrySerialNoR").TabIndex);
+                Menu(form, "serialFirstTabOrderToolStripMenuItem");
             });
         }
 
         [Fact]
         public void AnUnregisteredLogEndsPastThirtyContacts()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 for (int i = 0; i < 30; i++)
                     MainWorker.AddRecord(new VariablesQSORecord { fldCall = "K" + i + "AA", fldMode = "CW" }, 0);
                 MainWorker.OpenLogFile(MainWorker.userPathFile);
                 bool splash = false;
-                Ui.Answer(f => { splash = true; f.Close(); return true; });
+                Answer(f => { splash = true; f.Close(); return true; });
                 LogContact(form, "W1AW 12A 67 CT");
                 Assert.True(splash);
                 Assert.True(form.IsDisposed || !form.Visible);
                 // LogTheContact turns the file timer on again after the close; only the program's end stops it.
-                Ui.Field<System.Timers.Timer>(form, "fileTimer").Enabled = false;
+                Field<System.Timers.Timer>(form, "fileTimer").Enabled = false;
             });
         }
 
         [Fact]
         public void OperatingTimeCountsWhileTracking()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
-                Ui.Field<Timer>(form, "tmrSecond").Enabled = false;
+                Form1 form = StartForm();
+                Field<Timer>(form, "tmrSecond").Enabled = false;
                 MainWorker.ContestSecondsElapsed = 3599;
-                Ui.Find<Button>(form, "btnOpTime").PerformClick();
+                Find<Button>(form, "btnOpTime").PerformClick();
                 Handler(form, "tmrSecond_Tick");
-                Assert.Equal("01:00:00", Ui.Find<Label>(form, "lblOperatingTime").Text);
-                Ui.Find<Button>(form, "btnOpTime").PerformClick();
-                Assert.Equal("Start tracking op time", Ui.Find<Button>(form, "btnOpTime").Text);
+                Assert.Equal("01:00:00", Find<Label>(form, "lblOperatingTime").Text);
+                Find<Button>(form, "btnOpTime").PerformClick();
+                Assert.Equal("Start tracking op time", Find<Button>(form, "btnOpTime").Text);
             });
         }
     }

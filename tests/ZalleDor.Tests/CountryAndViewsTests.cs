@@ -15,20 +15,20 @@ namespace ZalleDor.Tests
         {
             Variables.userCall = "W1AW";
             Variables.BearingAsCompassPoint = false;
-            return Ui.StartForm();
+            return StartForm();
         }
 
         private static void CallTab(Form1 form, string call)
         {
-            Ui.Find<TextBox>(form, "txtEntryCall").Text = "";
+            Find<TextBox>(form, "txtEntryCall").Text = "";
             Ui.Type(form, "txtEntryCall", call);
-            Ui.Leave(Ui.Find<TextBox>(form, "txtEntryCall"));
+            Leave(Find<TextBox>(form, "txtEntryCall"));
         }
 
         private static void Click(Form form, string label)
         {
-            Ui.Raise(Ui.Find<Label>(form, label), "OnClick", EventArgs.Empty);
-            Ui.Pump();
+            Raise(Find<Label>(form, label), "OnClick", EventArgs.Empty);
+            Pump();
         }
 
         private static T Open<T>()
@@ -40,9 +40,9 @@ namespace ZalleDor.Tests
         public void StartShowsTheLogoAndPutsTheCountryFileInPlace()
         {
             string seen = null;
-            Ui.Run(() =>
+            Run(() =>
             {
-                Ui.Answer(f => { seen = string.Join(" ", Ui.All(f).Select(c => c.Text)); return f is frmFENVIDEXLogo; });
+                Answer(f => { seen = string.Join(" ", All(f).Select(c => c.Text)); return f is frmFENVIDEXLogo; });
                 Start();
                 Assert.Contains("Version " + Constants.ProgramVersion, seen);
                 Assert.Empty(Application.OpenForms.OfType<frmFENVIDEXLogo>());
@@ -53,7 +53,7 @@ namespace ZalleDor.Tests
         [Fact]
         public void CallTabFillsTheCountryBoxesBearingAndCanadianSection()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 Form1 form = Start();
                 CallTab(form, "G4ABC");
@@ -62,11 +62,11 @@ namespace ZalleDor.Tests
                 CallTab(form, "VE3XYZ");
                 Assert.Equal(new[] { "Canada", "4", "ON" }, new[] { "txtEntryCountryWorked", "txtEntryCQZone", "txtEntrySection" }.Select(n => Text(form, n)));
                 // The country box completes names from the country file.
-                Ui.Find<TextBox>(form, "txtEntryCountryWorked").Text = "";
+                Find<TextBox>(form, "txtEntryCountryWorked").Text = "";
                 Ui.Type(form, "txtEntryCountryWorked", "Ja");
                 Assert.Equal("Japan", Text(form, "txtEntryCountryWorked"));
                 // The logged contact's country goes with it.
-                Ui.Find<Button>(form, "btnClear").PerformClick();
+                Find<Button>(form, "btnClear").PerformClick();
                 CallTab(form, "VE5SK");
                 Ui.Type(form, "txtEntrySerialNoR", "5A 12");
                 LogContact(form, "");
@@ -83,7 +83,7 @@ namespace ZalleDor.Tests
         [InlineData("QQ1QQ", "", "")]
         public void TheLongestPrefixOfTheCallsOwnPartNamesTheEntity(string call, string country, string prefix)
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 Form1 form = Start();
                 CallTab(form, "DL1ABC");
@@ -95,7 +95,7 @@ namespace ZalleDor.Tests
         [Fact]
         public void BearingShowsCompassPointsAndClickTurnsToTheLongPath()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 Form1 form = Start();
                 Variables.BearingAsCompassPoint = true;
@@ -108,7 +108,7 @@ namespace ZalleDor.Tests
                 // The nearest of 16 points, each 22.5 degrees wide.
                 foreach (string pair in new[] { "11.2 N", "11.3 NNE", "348.8 N", "202.5 SSW", "270 W" })
                 {
-                    Ui.Find<Label>(form, "lblFormBearing").Text = "Bearing: " + pair.Split(' ')[0];
+                    Find<Label>(form, "lblFormBearing").Text = "Bearing: " + pair.Split(' ')[0];
                     Assert.Equal("Bearing: " + pair.Split(' ')[1], Text(form, "lblFormBearing"));
                 }
                 Variables.BearingAsCompassPoint = false;
@@ -133,13 +133,13 @@ namespace ZalleDor.Tests
                 for (int i = 0; i < 100 && !Listening(port); i++)
                     System.Threading.Thread.Sleep(50);
                 string shown = null;
-                Ui.Run(() =>
+                Run(() =>
                 {
                     Form1 form = Start();
                     CountryList.DownloadAddress = "http://127.0.0.1:" + port + "/" + file;
-                    Ui.Answer(f => { shown = f.Text; return Ui.Click(f, "OK"); });
-                    Ui.Menu(form, "mnuDownloadCountryFiles");
-                    Assert.True(Ui.WaitFor(() => shown != null));
+                    Answer(f => { shown = f.Text; return Ui.Click(f, "OK"); });
+                    Menu(form, "mnuDownloadCountryFiles");
+                    Assert.True(WaitFor(() => shown != null));
                     CallTab(form, "TT1X");
                     bool replaced = file == "cty.dat";
                     Assert.Equal(replaced, File.ReadAllText(CountryList.LocalFile).Contains("Testland"));
@@ -170,23 +170,23 @@ namespace ZalleDor.Tests
         [Fact]
         public void ViewMenuShowsStatisticsGraphMapPrivilegesCountriesAndGrayLine()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 Form1 form = Start();
                 LogContact(form, "W1AW 12A 67 CT");
                 LogContact(form, "VE7XYZ 5B 88");
                 string statistics = null;
-                Ui.Answer(f => { statistics = Text(f, "txtStatistics"); return Ui.Click(f, "Close"); });
+                Answer(f => { statistics = Text(f, "txtStatistics"); return Ui.Click(f, "Close"); });
                 foreach (string item in new[] { "statisticsToolStripMenuItem", "graphToolStripMenuItem1", "mapToolStripMenuItem1", "frequencyPrivilegesToolStripMenuItem", "countryListToolStripMenuItem", "grayLineMapToolStripMenuItem" })
-                    Ui.Menu(form, item);
+                    Menu(form, item);
                 Assert.Contains("Sections worked: 2 of 85", statistics);
                 Assert.Contains("Score: 4 x 2 = 8", statistics);
                 Assert.Equal(2, Open<frmGraph>().HourCounts.Values.Sum());
-                Assert.Equal(Variables.MultiplierColorWorked, Ui.Find<Label>(Open<frmSectionMap>(), "lblMapBC").ForeColor);
-                Assert.Equal(Variables.MultiplierColorRemaining, Ui.Find<Label>(Open<frmSectionMap>(), "lblMapAK").ForeColor);
-                Assert.Equal("20", Ui.Find<ListView>(Open<frmFrequencyPrivileges>(), "lvPrivileges").SelectedItems[0].Text);
-                Assert.Equal(new[] { "Canada", "United States" }, Ui.Find<ListView>(Open<frmCountryList>(), "lvCountries").CheckedItems.Cast<ListViewItem>().Select(i => i.Text));
-                Assert.True(Ui.WaitFor(() => Open<SolarTerminatorForm>().DrawnAt > DateTime.UtcNow.AddMinutes(-1)));
+                Assert.Equal(Variables.MultiplierColorWorked, Find<Label>(Open<frmSectionMap>(), "lblMapBC").ForeColor);
+                Assert.Equal(Variables.MultiplierColorRemaining, Find<Label>(Open<frmSectionMap>(), "lblMapAK").ForeColor);
+                Assert.Equal("20", Find<ListView>(Open<frmFrequencyPrivileges>(), "lvPrivileges").SelectedItems[0].Text);
+                Assert.Equal(new[] { "Canada", "United States" }, Find<ListView>(Open<frmCountryList>(), "lvCountries").CheckedItems.Cast<ListViewItem>().Select(i => i.Text));
+                Assert.True(WaitFor(() => Open<SolarTerminatorForm>().DrawnAt > DateTime.UtcNow.AddMinutes(-1)));
             });
         }
 
@@ -202,16 +202,16 @@ namespace ZalleDor.Tests
         [Fact]
         public void HelpMenuShowsAboutShortcutsAndAcknowledgements()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 Form1 form = Start();
                 string about = null;
                 // Mono's message box keeps its text in this field.
-                Ui.Answer(f => { about = Ui.Field<string>(f, "msgbox_text"); return Ui.Click(f, "OK"); });
+                Answer(f => { about = Field<string>(f, "msgbox_text"); return Ui.Click(f, "OK"); });
                 foreach (string item in new[] { "aboutToolStripMenuItem", "shortcutListToolStripMenuItem", "thirdPartyAcknowledgementsToolStripMenuItem" })
-                    Ui.Menu(form, item);
+                    Menu(form, item);
                 Assert.Contains("Version " + Constants.ProgramVersion, about);
-                Assert.Contains(Ui.Find<ListView>(Application.OpenForms["frmShortcutList"], "lvShortcuts").Items.Cast<ListViewItem>(), i => i.Text == "Enter");
+                Assert.Contains(Find<ListView>(Application.OpenForms["frmShortcutList"], "lvShortcuts").Items.Cast<ListViewItem>(), i => i.Text == "Enter");
                 Assert.Contains("NAudio", Text(Open<ThirdPartyAcknowledgementsForm>(), "txtAcknowledgements"));
             });
         }
@@ -223,15 +223,15 @@ namespace ZalleDor.Tests
         [InlineData("twelve", 600)]
         public void OperatingTimeLabelSetsTheOperatingTime(string answer, int seconds)
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 Form1 form = Start();
                 MainWorker.ContestSecondsElapsed = 600;
                 bool refused = false;
-                Ui.AnswerInput(answer);
-                Ui.Answer(f => { refused = f.Text == "Invalid Operating Time"; return Ui.Click(f, "OK"); });
+                AnswerInput(answer);
+                Answer(f => { refused = f.Text == "Invalid Operating Time"; return Ui.Click(f, "OK"); });
                 Click(form, "lblOperatingTime");
-                Ui.WaitFor(() => refused, seconds == 600 ? 3000 : 300);
+                WaitFor(() => refused, seconds == 600 ? 3000 : 300);
                 Assert.Equal(seconds == 600, refused);
                 Assert.Equal(seconds, MainWorker.ContestSecondsElapsed);
                 Assert.Equal(StringFunctions.FormatElapsedTime(TimeSpan.FromSeconds(seconds)), Text(form, "lblOperatingTime"));
@@ -243,21 +243,21 @@ namespace ZalleDor.Tests
         [InlineData("", "Please enter both")]
         public void RegistrationIsRefusedAndTheLimitStays(string password, string reply)
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 Form1 form = Start();
                 Variables.userPasswordStatus = "";
                 string status = null, result = null;
-                Ui.Answer(f =>
+                Answer(f =>
                 {
                     status = Text(f, "lblRegistrationStatus");
-                    Ui.Find<TextBox>(f, "txtRegistrationCall").Text = "W1AW";
-                    Ui.Find<TextBox>(f, "txtRegistrationPassword").Text = password;
+                    Find<TextBox>(f, "txtRegistrationCall").Text = "W1AW";
+                    Find<TextBox>(f, "txtRegistrationPassword").Text = password;
                     Ui.Click(f, "Register");
                     result = Text(f, "lblRegistrationResult");
                     return Ui.Click(f, "Close");
                 });
-                Ui.Menu(form, "registerToolStripMenuItem");
+                Menu(form, "registerToolStripMenuItem");
                 Assert.Contains("30 contacts", status);
                 Assert.Contains(reply, result);
                 Assert.NotEqual("3.3", Variables.userPasswordStatus);

@@ -33,7 +33,7 @@ namespace ZalleDor.Tests
             TelnetWorker.Enabled = true;
             TelnetWorker.DataSource = 1;
             Reset();
-            return Ui.StartForm();
+            return StartForm();
         }
 
         // Runs the body with stubs/cluster.py on a free port, sending the lines of spots.
@@ -47,7 +47,7 @@ namespace ZalleDor.Tests
             try
             {
                 int port = int.Parse(p.StandardOutput.ReadLine().Split(' ')[1]);
-                Ui.Run(() => body(port));
+                Run(() => body(port));
             }
             finally
             {
@@ -59,14 +59,14 @@ namespace ZalleDor.Tests
         private static void Raise(Control c, string method, object args)
         {
             Ui.Raise(c, method, args);
-            Ui.Pump();
+            Pump();
         }
 
         private static void Log(Form1 form, string frequency, string keys)
         {
-            Ui.Find<TextBox>(form, "txtEntryFrequency").Text = frequency;
+            Find<TextBox>(form, "txtEntryFrequency").Text = frequency;
             LogContact(form, keys);
-            Ui.Pump(200);
+            Pump(200);
         }
 
         private static void Spot(Form1 form, string kHz, string call, string comment)
@@ -95,25 +95,25 @@ namespace ZalleDor.Tests
             WithCluster("DX de K1TTT:     14025.0  W1AW         SS 12 CT       2130Z\n", port =>
             {
                 Form1 form = Start();
-                Ui.Menu(form, "dXSpottingToolStripMenuItem");
+                Menu(form, "dXSpottingToolStripMenuItem");
                 frmDXSpotting dx = Window<frmDXSpotting>();
-                Ui.Find<TextBox>(dx, "txtPort").Text = port.ToString();
-                Ui.Find<TextBox>(dx, "txtLoginCall").Text = "n0call";
-                Ui.Find<TextBox>(dx, "txtKeepAlive").Text = "2";
-                Ui.Click(dx, "Connect");
-                Assert.True(Ui.WaitFor(() => form.lvDXSpot.Items.Count > 0) && form.lvDXSpot.Visible);
+                Find<TextBox>(dx, "txtPort").Text = port.ToString();
+                Find<TextBox>(dx, "txtLoginCall").Text = "n0call";
+                Find<TextBox>(dx, "txtKeepAlive").Text = "2";
+                Click(dx, "Connect");
+                Assert.True(WaitFor(() => form.lvDXSpot.Items.Count > 0) && form.lvDXSpot.Visible);
                 Assert.Equal("W1AW|14.0250|SS 12 CT||CT, United States|W1|2130Z|NA", string.Join("|", form.lvDXSpot.Items[0].SubItems.Cast<ListViewItem.ListViewSubItem>().Skip(1).Take(8).Select(s => s.Text)));
                 Assert.Contains("Hello N0CALL", Text(dx, "txtClusterText"));
-                Ui.Find<TextBox>(dx, "txtCommand").Text = "DX 7035.5 K6XX SS 85 SV";
-                Ui.Click(dx, "Send");
-                Assert.True(Ui.WaitFor(() => Column(form.lvDXSpot, 1).Contains("K6XX")));
+                Find<TextBox>(dx, "txtCommand").Text = "DX 7035.5 K6XX SS 85 SV";
+                Click(dx, "Send");
+                Assert.True(WaitFor(() => Column(form.lvDXSpot, 1).Contains("K6XX")));
                 Func<int> prompts = () => Text(dx, "txtClusterText").Split('\n').Count(l => l.Contains("de STUB-CLUSTER") && l.Contains("Z >"));
                 MainWorker.telnetWorker.IncrementKeepAliveCounter();
-                Ui.Pump(500);
+                Pump(500);
                 Assert.Equal(0, prompts());
                 MainWorker.telnetWorker.IncrementKeepAliveCounter();
-                Assert.True(Ui.WaitFor(() => prompts() == 1));
-                Ui.Click(dx, "Disconnect");
+                Assert.True(WaitFor(() => prompts() == 1));
+                Click(dx, "Disconnect");
                 Assert.False(MainWorker.telnetWorker.Connected);
             });
         }
@@ -121,7 +121,7 @@ namespace ZalleDor.Tests
         [Fact]
         public void NetworkSpotsShowWorkedWatchListAndLoTWStatus()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 File.WriteAllText(Path.Combine(MainWorker.userPathShared, "lotw-user-activity.csv"), "K6XX,2026-11-01,12:00:00\n");
                 File.WriteAllText(Path.Combine(MainWorker.userPathSettings, "WatchList.txt"), "N5DX,Needs a card\n");
@@ -129,7 +129,7 @@ namespace ZalleDor.Tests
                 Log(form, "", "W1AW 12A 67 CT");
                 foreach (string call in new[] { "W1AW", "K6XX", "N5DX", "K9CT" })
                     typeof(Form1).GetMethod("DXDataFromServer", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(form, new object[] { "DX de K1TTT: 14025.0 " + call + " SS 2130Z" });
-                Assert.True(Ui.WaitFor(() => form.lvDXSpot.Items.Count == 4));
+                Assert.True(WaitFor(() => form.lvDXSpot.Items.Count == 4));
                 Assert.Equal("K9CT:|N5DX:Watch|K6XX:LoTW|W1AW:Worked", string.Join("|", form.lvDXSpot.Items.Cast<ListViewItem>().Select(i => i.SubItems[1].Text + ":" + i.SubItems[4].Text)));
             });
         }
@@ -137,7 +137,7 @@ namespace ZalleDor.Tests
         [Fact]
         public void EnterOnASpotFillsCallBandModeAndFrequency()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 Form1 form = Start();
                 Spot(form, "7035.5", "K6XX", "SS 85 SV");
@@ -151,14 +151,14 @@ namespace ZalleDor.Tests
         [Fact]
         public void NeededSpottedSectionIsMarkedShowsTheSpotAndTunesToIt()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 Form1 form = Start();
                 Log(form, "", "W1AW 12A 67 CT");
                 Spot(form, "14030.0", "K1ABC", "SS CT");
                 Spot(form, "7035.5", "K6XX", "SS 85 SV");
-                Label sv = Ui.Find<Label>(form, "lblSecSV");
-                Assert.Equal(new[] { Variables.MultiplierColorWorked, Variables.MultiplierColorNeededSpot, Variables.MultiplierColorRemaining }, new[] { "CT", "SV", "NTX" }.Select(s => Ui.Find<Label>(form, "lblSec" + s).ForeColor));
+                Label sv = Find<Label>(form, "lblSecSV");
+                Assert.Equal(new[] { Variables.MultiplierColorWorked, Variables.MultiplierColorNeededSpot, Variables.MultiplierColorRemaining }, new[] { "CT", "SV", "NTX" }.Select(s => Find<Label>(form, "lblSec" + s).ForeColor));
                 Raise(sv, "OnMouseMove", new MouseEventArgs(MouseButtons.None, 0, 1, 1, 0));
                 Assert.Contains("Spotted: K6XX", Text(form, "lblPossibleDuplicates"));
                 Raise(sv, "OnMouseClick", new MouseEventArgs(MouseButtons.Left, 1, 1, 1, 0));
@@ -175,18 +175,18 @@ namespace ZalleDor.Tests
                 TelnetWorker.Port = port;
                 TelnetWorker.LoginCall = "N0CALL";
                 MainWorker.telnetWorker.OpenTelnet();
-                Ui.Menu(form, "dXSpottingToolStripMenuItem");
-                Assert.True(Ui.WaitFor(() => Text(Window<frmDXSpotting>(), "txtClusterText").Contains("Hello")));
+                Menu(form, "dXSpottingToolStripMenuItem");
+                Assert.True(WaitFor(() => Text(Window<frmDXSpotting>(), "txtClusterText").Contains("Hello")));
                 Spot(form, "14030.0", "K9CT", "SS IL");
                 Spot(form, "14010.0", "W7RN", "SS NV");
                 Log(form, "14.02000", "W1AW 12A 67 CT");
-                Ui.Find<Button>(form, "btnSpotLast").PerformClick();
-                Assert.True(Ui.WaitFor(() => Column(form.lvDXSpot, 1).StartsWith("W1AW")));
+                Find<Button>(form, "btnSpotLast").PerformClick();
+                Assert.True(WaitFor(() => Column(form.lvDXSpot, 1).StartsWith("W1AW")));
                 Assert.Equal("14.0200", form.lvDXSpot.Items[0].SubItems[2].Text);
-                Ui.Menu(form, "spotOnEntryDisableWhenRunningAFrequencyToolStripMenuItem");
-                Ui.Menu(form, "jumpToNextSpotOnEntryDisableWhenRunningAFrequencyToolStripMenuItem");
+                Menu(form, "spotOnEntryDisableWhenRunningAFrequencyToolStripMenuItem");
+                Menu(form, "jumpToNextSpotOnEntryDisableWhenRunningAFrequencyToolStripMenuItem");
                 Log(form, "14.02000", "K6XX 5B 85 SV");
-                Assert.True(Ui.WaitFor(() => Column(form.lvDXSpot, 1).StartsWith("K6XX")));
+                Assert.True(WaitFor(() => Column(form.lvDXSpot, 1).StartsWith("K6XX")));
                 Assert.Equal("K9CT", Entry(form, "Call"));
                 Log(form, "14.03000", " 9A 12 IL");
                 Assert.Equal("W7RN", Entry(form, "Call"));
@@ -200,7 +200,7 @@ namespace ZalleDor.Tests
         [InlineData("W1AW", "cq CT?", "")]
         public void SpotSectionComesFromCommentElseHistoryElseCanadianCall(string call, string comment, string section)
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 File.WriteAllText(Path.Combine(MainWorker.userPathSettings, "History.csv"), "K6XX,85,B,SV,Bob\nVE3XYZ,1,A,ONS,Al\n");
                 HistoryFile.HistoryLookupEnabled = true;
@@ -215,12 +215,12 @@ namespace ZalleDor.Tests
         [InlineData("W1AW 12A 67 CT", "14.02000", "Not connected")]
         public void SpotLastSaysWhyItCanNotSpot(string contact, string frequency, string says)
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 Form1 form = Start();
                 if (contact.Length > 0)
                     Log(form, frequency, contact);
-                Ui.Find<Button>(form, "btnSpotLast").PerformClick();
+                Find<Button>(form, "btnSpotLast").PerformClick();
                 Assert.Contains(says, Text(form, "lblDialogue"));
             });
         }
@@ -228,7 +228,7 @@ namespace ZalleDor.Tests
         [Fact]
         public void BandMapLargeSpotsFormAndGraphShowTheSpots()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 Form1 form = Start();
                 Spot(form, "14030.0", "K9CT", "SS IL");
@@ -237,8 +237,8 @@ namespace ZalleDor.Tests
                 int clicked = 0;
                 SendingCompleteHandler count = () => clicked++;
                 DXFiltering.CompletedClicking += count;
-                Ui.Menu(form, "bandMapToolStripMenuItem");
-                ListView map = Ui.Find<ListView>(Window<frmBandMap>(), "lvBandMap");
+                Menu(form, "bandMapToolStripMenuItem");
+                ListView map = Find<ListView>(Window<frmBandMap>(), "lvBandMap");
                 Assert.Equal("W7RN K9CT", Column(map, 1));
                 map.Items[1].Selected = true;
                 Raise(map, "OnClick", EventArgs.Empty);
@@ -246,15 +246,15 @@ namespace ZalleDor.Tests
                 Assert.Equal(1, clicked);
                 Assert.Equal("K9CT 20 CW 14.03000", Entry(form, "Call Band Mode Frequency"));
 
-                Ui.Menu(form, "largeDXSpotsFormToolStripMenuItem");
-                ListView large = Ui.Find<ListView>(Window<frmBandMap>(), "lvBandMap");
+                Menu(form, "largeDXSpotsFormToolStripMenuItem");
+                ListView large = Find<ListView>(Window<frmBandMap>(), "lvBandMap");
                 Assert.Equal("W7RN K6XX K9CT", Column(large, 1));
                 large.Items[1].Selected = true;
                 Raise(large, "OnClick", EventArgs.Empty);
                 Assert.Equal("K6XX 40", Entry(form, "Call Band"));
 
-                Ui.Menu(form, "dXSpotsSummaryGraphToolStripMenuItem");
-                Assert.Equal(new[] { 0, 0, 1, 2, 0, 0, 0 }, Ui.Field<int[]>(Window<frmDXSpottingGraph2>(), "counts"));
+                Menu(form, "dXSpotsSummaryGraphToolStripMenuItem");
+                Assert.Equal(new[] { 0, 0, 1, 2, 0, 0, 0 }, Field<int[]>(Window<frmDXSpottingGraph2>(), "counts"));
             });
         }
     }

@@ -40,7 +40,7 @@ namespace ZalleDor.Tests
             {
                 File.WriteAllLines(InFolder("History.csv"), new[] { "call,check,precedence,section,name", "W1AW,67,a,ct,HIRAM" });
                 HistoryFile.HistoryLookupEnabled = true;
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 Ui.Type(form, "txtEntryCall", "W1AW ");
                 Assert.Equal(new[] { "67", "A", "CT", "HIRAM" }, new[] { "txtEntryCheck", "txtEntryPrecedence", "txtEntrySection", "txtEntryNameR" }.Select(n => Text(form, n)));
                 Assert.Contains("Hello Hiram (W1AW)!", Text(form, "lblDialogue"));
@@ -53,18 +53,18 @@ namespace ZalleDor.Tests
             Run(() =>
             {
                 MainWorker.AllowDuplicates = true;
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 LogContact(form, "W1AW 12A 50 CT");
                 LogContact(form, "W1AW 13B 67 CT");
                 LogContact(form, "K9XYZ 14Q 99 IL");
-                Ui.Answer(f =>
+                Answer(f =>
                 {
-                    Ui.Find<CheckBox>(f, "chkHistoryLookup").Checked = true;
-                    Ui.Click(f, "Create From This Log Now");
+                    Find<CheckBox>(f, "chkHistoryLookup").Checked = true;
+                    Click(f, "Create From This Log Now");
                     Assert.StartsWith("2 calls written", Text(f, "lblHistoryStatus"));
-                    return Ui.Click(f, "OK");
+                    return Click(f, "OK");
                 });
-                Ui.Menu(form, "historyFileToolStripMenuItem");
+                Menu(form, "historyFileToolStripMenuItem");
                 Assert.Equal(new[] { "K9XYZ,99,Q,IL,", "W1AW,67,B,CT," }, File.ReadAllLines(InFolder("History.csv")));
                 Assert.Contains("\"HistoryFile.HistoryLookupEnabled\">True<", File.ReadAllText(InFolder("Settings.xml")));
             });
@@ -77,7 +77,7 @@ namespace ZalleDor.Tests
             {
                 File.WriteAllLines(InFolder("History.csv"), new[] { "W1AW,50,Q,CT,HIRAM", "K9XYZ,55,B,IL,JOE" });
                 HistoryFile.HistoryLookupEnabled = true;
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 LogContact(form, "W1AW 12A 67 CT");
                 LogContact(form, "N5ABC 3U 88 STX");
                 form.Close();
@@ -114,15 +114,15 @@ namespace ZalleDor.Tests
         private static void ChooseSCP(Form1 form, bool separate)
         {
             File.WriteAllLines(InFolder("calls.scp"), new[] { "# master", "kw1aw", "W1AWX", "W1AW", "K2ABC", "" });
-            Ui.Answer(f =>
+            Answer(f =>
             {
-                Ui.Find<CheckBox>(f, "chkSCPEnabled").Checked = true;
-                Ui.Find<RadioButton>(f, separate ? "rbSeparateWindow" : "rbMainForm").Checked = true;
-                Ui.Find<TextBox>(f, "txtMasterFile").Text = InFolder("calls.scp");
+                Find<CheckBox>(f, "chkSCPEnabled").Checked = true;
+                Find<RadioButton>(f, separate ? "rbSeparateWindow" : "rbMainForm").Checked = true;
+                Find<TextBox>(f, "txtMasterFile").Text = InFolder("calls.scp");
                 Assert.Equal("4 calls in the master file.", Text(f, "lblSCPStatus"));
-                return Ui.Click(f, "OK");
+                return Click(f, "OK");
             });
-            Ui.Menu(form, "superCheckPartialToolStripMenuItem");
+            Menu(form, "superCheckPartialToolStripMenuItem");
         }
 
         [Fact]
@@ -130,11 +130,11 @@ namespace ZalleDor.Tests
         {
             Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 ChooseSCP(form, false);
                 Assert.False(SuperCheckPartial.currentlyShowingForm);
                 Ui.Type(form, "txtEntryCall", "W1A");
-                RichTextBox box = Ui.Find<RichTextBox>(form, "rtbSuperCP");
+                RichTextBox box = Find<RichTextBox>(form, "rtbSuperCP");
                 Assert.True(box.Visible);
                 Assert.Equal("W1AW  W1AWX  KW1AW", box.Text);
                 Assert.Contains("SuperCheckPartial.MasterFilePath", File.ReadAllText(InFolder("Settings.xml")));
@@ -146,13 +146,13 @@ namespace ZalleDor.Tests
         {
             Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 ChooseSCP(form, true);
                 frmSCP window = Application.OpenForms.OfType<frmSCP>().Single();
                 Assert.True(SuperCheckPartial.currentlyShowingForm);
                 Ui.Type(form, "txtEntryCall", "2ab");
                 Assert.Equal("K2ABC", Text(window, "rtbSCP"));
-                Assert.False(Ui.Find<RichTextBox>(form, "rtbSuperCP").Visible);
+                Assert.False(Find<RichTextBox>(form, "rtbSuperCP").Visible);
                 window.Close();
                 Assert.False(SuperCheckPartial.currentlyShowingForm);
             });
@@ -169,7 +169,7 @@ namespace ZalleDor.Tests
             {
                 File.WriteAllLines(InFolder("MASTER.SCP"), new[] { "W1AWX", "KW1AW", "W1AW", "W1AW" });
                 SuperCheckPartial.SCPEnabled = true;
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 Ui.Type(form, "txtEntryCall", typed);
                 Assert.Equal(listed, Text(form, "rtbSuperCP"));
             });
@@ -181,15 +181,15 @@ namespace ZalleDor.Tests
             Run(() =>
             {
                 File.WriteAllBytes(Path.Combine(MainWorker.userPathShared, "Call.wav"), new byte[44]);
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 string[] listed = null;
-                Ui.Answer(f =>
+                Answer(f =>
                 {
-                    listed = Ui.Find<ListBox>(f, "lstPromptFiles").Items.Cast<string>().ToArray();
-                    Ui.Find<RadioButton>(f, "rbVoiceEveryField").Checked = true;
-                    return Ui.Click(f, "OK");
+                    listed = Find<ListBox>(f, "lstPromptFiles").Items.Cast<string>().ToArray();
+                    Find<RadioButton>(f, "rbVoiceEveryField").Checked = true;
+                    return Click(f, "OK");
                 });
-                Ui.Menu(form, "voiceNavigationToolStripMenuItem");
+                Menu(form, "voiceNavigationToolStripMenuItem");
                 Assert.Equal("Call.wav   present", listed[0]);
                 Assert.Contains("Check.wav   missing", listed);
                 Assert.Equal(2, Variables.VoiceNavigationEnabled);

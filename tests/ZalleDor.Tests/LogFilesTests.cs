@@ -12,13 +12,13 @@ namespace ZalleDor.Tests
         // Mono shows a file dialog as a modal form; the file name goes in its editable box.
         private static void AnswerFileDialog(string path, string button)
         {
-            Ui.Answer(f =>
+            Answer(f =>
             {
-                ComboBox name = Ui.All(f).OfType<ComboBox>().FirstOrDefault(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
+                ComboBox name = All(f).OfType<ComboBox>().FirstOrDefault(c => c.GetType() == typeof(ComboBox) && c.DropDownStyle == ComboBoxStyle.DropDown);
                 if (name == null)
                     return false;
                 name.Text = path;
-                return Ui.Click(f, button);
+                return Click(f, button);
             });
         }
 
@@ -31,39 +31,39 @@ namespace ZalleDor.Tests
         [Fact]
         public void EditCancelsOrSavesAndTheSectionsFollow()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 LogContact(form, "W1AW 12A 67 CT");
                 string[] before = Contacts();
-                ListView list = Ui.Find<ListView>(form, "listView1");
+                ListView list = Find<ListView>(form, "listView1");
                 list.Items[0].Selected = true;
-                Ui.Raise(list, "OnClick", EventArgs.Empty);
-                Ui.Answer(f =>
+                Raise(list, "OnClick", EventArgs.Empty);
+                Answer(f =>
                 {
-                    Ui.Find<TextBox>(f, "fldCall").Text = "K9XX";
-                    return Ui.Click(f, "Cancel");
+                    Find<TextBox>(f, "fldCall").Text = "K9XX";
+                    return Click(f, "Cancel");
                 });
-                Ui.Find<Button>(form, "btnEdit").PerformClick();
+                Find<Button>(form, "btnEdit").PerformClick();
                 Assert.Equal(before, Contacts());
                 Assert.False(File.Exists(MainWorker.userPathFile + ".edit"));
 
                 // A right-click goes straight to Edit.
                 string shown = null;
-                Ui.Answer(f =>
+                Answer(f =>
                 {
-                    shown = Ui.Find<TextBox>(f, "fldSection").Text;
-                    Ui.Find<TextBox>(f, "fldSection").Text = "NH";
-                    Ui.Find<TextBox>(f, "fldSerialNoR").Text = "13";
-                    return Ui.Click(f, "Save");
+                    shown = Find<TextBox>(f, "fldSection").Text;
+                    Find<TextBox>(f, "fldSection").Text = "NH";
+                    Find<TextBox>(f, "fldSerialNoR").Text = "13";
+                    return Click(f, "Save");
                 });
                 list.Items[0].Selected = true;
-                Ui.Raise(list, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
-                Ui.Raise(list, "OnClick", EventArgs.Empty);
+                Raise(list, "OnMouseDown", new MouseEventArgs(MouseButtons.Right, 1, 5, 5, 0));
+                Raise(list, "OnClick", EventArgs.Empty);
                 Assert.Equal("CT", shown);
                 Assert.Equal("NH", list.Items[0].SubItems[Array.IndexOf(MainWorker.ListColumns, "fldSection")].Text);
-                Assert.Equal(Variables.MultiplierColorWorked, Ui.Find<Label>(form, "lblSecNH").ForeColor);
-                Assert.NotEqual(Variables.MultiplierColorWorked, Ui.Find<Label>(form, "lblSecCT").ForeColor);
+                Assert.Equal(Variables.MultiplierColorWorked, Find<Label>(form, "lblSecNH").ForeColor);
+                Assert.NotEqual(Variables.MultiplierColorWorked, Find<Label>(form, "lblSecCT").ForeColor);
                 Assert.Equal("13", QSOList.QSOlist[0].fldSerialNoR);
                 Assert.True(File.Exists(MainWorker.userPathFile + ".edit"));
             });
@@ -72,24 +72,24 @@ namespace ZalleDor.Tests
         [Fact]
         public void ExportedLogImportsAsTheSameContacts()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 LogContact(form, "W1AW 12A 67 CT");
                 LogContact(form, "K6XX 3Q 99 SCV");
                 string[] exported = Contacts();
                 string adi = MainWorker.userPathSettings + "/out.adi";
                 AnswerFileDialog(adi, "Save");
-                Ui.AnswerButton("OK");
-                Ui.Menu(form, "mnuExportADIF");
+                AnswerButton("OK");
+                Menu(form, "mnuExportADIF");
                 Assert.Contains("<CALL:4>K6XX", File.ReadAllText(adi));
 
                 // A fresh, empty log takes the file back.
                 MainWorker.userPathFile = MainWorker.userPathSettings + "/Second.mdb";
                 MainWorker.OpenLogFile(MainWorker.userPathFile);
-                Ui.AnswerButton("OK");
+                AnswerButton("OK");
                 AnswerFileDialog(adi, "Open");
-                Ui.Menu(form, "mnuImportAdif");
+                Menu(form, "mnuImportAdif");
                 Assert.Equal(exported, Contacts());
             });
         }
@@ -99,14 +99,14 @@ namespace ZalleDor.Tests
         [InlineData("header\n<eoh>\n<TIME_ON:6>090500<CALL:4>K6XX<BAND:3>40M<QSO_DATE:10>2026-11-08<MODE:3>SSB<EOR>", "K6XX", "40", "2026/11/08", "09:05", "PH")]
         public void ImportReadsAnyOrderCaseAndForm(string adif, string call, string band, string date, string time, string mode)
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 string adi = MainWorker.userPathSettings + "/in.adi";
                 File.WriteAllText(adi, adif);
-                Ui.AnswerButton("OK");
+                AnswerButton("OK");
                 AnswerFileDialog(adi, "Open");
-                Ui.Menu(form, "mnuImportAdif");
+                Menu(form, "mnuImportAdif");
                 VariablesQSORecord r = QSOList.QSOlist.Single();
                 Assert.Equal(new[] { call, band, date, time, "", mode }, new[] { r.fldCall, r.fldBand, r.fldDateStr, r.fldTimeOnStr, r.fldComments, r.fldModeContest });
             });
@@ -115,23 +115,23 @@ namespace ZalleDor.Tests
         [Fact]
         public void CabrilloHoldsTheHeaderAndOneLineAContact()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 Variables.userCall = "N1XYZ"; Variables.userClass = "A"; Variables.userCheck = "85"; Variables.userSection = "EMA";
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 LogContact(form, "W1AW 12B 67 CT");
                 string path = MainWorker.userPathSettings + "/ss.log", power = null;
-                Ui.Answer(f =>
+                Answer(f =>
                 {
-                    power = Ui.Find<ComboBox>(f, "CATEGORY-POWER").Text;
-                    Ui.Find<TextBox>(f, "NAME").Text = "Hiram";
-                    Ui.Find<TextBox>(f, "txtFile").Text = path;
+                    power = Find<ComboBox>(f, "CATEGORY-POWER").Text;
+                    Find<TextBox>(f, "NAME").Text = "Hiram";
+                    Find<TextBox>(f, "txtFile").Text = path;
                     // Clicked once this answer returns, so the next answer can take its message.
-                    f.BeginInvoke(new Action(() => Ui.Click(f, "Write")));
+                    f.BeginInvoke(new Action(() => Click(f, "Write")));
                     return true;
                 });
-                Ui.AnswerButton("OK");
-                Ui.Menu(form, "writeCabrilloFileToolStripMenuItem");
+                AnswerButton("OK");
+                Menu(form, "writeCabrilloFileToolStripMenuItem");
                 string[] lines = File.ReadAllLines(path);
                 Variables.userCall = Variables.userClass = Variables.userCheck = Variables.userSection = "";
                 VariablesQSORecord r = QSOList.QSOlist[0];
@@ -147,16 +147,16 @@ namespace ZalleDor.Tests
         [Fact]
         public void RemoveDuplicatesKeepsTheFirstAndBacksUpFirst()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
                 MainWorker.AllowDuplicates = true;
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 LogContact(form, "W1AW 12A 67 CT");
                 LogContact(form, "K6XX 3Q 99 SCV");
                 LogContact(form, "W1AW 40A 67 CT");
                 MainWorker.AllowDuplicates = false;
-                Ui.AnswerButton("Yes");
-                Ui.Menu(form, "mnuRemoveDuplicates");
+                AnswerButton("Yes");
+                Menu(form, "mnuRemoveDuplicates");
                 Assert.Equal(new[] { "W1AW 12", "K6XX 3" }, QSOList.QSOlist.Select(r => r.fldCall + " " + r.fldSerialNoR));
                 Assert.StartsWith("LogData_", Path.GetFileName(Directory.GetFiles(Backup.Folder().Replace('\\', '/')).Single()));
             });
@@ -165,20 +165,20 @@ namespace ZalleDor.Tests
         [Fact]
         public void BackupOptionsAreSavedAndTheTimerCopiesAChangedLog()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 string folder = MainWorker.userPathSettings + "/copies";
                 try
                 {
-                    Ui.Answer(f =>
+                    Answer(f =>
                     {
-                        Ui.Find<TextBox>(f, "txtBackupFolder").Text = folder;
-                        Ui.Find<NumericUpDown>(f, "numBackupMinutes").Value = 5;
-                        Ui.Find<CheckBox>(f, "chkBackupOnClose").Checked = false;
-                        return Ui.Click(f, "Save");
+                        Find<TextBox>(f, "txtBackupFolder").Text = folder;
+                        Find<NumericUpDown>(f, "numBackupMinutes").Value = 5;
+                        Find<CheckBox>(f, "chkBackupOnClose").Checked = false;
+                        return Click(f, "Save");
                     });
-                    Ui.Menu(form, "mnuBackupOptionsToolStripMenuItem");
+                    Menu(form, "mnuBackupOptionsToolStripMenuItem");
                     Assert.Contains("<Item Name=\"Backup.BackupMinutes\">5</Item>", File.ReadAllText(MainWorker.userPathSettings + "/Settings.xml"));
                     Assert.Equal(folder, Backup.BackupFolder);
 
@@ -186,7 +186,7 @@ namespace ZalleDor.Tests
                     Backup.BackupMinutes = 0.02;
                     Backup.IntervalChanged();
                     LogContact(form, "W1AW 12A 67 CT");
-                    Assert.True(Ui.WaitFor(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length == 1));
+                    Assert.True(WaitFor(() => Directory.Exists(folder) && Directory.GetFiles(folder).Length == 1));
                     Assert.False(Backup.needToBackup);
                 }
                 finally
@@ -202,16 +202,16 @@ namespace ZalleDor.Tests
         [Fact]
         public void FileLocationsShowsWhereTheFilesAre()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 string shown = null;
-                Ui.Answer(f =>
+                Answer(f =>
                 {
-                    shown = string.Join(";", Ui.All(f).OfType<TextBox>().Select(t => t.Text));
-                    return Ui.Click(f, "OK");
+                    shown = string.Join(";", All(f).OfType<TextBox>().Select(t => t.Text));
+                    return Click(f, "OK");
                 });
-                Ui.Menu(form, "showFileLocationsToolStripMenuItem");
+                Menu(form, "showFileLocationsToolStripMenuItem");
                 string s = MainWorker.userPathSettings;
                 Assert.Equal(s + ";" + MainWorker.userPathFile + ";" + s + ";" + s + @"\Backup", shown);
             });

@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Text;
 using System.Windows.Forms;
 using Xunit;
+using static ZalleDor.Tests.Ui;
 
 namespace ZalleDor.Tests
 {
@@ -23,7 +24,7 @@ namespace ZalleDor.Tests
             NetworkBandAndChat.ServerPort = port;
             NetworkBandAndChat.thisClientName = "RUN";
             NetworkBandAndChat.ReconnectMilliseconds = 100;
-            Ui.Run(() =>
+            Run(() =>
             {
                 try
                 {
@@ -31,7 +32,7 @@ namespace ZalleDor.Tests
                 }
                 finally
                 {
-                    links.AddRange(Application.OpenForms.OfType<Form1>().Select(f => Ui.Field<NetworkBandAndChat>(f, "NBaC")));
+                    links.AddRange(Application.OpenForms.OfType<Form1>().Select(f => Field<NetworkBandAndChat>(f, "NBaC")));
                     links.ForEach(l => l.StopService());
                     links.Clear();
                     NetworkLogging.TCPNetworkLogging = NetworkLogging.TCPNetworkClient = NetworkBandAndChat.NetworkFunctionsEnabled = false;
@@ -59,7 +60,7 @@ namespace ZalleDor.Tests
 
         private static void Wait(Func<bool> condition)
         {
-            Assert.True(Ui.WaitFor(condition));
+            Assert.True(WaitFor(condition));
         }
 
         private static string Ntwk(string kind, string data)
@@ -84,7 +85,7 @@ namespace ZalleDor.Tests
 
         private static bool Listed(Form1 form, string call)
         {
-            return Ui.Find<ListView>(form, "listView1").Items.Cast<ListViewItem>().Any(i => i.SubItems[4].Text == call);
+            return Find<ListView>(form, "listView1").Items.Cast<ListViewItem>().Any(i => i.SubItems[4].Text == call);
         }
 
         [Fact]
@@ -92,13 +93,13 @@ namespace ZalleDor.Tests
         {
             WithNetwork(false, false, port =>
             {
-                Form1 form = Ui.StartForm();
-                Ui.Menu(form, "mnuShowFormNetwork");
+                Form1 form = StartForm();
+                Menu(form, "mnuShowFormNetwork");
                 Form net = Application.OpenForms.OfType<frmNetworkDisplay>().Single();
-                Ui.Find<CheckBox>(net, "chkNetworkEnabled").Checked = true;
-                Ui.Find<TextBox>(net, "txtStationName").Text = "RUN1";
-                Ui.Click(net, "Save");
-                Assert.Contains("listening", Ui.Find<Label>(net, "lblStatus").Text);
+                Find<CheckBox>(net, "chkNetworkEnabled").Checked = true;
+                Find<TextBox>(net, "txtStationName").Text = "RUN1";
+                Click(net, "Save");
+                Assert.Contains("listening", Find<Label>(net, "lblStatus").Text);
                 NetworkBandAndChat.thisClientName = "";
                 MainWorker.LoadSettings();
                 Assert.Equal("RUN1 " + port, NetworkBandAndChat.thisClientName + " " + NetworkBandAndChat.ServerPort);
@@ -108,16 +109,16 @@ namespace ZalleDor.Tests
                 mult.NewMessage += (m, to, from) => heard = from + ": " + m;
                 Wait(mult.ClientConnectionStatus);
                 mult.SendBandAndMode("40", "PH");
-                Wait(() => Ui.Find<ListView>(net, "lvStations").Items.Cast<ListViewItem>().Any(i => i.Text == "MULT2" && i.SubItems[1].Text == "40" && i.SubItems[2].Text == "PH"));
+                Wait(() => Find<ListView>(net, "lvStations").Items.Cast<ListViewItem>().Any(i => i.Text == "MULT2" && i.SubItems[1].Text == "40" && i.SubItems[2].Text == "PH"));
                 net.Controls.Find("txtChat", true)[0].Text = "QRV on 40";
-                Ui.Click(net, "Send");
+                Click(net, "Send");
                 Wait(() => heard == "RUN1: QRV on 40");
                 mult.SendChat("need ND");
-                Wait(() => Ui.Find<TextBox>(net, "txtChatLog").Text.Contains("MULT2: need ND"));
-                Assert.Equal("need ND", Ui.Find<Label>(form, "lblDialogue").Text);
-                Ui.Menu(form, "mnuBand40");
+                Wait(() => Find<TextBox>(net, "txtChatLog").Text.Contains("MULT2: need ND"));
+                Assert.Equal("need ND", Find<Label>(form, "lblDialogue").Text);
+                Menu(form, "mnuBand40");
                 Wait(() => Band(mult, "RUN1") == "40");
-                Wait(() => Ui.Find<Label>(form, "lblDialogue").Text == "Careful, MULT2 is also on 40!");
+                Wait(() => Find<Label>(form, "lblDialogue").Text == "Careful, MULT2 is also on 40!");
             });
         }
 
@@ -126,7 +127,7 @@ namespace ZalleDor.Tests
         {
             WithNetwork(false, false, port =>
             {
-                Ui.StartForm();
+                StartForm();
                 List<string> heard = new List<string>();
                 NetworkBandAndChat run = Link(true, port, "RUN"), mult = Link(false, port, "MULT");
                 run.SendBandAndMode("20", "CW");
@@ -151,7 +152,7 @@ namespace ZalleDor.Tests
         {
             WithNetwork(true, false, port =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 List<string> got = new List<string>();
                 NetworkBandAndChat mult = Link(false, port, "MULT");
                 mult.NewNetworkTransaction += got.Add;
@@ -159,7 +160,7 @@ namespace ZalleDor.Tests
 
                 Ui.Type(form, "txtEntryCall", "W1AW 12A 67 CT\r");
                 Wait(() => got.Count == 1 && Listed(form, "W1AW"));
-                Assert.True(Ui.Field<bool>(form, "TCPEntryVerified"));
+                Assert.True(Field<bool>(form, "TCPEntryVerified"));
                 Assert.Equal(1, Record(got[0]).fldPrimaryKey);
 
                 VariablesQSORecord k2xx = Qso("K2XX", "ENY", "MULT");
@@ -167,7 +168,7 @@ namespace ZalleDor.Tests
                 mult.SendFromClientToServer(Ntwk("ADD", k2xx));
                 Wait(() => got.Count == 2 && Listed(form, "K2XX"));
                 Assert.Equal(k2xx.fldComments, Record(got[1]).fldComments);
-                Assert.Equal("2 8", MainWorker.CheckQSOCount(MainWorker.userPathFile) + " " + Ui.Find<Label>(form, "lblQSOPoints").Text);
+                Assert.Equal("2 8", MainWorker.CheckQSOCount(MainWorker.userPathFile) + " " + Find<Label>(form, "lblQSOPoints").Text);
                 mult.SendFromClientToServer(Ntwk("EDIT", Qso("K2XX", "NLI", "MULT", 2)));
                 mult.SendFromClientToServer(Ntwk("DELETE", "1"));
                 Wait(() => got.Count == 4 && !Listed(form, "W1AW"));
@@ -181,21 +182,21 @@ namespace ZalleDor.Tests
         {
             WithNetwork(true, true, port =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 List<string> got = new List<string>();
                 NetworkBandAndChat run = Link(true, port, "SERVER");
                 run.NewNetworkTransaction += got.Add;
                 Wait(() => Band(run, "RUN") != null);
                 Ui.Type(form, "txtEntryCall", "W1AW 12A 67 CT\r");
                 Wait(() => got.Any(t => t.Contains("<TRANSACTION>ADD")));
-                Assert.False(Ui.Field<bool>(form, "TCPEntryVerified"));
+                Assert.False(Field<bool>(form, "TCPEntryVerified"));
                 Assert.Empty(QSOList.QSOlist);
 
                 VariablesQSORecord w1aw = Record(got.Last());
                 Assert.Equal("RUN", w1aw.fldStation);
                 w1aw.fldPrimaryKey = 1;
                 run.Broadcast(Ntwk("ADD", w1aw));
-                Wait(() => Ui.Field<bool>(form, "TCPEntryVerified") && Listed(form, "W1AW"));
+                Wait(() => Field<bool>(form, "TCPEntryVerified") && Listed(form, "W1AW"));
 
                 run.Broadcast(Ntwk("CHECK", "<COUNT>2</COUNT><LAST>2</LAST>"));
                 Wait(() => got.Any(t => t.Contains("<TRANSACTION>LOG")));
@@ -203,14 +204,14 @@ namespace ZalleDor.Tests
                 Wait(() => Listed(form, "K2XX") && MainWorker.CCounter == 2);
 
                 // An edit on a client goes to the server.
-                Ui.Answer(f =>
+                Answer(f =>
                 {
-                    Ui.Find<TextBox>(f, "fldSection").Text = "NLI";
-                    return Ui.Click(f, "Save");
+                    Find<TextBox>(f, "fldSection").Text = "NLI";
+                    return Click(f, "Save");
                 });
-                Ui.Find<ListView>(form, "listView1").Items[0].Selected = true;
+                Find<ListView>(form, "listView1").Items[0].Selected = true;
                 CoreTests.Handler(form, "listView1_Click");
-                Ui.Find<Button>(form, "btnEdit").PerformClick();
+                Find<Button>(form, "btnEdit").PerformClick();
                 Wait(() => got.Any(t => t.Contains("<TRANSACTION>EDIT") && Record(t).fldCall + Record(t).fldSection == "K2XXNLI"));
             });
         }
@@ -220,7 +221,7 @@ namespace ZalleDor.Tests
         {
             WithNetwork(false, false, port =>
             {
-                Ui.StartForm();
+                StartForm();
                 List<string> got = new List<string>();
                 Link(true, port, "RUN").NewMessage += (m, to, from) => got.Add(m);
                 using (TcpClient raw = new TcpClient("127.0.0.1", port))
@@ -228,7 +229,7 @@ namespace ZalleDor.Tests
                     // Two frames in one write, the second (the one for this station) cut inside a character.
                     byte[] bytes = Encoding.UTF8.GetBytes("<BOR><MSG><FROM>M</FROM><TO>OTHER</TO><TEXT>no</TEXT><EOR><BOR><MSG><FROM>M</FROM><TO>RUN</TO><TEXT>d&lt;é</TEXT><EOR>");
                     raw.GetStream().Write(bytes, 0, bytes.Length - 13);
-                    Ui.Pump(100);
+                    Pump(100);
                     raw.GetStream().Write(bytes, bytes.Length - 13, 13);
                     Wait(() => got.Count == 1);
                 }

@@ -4,6 +4,7 @@ using System.IO;
 using System.IO.Ports;
 using System.Windows.Forms;
 using Xunit;
+using static ZalleDor.Tests.Ui;
 
 namespace ZalleDor.Tests
 {
@@ -46,16 +47,16 @@ namespace ZalleDor.Tests
             }
         }
 
-        private static RigInterface Rig(Form1 form) => Ui.Field<RigInterface>(form, "RFI");
+        private static RigInterface Rig(Form1 form) => Field<RigInterface>(form, "RFI");
 
         /// <summary>
         /// Form1 with the radio stand-in beside it; the rig is closed before the form goes.
         /// </summary>
         private static void WithForm(long hz, string mode, Action<Form1, string, Process> body)
         {
-            WithRadio(hz, mode, (link, radio) => Ui.Run(() =>
+            WithRadio(hz, mode, (link, radio) => Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 try { body(form, link, radio); }
                 finally { Rig(form).ClosePort(); }
             }));
@@ -63,12 +64,12 @@ namespace ZalleDor.Tests
 
         private static void ChooseRig(Form1 form, int rig, string port)
         {
-            Ui.Menu(form, "mnuShowRigInterface");
+            Menu(form, "mnuShowRigInterface");
             Form dialog = form.formRigInterface;
-            Ui.Find<ComboBox>(dialog, "cboRig").SelectedIndex = rig;
-            Ui.Find<ComboBox>(dialog, "cboPort").Text = port;
-            Ui.Find<NumericUpDown>(dialog, "numInterval").Value = 100;
-            Ui.Click(dialog, "Open");
+            Find<ComboBox>(dialog, "cboRig").SelectedIndex = rig;
+            Find<ComboBox>(dialog, "cboPort").Text = port;
+            Find<NumericUpDown>(dialog, "numInterval").Value = 100;
+            Click(dialog, "Open");
         }
 
         [Fact]
@@ -79,7 +80,7 @@ namespace ZalleDor.Tests
                 ChooseRig(form, 1, link);
                 Assert.True(RigInterface.PollingRig);
                 Assert.Contains(link, File.ReadAllText(MainWorker.userPathSettings + "/Settings.xml"));
-                Ui.Click(form.formRigInterface, "Close");
+                Click(form.formRigInterface, "Close");
                 Assert.False(RigInterface.PollingRig);
                 form.Dispose();
 
@@ -87,7 +88,7 @@ namespace ZalleDor.Tests
                 RigInterface.RigName = "None";
                 RigInterface.ComPort = "";
                 MainWorker.LoadSettings();
-                form = Ui.StartForm();
+                form = StartForm();
                 Assert.True(RigInterface.PollingRig);
                 Assert.Equal(link, RigInterface.ComPort);
                 Assert.Equal(100, RigInterface.PollingInterval);
@@ -101,11 +102,11 @@ namespace ZalleDor.Tests
             WithForm(7025000, "3", (form, link, radio) =>
             {
                 ChooseRig(form, 1, link);
-                Assert.True(Ui.WaitFor(() => Ui.Find<TextBox>(form, "txtEntryFrequency").Text == "7.02500"));
-                Assert.Equal("40", Ui.Find<TextBox>(form, "txtEntryBand").Text);
-                Assert.Equal("CW", Ui.Find<TextBox>(form, "txtEntryMode").Text);
+                Assert.True(WaitFor(() => Find<TextBox>(form, "txtEntryFrequency").Text == "7.02500"));
+                Assert.Equal("40", Find<TextBox>(form, "txtEntryBand").Text);
+                Assert.Equal("CW", Find<TextBox>(form, "txtEntryMode").Text);
                 Assert.Equal("40", Variables.currentBand);
-                Assert.True(Ui.WaitFor(() => Ui.Find<Label>(form, "lblUserFrequency").Text == "7.02500", 3000));
+                Assert.True(WaitFor(() => Find<Label>(form, "lblUserFrequency").Text == "7.02500", 3000));
             });
         }
 
@@ -115,16 +116,16 @@ namespace ZalleDor.Tests
             WithForm(7025000, "3", (form, link, radio) =>
             {
                 ChooseRig(form, 1, link);
-                ListView spots = Ui.Find<ListView>(form, "lvDXSpot");
+                ListView spots = Find<ListView>(form, "lvDXSpot");
                 spots.Visible = true;
                 spots.Items.Add(new ListViewItem(new[] { "K1ABC", "K1ABC", "14.25000", "CQ SS" }));
                 spots.Items[0].Selected = true;
-                Ui.Raise(spots, "OnClick", EventArgs.Empty);
+                Raise(spots, "OnClick", EventArgs.Empty);
                 // The next poll reads back what the radio was told: 14.25 MHz, upper sideband.
-                Assert.True(Ui.WaitFor(() => RigInterface.strFrequency == "14.25000"));
-                Assert.True(Ui.WaitFor(() => Variables.currentMode == "SSB"));
+                Assert.True(WaitFor(() => RigInterface.strFrequency == "14.25000"));
+                Assert.True(WaitFor(() => Variables.currentMode == "SSB"));
                 Assert.Equal("20", Variables.currentBand);
-                Assert.True(Ui.Field<ToolStripMenuItem>(form, "mnuModePH").Checked);
+                Assert.True(Field<ToolStripMenuItem>(form, "mnuModePH").Checked);
             });
         }
 
@@ -168,13 +169,13 @@ namespace ZalleDor.Tests
             WithForm(14025000, "3", (form, link, radio) =>
             {
                 if (rig == 1)
-                    Ui.AnswerButton("OK");
+                    AnswerButton("OK");
                 ChooseRig(form, rig, port.Length > 0 ? port : link);
-                Ui.Pump(200);
+                Pump(200);
                 Assert.False(RigInterface.PollingRig);
                 Assert.Equal(rig == 1 ? "CAT" : "None", RigInterface.RigName);
-                Assert.Contains(rig == 1 ? "did not open" : "No rig", Ui.Find<Label>(form.formRigInterface, "lblStatus").Text);
-                Assert.Equal("", Ui.Find<TextBox>(form, "txtEntryFrequency").Text);
+                Assert.Contains(rig == 1 ? "did not open" : "No rig", Find<Label>(form.formRigInterface, "lblStatus").Text);
+                Assert.Equal("", Find<TextBox>(form, "txtEntryFrequency").Text);
             });
         }
 
@@ -188,26 +189,26 @@ namespace ZalleDor.Tests
                 radio.Kill();
                 radio.WaitForExit();
                 // The pseudo-terminal hangs up: the port fails, polling ends and the frequency goes.
-                Assert.True(Ui.WaitFor(() => !RigInterface.PollingRig));
+                Assert.True(WaitFor(() => !RigInterface.PollingRig));
                 Assert.Contains("failed", RigInterface.Status);
-                Assert.True(Ui.WaitFor(() => !Ui.Find<Label>(form, "lblUserFrequency").Visible, 3000));
+                Assert.True(WaitFor(() => !Find<Label>(form, "lblUserFrequency").Visible, 3000));
             });
         }
 
         [Fact]
         public void WinkeyEchoShowsAndItsCompletionLogsTheContact()
         {
-            Ui.Run(() =>
+            Run(() =>
             {
-                Form1 form = Ui.StartForm();
+                Form1 form = StartForm();
                 Ui.Type(form, "txtEntryCall", "W1AW 12A 67 CT");
                 CW.NeedToEnterContact = true;
                 foreach (byte b in new byte[] { 0xC4, (byte)'W', (byte)'1', 0xC0 })
                     Winkey.Received(b);
-                Assert.Equal("W1", Ui.Find<Label>(form, "lblSmallDialogue").Text);
-                Assert.True(Ui.WaitFor(() => QSOList.QSOlist.Count == 1));
+                Assert.Equal("W1", Find<Label>(form, "lblSmallDialogue").Text);
+                Assert.True(WaitFor(() => QSOList.QSOlist.Count == 1));
                 Winkey.Received(0x80 | 15);
-                Assert.Equal("WPM = 25", Ui.Find<Label>(form, "lblSmallDialogue").Text);
+                Assert.Equal("WPM = 25", Find<Label>(form, "lblSmallDialogue").Text);
 
                 // A change of mode stops the sending: the contact the message would have logged is
                 // dropped, though its fields are still filled.
@@ -215,11 +216,11 @@ namespace ZalleDor.Tests
                 CW.NeedToEnterContact = true;
                 CW.processingCWBuffer = true;
                 Winkey.Received(0xC4);
-                Ui.Menu(form, "mnuModePH");
+                Menu(form, "mnuModePH");
                 Winkey.Received(0xC0);
-                Ui.Pump(300);
+                Pump(300);
                 Assert.False(CW.processingCWBuffer);
-                Assert.Equal("K2XYZ", Ui.Find<TextBox>(form, "txtEntryCall").Text);
+                Assert.Equal("K2XYZ", Find<TextBox>(form, "txtEntryCall").Text);
                 Assert.Single(QSOList.QSOlist);
                 Variables.currentMode = "CW";
             });
