@@ -49,9 +49,6 @@ namespace ZalleDor.Tests
 
         private static readonly AutoResetEvent done = new AutoResetEvent(false);
 
-        /// <summary>
-        /// Runs the test body on the UI thread, with a fresh settings and log folder.
-        /// </summary>
         private static List<KeyValuePair<FieldInfo, object>> startSettings;
 
         // Every test starts Form1 and so the logo, which here closes after a moment; and each test
@@ -66,6 +63,9 @@ namespace ZalleDor.Tests
                 .Select(f => new KeyValuePair<FieldInfo, object>(f, f.GetValue(null))).ToList();
         }
 
+        /// <summary>
+        /// Runs the test body on the UI thread, with a fresh settings and log folder.
+        /// </summary>
         public static void Run(Action body)
         {
             work = () =>
