@@ -1,5 +1,5 @@
-using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 
 namespace EngineLibrary
 {
@@ -10,13 +10,7 @@ namespace EngineLibrary
         /// </summary>
         public static string[] ReadAsciiFile(string path, bool skipBlankLines)
         {
-            List<string> lines = new List<string>();
-            foreach (string line in File.ReadAllLines(path))
-            {
-                if (!skipBlankLines || line.Trim().Length > 0)
-                    lines.Add(line);
-            }
-            return lines.ToArray();
+            return File.ReadAllLines(path).Where(l => !skipBlankLines || l.Trim().Length > 0).ToArray();
         }
     }
 }

@@ -192,7 +192,6 @@ namespace ZalleDor
         /// </summary>
         public void EscReset()
         {
-            ClearLocalAllEntryTextBoxes();
             FormFunctions.ClearAllEntryTextBoxes(this);
             CW.StopSendingNow();
             CW.RepeatOn = false;
@@ -637,15 +636,7 @@ namespace ZalleDor
         /// </summary>
         private void RelistAfterNetworkTransaction()
         {
-            MainWorker.CWContactCount = MainWorker.PHContactCount = MainWorker.DIGContactCount = 0;
-            MainWorker.LastLoadedPrimaryKey = 0;
-            foreach (VariablesQSORecord r in QSOList.QSOlist)
-            {
-                MainWorker.UpdateScoreTotals(r);
-                MainWorker.LastLoadedPrimaryKey = Math.Max(MainWorker.LastLoadedPrimaryKey, r.fldPrimaryKey);
-            }
-            MainWorker.LastLoadedPrimaryKeyNumberIncrement = MainWorker.LastLoadedPrimaryKey;
-            MainWorker.CCounter = QSOList.QSOlist.Count;
+            MainWorker.RecountLoadedLog();
             UpdateMultiplierListsOnLoad();
             ColorSectionsWorkedOnLoad();
             UpdateScoreLabels();

@@ -140,7 +140,7 @@ namespace ZalleDor
         #endregion
 
         #region Log database
-        private static readonly FieldInfo[] RecordFields = typeof(VariablesQSORecord).GetFields();
+        public static readonly FieldInfo[] RecordFields = typeof(VariablesQSORecord).GetFields();
 
         // The fields shown in the main list, in the order of its columns; "Date" is date and time together.
         public static readonly string[] ListColumns =
@@ -230,7 +230,7 @@ namespace ZalleDor
             RecountLoadedLog();
         }
 
-        private static void RecountLoadedLog()
+        public static void RecountLoadedLog()
         {
             CWContactCount = PHContactCount = DIGContactCount = 0;
             LastLoadedPrimaryKey = 0;

@@ -4,7 +4,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Sockets;
-using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
 
@@ -25,7 +24,6 @@ namespace ZalleDor
 
         // Short, so that a program that is not running never holds up the log window.
         private const int ConnectTimeoutMs = 500, ReplyTimeoutMs = 2000;
-        private static readonly FieldInfo[] RecordFields = typeof(VariablesQSORecord).GetFields();
         private static TcpClient client;
         private static StreamReader reader;
         private static StreamWriter writer;
@@ -112,7 +110,7 @@ namespace ZalleDor
             Cursor.Current = Cursors.WaitCursor;
             foreach (VariablesQSORecord r in records)
             {
-                string fields = string.Join("\t", RecordFields.Select(f => f.Name + "=" + Clean(Convert.ToString(f.GetValue(r), CultureInfo.InvariantCulture))));
+                string fields = string.Join("\t", MainWorker.RecordFields.Select(f => f.Name + "=" + Clean(Convert.ToString(f.GetValue(r), CultureInfo.InvariantCulture))));
                 string reply = Request("ADD " + fields);
                 if (reply == null)
                 {
