@@ -114,7 +114,6 @@ namespace ZalleDor
 
             // Saved widths and order are applied after the defaults, so a user's stored layout
             // overrides the hard-coded DisplayIndex and width values.
-            LoadColumnWidth();
             LoadColumnOrder();
 
             List<string> headers1 = new List<string>();
@@ -184,6 +183,7 @@ namespace ZalleDor
             // only when that load fails and both stored dimensions exceed 100.
             if (Variables.FormHeight > 100 && Variables.FormWidth > 100 && !FormResize.OpenFormLocationAndSize(this, MainWorker.userPathSettings + @"\" + Name + ".xml", false, true, false, true, Variables.userFormSize))
                 FormResize.CheckForValidManualLocationAndSizeAndShow(this, Variables.FormLocationX, Variables.FormLocationY, Variables.FormHeight, Variables.FormWidth, false, true, true, "", false);
+            LoadColumnWidth();
 
             // These static fields must be set before ResizeForDXSpotting runs, because that call
             // works on the form and the spot list through them.
@@ -693,7 +693,7 @@ namespace ZalleDor
             ThisFormTxtEntryKeypressGeneric(sender, e);
             // A letter typed after two or more class characters is taken as the start of the
             // section and moved there, but only while the section box is empty.
-            if ((txtEntryClass.TextLength > 1) && (txtEntrySection.TextLength == 0) && (!e.Handled) && (StringFunctions.AsciiValueSingleCharacterString(txtEntryClass.Text.Substring(txtEntryClass.TextLength - 1, 1)) > 64)) // Only allow alpha characters
+            if ((txtEntryClass.TextLength > 1) && (txtEntrySection.TextLength == 0) && (!e.Handled) && (StringFunctions.AsciiValueSingleCharacterString(Char.ToString(e.KeyChar)) > 64)) // Only allow alpha characters
             {
                 txtEntrySection.Text = Char.ToString(e.KeyChar);
                 txtEntrySection.SelectionLength = 0;

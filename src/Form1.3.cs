@@ -382,8 +382,7 @@ namespace ZalleDor
         public void fileTimer_Tick(object sender, System.EventArgs e)
         {
             #region _tryFileTimer_
-            // Any error in a tick is swallowed. If an exception is raised after fileTimer has been
-            // turned off, the timer stays off until another handler turns it back on.
+            // Any error in a tick is swallowed, and the timer is turned back on.
             try
             {
                 if (NetworkLogging.TCPNetworkLogging == true && NetworkLogging.TCPNetworkClient == true)
@@ -469,7 +468,8 @@ namespace ZalleDor
             }
             catch
             {
-                // Ignore errors
+                // Ignore errors, but keep polling
+                fileTimer.Enabled = true;
             }
             #endregion
         }
@@ -710,7 +710,7 @@ namespace ZalleDor
             {
                 ThisFormTxtEntryKeypressGeneric(sender, e);
             }
-            else if (txtEntryCountryWorked.TextLength > txtEntryCountryWorked.SelectionStart)
+            else if (e.KeyChar == ' ' && txtEntryCountryWorked.TextLength > txtEntryCountryWorked.SelectionStart)
             {
                 if (txtEntryCountryWorked.Text.Substring(txtEntryCountryWorked.SelectionStart, 1) != " ")
                 {

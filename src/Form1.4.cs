@@ -82,13 +82,13 @@ namespace ZalleDor
                 if (txtEntrySection.TextLength == 0 && txtEntryCall.TextLength > 0 && txtEntryCountryWorked.Text == "Canada")
                 {
                     txtEntrySection.Text = BandSectionStateLookup.CanadianSectionFromCall(txtEntryPrefix.Text, 0);
-                    // For ON the caret is placed after the two letters, so the operator can type
-                    // the last letter of ONN, ONS or ONE.
-                    if (txtEntrySection.Text == "ON")
-                    {
-                        txtEntrySection.SelectionStart = 2;
-                        txtEntrySection.SelectionLength = 0;
-                    }
+                }
+                // For ON the caret is placed after the two letters, so the operator can type
+                // the last letter of ONN, ONS or ONE.
+                if (txtEntrySection.Text == "ON")
+                {
+                    txtEntrySection.SelectionStart = 2;
+                    txtEntrySection.SelectionLength = 0;
                 }
             }
         }

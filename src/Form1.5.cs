@@ -122,8 +122,8 @@ namespace ZalleDor
             try
             {
                 // The timer stays off and accessingDatabase stays true until RunWorkerCompleted
-                // resets them. If an exception is swallowed here, e.Result stays null, and the
-                // completion handler then treats that as an update.
+                // resets them. An exception here is handed to the completion handler, which tells
+                // it and then treats that as an update.
                 fileTimer.Enabled = false;
                 accessingDatabase = true;
                 VariablesQSORecord qso = e.Argument as VariablesQSORecord;
@@ -153,8 +153,9 @@ namespace ZalleDor
                 }
                 MainWorker.PostEnterProcessing(this, txtEntryCall, txtEntryFrequency);
             }
-            catch
+            catch (Exception ex)
             {
+                e.Result = ex;
             }
         }
 
@@ -167,6 +168,8 @@ namespace ZalleDor
             try
             {
                 string result = e.Result as string;
+                if (e.Result is Exception)
+                    MessageBox.Show(((Exception)e.Result).Message + "\r\n\r\nError adding this contact to the log file.");
                 if (result == "None")
                 {
                     fileTimer.Enabled = true;
@@ -191,6 +194,8 @@ namespace ZalleDor
             }
             catch
             {
+                fileTimer.Enabled = true;
+                accessingDatabase = false;
             }
         }
 
@@ -332,8 +337,7 @@ namespace ZalleDor
         }
 
         /// <summary>
-        /// Loads the stored widths exactly as they are. The normalisation applied in
-        /// SaveColumnWidth is not reversed here.
+        /// Loads the stored widths, reversing the normalisation applied in SaveColumnWidth.
         /// </summary>
         private void LoadColumnWidth()
         {
@@ -349,7 +353,7 @@ namespace ZalleDor
                         int width = 0;
                         if (int.TryParse(userprefdata, out width))
                         {
-                            listView1.Columns[x].Width = width;
+                            listView1.Columns[x].Width = (int)Math.Round(width * (double)Width / 1920);
                         }
                     }
                 }

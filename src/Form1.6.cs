@@ -220,7 +220,7 @@ namespace ZalleDor
             if ((NetworkLogging.TCPNetworkLogging == true) && (NetworkLogging.TCPNetworkClient == true))
             {
                 string Data;
-                Data = "<BOR><NTWK><CHECK>";
+                Data = "<BOR><NTWK><CHECK><EOR>";
                 NBaC.SendFromClientToServer(Data);
             }
         }

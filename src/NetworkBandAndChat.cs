@@ -114,7 +114,7 @@ namespace ZalleDor
         {
             TcpClient server = link;
             if (server != null)
-                Write(server, Frame(data));
+                Write(server, data);
         }
 
         /// <summary>
@@ -124,7 +124,6 @@ namespace ZalleDor
         /// </summary>
         public void SendFromServerToClients(string data)
         {
-            data = Frame(data);
             if (data.StartsWith(BOR + "<NTWK>"))
                 Received(data, null);
             else
@@ -140,7 +139,7 @@ namespace ZalleDor
             lock (clients)
                 all = clients.Where(c => c != except).ToList();
             foreach (TcpClient c in all)
-                Write(c, Frame(data));
+                Write(c, data);
         }
 
         /// <summary>
@@ -210,12 +209,6 @@ namespace ZalleDor
         private static string TagText(string text, string name)
         {
             return WebUtility.HtmlDecode(Tag(text, name));
-        }
-
-        // The check request the client timer sends has no <EOR>; every message gets one.
-        private static string Frame(string data)
-        {
-            return data.EndsWith(EOR) ? data : data + EOR;
         }
 
         /// <summary>

@@ -25,8 +25,10 @@ namespace ZalleDor.Tests
         {
             Run(() =>
             {
+                Variables.userFormSize = 0.7;
                 Form1 form = StartForm();
                 Assert.True(File.Exists(MainWorker.userPathFile));
+                Assert.All(All(form).OfType<Label>().Where(l => l.Text != ""), l => Assert.True(l.Font.Height <= l.Height, l.Name));
                 Assert.Equal(85, All(form).Count(c => c is Label && c.Name.StartsWith("lblSec")));
                 Assert.Equal("85", Find<Label>(form, "lblQSO3").Text);
                 Assert.True(WaitFor(() => Dialogue(form) == ""));
@@ -47,7 +49,7 @@ namespace ZalleDor.Tests
                 Assert.True(MainWorker.AllowDuplicates);
                 form = StartForm();
                 list = Find<ListView>(form, "listView1");
-                Assert.Equal(0, list.Columns[4].DisplayIndex);
+                Assert.Equal("0 222", list.Columns[4].DisplayIndex + " " + list.Columns[4].Width);
                 Assert.True(Field<ToolStripMenuItem>(form, "allowDuplicatesToolStripMenuItem").Checked);
                 Assert.Equal(new System.Drawing.Point(40, 30), form.Location);
                 Assert.Equal(first, fonts(form));
@@ -74,17 +76,15 @@ namespace ZalleDor.Tests
                 Assert.Equal("6", Find<Label>(form, "lblQSO20").Text);
                 Assert.Equal(Variables.MultiplierColorWorked, Find<Label>(form, "lblSecCT").ForeColor);
                 Assert.Equal(Variables.MultiplierColorRemaining, Find<Label>(form, "lblSecEMA").ForeColor);
-            });
-        }
 
-        [Fact]
-        public void AtASmallerFormSizeEachLabelsFontFitsItsBox()
-        {
-            Run(() =>
-            {
-                Variables.userFormSize = 0.7;
-                Form1 form = StartForm();
-                Assert.All(All(form).OfType<Label>().Where(l => l.Text != ""), l => Assert.True(l.Font.Height <= l.Height, l.Name));
+                // A contact the file refuses is told; after a reload that fails, logging and polling go on.
+                AccessDatabaseManager.SendSQLCommandResetCounter(MainWorker.userPathFile, "insert into tblcontacts (fldPrimaryKey) values (3000000000); create trigger a before insert on tblcontacts begin select raise(abort, 'locked'); end");
+                string told = "";
+                Answer(f => { told = Field<string>(f, "msgbox_text"); return Click(f, "OK"); });
+                LogContact(form, "N1X 4A 70 CT");
+                Assert.Contains("locked", told);
+                form.fileTimer_Tick(null, null);
+                Assert.True(Field<System.Timers.Timer>(form, "fileTimer").Enabled && !form.accessingDatabase);
             });
         }
 

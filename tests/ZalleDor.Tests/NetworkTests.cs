@@ -202,6 +202,8 @@ namespace ZalleDor.Tests
                 Wait(() => got.Any(t => t.Contains("<TRANSACTION>LOG")));
                 run.Broadcast(Ntwk("LOG", NetworkLogging.CreateStringLog(new[] { w1aw, Qso("K2XX", "ENY", "SERVER", 2) })));
                 Wait(() => Listed(form, "K2XX") && MainWorker.CCounter == 2);
+                CoreTests.Handler(form, "tmrTCPCheckRequest_Tick");
+                Wait(() => got.Any(t => t.EndsWith("<CHECK><EOR>")));
 
                 // An edit on a client goes to the server.
                 Answer(f =>
