@@ -146,7 +146,7 @@ namespace ZalleDor
         #endregion
         #endregion
 
-        #region  ==== Start, fields and core menu items ==============================================================
+        #region  ==== Start, fields and menu items ===================================================================
         RigInterface RFI;
         public bool LoadingForm1 = true;
         public string LastEnteredCall = "";

@@ -64,23 +64,16 @@ namespace ZalleDor
             "Variables.MainListFont", "Variables.DXListFont", "Variables.FormFont", "Variables.LabelFont", "Variables.TextBoxFont",
             "MainWorker.userPathFile", "MainWorker.userPathShared", "MainWorker.AllowDuplicates", "MainWorker.RefreshRate",
             "MainWorker.ContestSecondsElapsed",
-            // Area log files
             "Backup.BackupFolder", "Backup.BackupMinutes", "Backup.BackupOnCloseEnabled", "frmCabrillo.Address", "frmCabrillo.Club", "frmCabrillo.Email",
-            // Area country and views
             "CountryList.DownloadAddress",
-            // Area rig and keyers
             "RigInterface.RigName", "RigInterface.ComPort", "RigInterface.BaudRate", "RigInterface.PollingInterval",
-            // Area DX spotting
             "TelnetWorker.Enabled", "TelnetWorker.Host", "TelnetWorker.Port", "TelnetWorker.LoginCall", "TelnetWorker.KeepAliveMinutes",
             "TelnetWorker.DataSource", "DXFiltering.JumpToNextDXSpotOnEntry",
-            // Area network
             "NetworkBandAndChat.NetworkFunctionsEnabled", "NetworkBandAndChat.ServerName", "NetworkBandAndChat.ServerPort",
             "NetworkBandAndChat.thisClientName", "NetworkLogging.TCPNetworkLogging", "NetworkLogging.TCPNetworkClient",
-            // Area API and web
             "N3FJPTCP.Port", "N3FJPTCP.ListenOnAllAddresses", "N3FJPAPIClient.Host", "N3FJPAPIClient.Port",
             "N3FJPAPIClient.CheckEntityOnCallTab", "WebContestStatusUploader.Enabled", "WebContestStatusUploader.Url",
             "WebContestStatusUploader.Station", "WebContestStatusUploader.IntervalMinutes",
-            // Area entry aids
             "HistoryFile.HistoryLookupEnabled", "HistoryFile.HistoryFilePath", "SuperCheckPartial.SCPEnabled",
             "SuperCheckPartial.showResultsOnSeperateForm", "SuperCheckPartial.MasterFilePath",
         };
