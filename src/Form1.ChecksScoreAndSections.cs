@@ -816,7 +816,7 @@ namespace ZalleDor
 
                     if (freq > 0)
                     {
-                        FormFunctions.SetTextToControl(this, this.txtEntryFrequency, (freq).ToString("N5"), 0, true);
+                        FormFunctions.SetTextToControl(this, this.txtEntryFrequency, freq.ToString("N5"), 0, true);
                     }
                 }
             }

@@ -572,10 +572,9 @@ namespace ZalleDor
                 else
                 {
                     // update the data in the other network client/servers
-                    VariablesQSORecord foundRecord = new VariablesQSORecord();
                     // The record is looked up in QSOList. If the edit dialog did not leave it
                     // there, nothing is sent.
-                    foundRecord = QSOList.QSOlist.Find((VariablesQSORecord r) => { return r.fldPrimaryKey == qRecord; });
+                    VariablesQSORecord foundRecord = QSOList.QSOlist.Find((VariablesQSORecord r) => { return r.fldPrimaryKey == qRecord; });
                     if (foundRecord != null)
                     {
                         // The server forwards the edit to all of its clients, and a client sends
@@ -677,9 +676,7 @@ namespace ZalleDor
                             #region _Reset_Counter_
                             // The reset-counter handler is called directly with a null sender and
                             // null event args.
-                            object resetSender = null;
-                            System.EventArgs resetE = null;
-                            resetCounterToolStripMenuItem_Click(resetSender, resetE);
+                            resetCounterToolStripMenuItem_Click(null, null);
                             #endregion
                         }
 

@@ -219,9 +219,7 @@ namespace ZalleDor
         {
             if ((NetworkLogging.TCPNetworkLogging == true) && (NetworkLogging.TCPNetworkClient == true))
             {
-                string Data;
-                Data = "<BOR><NTWK><CHECK><EOR>";
-                NBaC.SendFromClientToServer(Data);
+                NBaC.SendFromClientToServer("<BOR><NTWK><CHECK><EOR>");
             }
         }
 
@@ -234,8 +232,7 @@ namespace ZalleDor
         {
             if ((NetworkLogging.TCPNetworkLogging == true) && (NetworkLogging.TCPNetworkClient == false))
             {
-                string Data;
-                Data = "<BOR><NTWK><FROM>" + NetworkBandAndChat.thisClientName + "</FROM><TRANSACTION>CHECK</TRANSACTION>" +
+                string Data = "<BOR><NTWK><FROM>" + NetworkBandAndChat.thisClientName + "</FROM><TRANSACTION>CHECK</TRANSACTION>" +
                     "<XMLDATA><COUNT>" + MainWorker.CCounter.ToString() + "</COUNT><LAST>" + MainWorker.LastLoadedPrimaryKeyNumberIncrement.ToString() + "</LAST></XMLDATA><EOR>";
                 NBaC.SendFromServerToClients(Data);
             }
@@ -664,17 +661,17 @@ namespace ZalleDor
         private void grayLineMapToolStripMenuItem_Click(object sender, EventArgs e)
         {
             // The constructor is given this form; nothing else is done with the new object here.
-            SolarTerminatorForm STF = new SolarTerminatorForm(this);
+            new SolarTerminatorForm(this);
         }
 
         private void askJulietChatbotToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            Juliet J = new Juliet(this);
+            new Juliet(this);
         }
 
         private void thirdPartyAcknowledgementsToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            ThirdPartyAcknowledgementsForm TPTF = new ThirdPartyAcknowledgementsForm(this);
+            new ThirdPartyAcknowledgementsForm(this);
         }
 
         /// <summary>

@@ -293,7 +293,7 @@ namespace ZalleDor
                 userPreferences.LoadSettingsFile(MainWorker.userPathSettings + @"\MainListColumnOrder.xml");
                 for (int x = 0; x <= listView1.Columns.Count - 1; x++)
                 {
-                    dynamic userprefdata = userPreferences.GetUserPerferences(listView1.Columns[x].Text, "");
+                    string userprefdata = userPreferences.GetUserPerferences(listView1.Columns[x].Text, "");
                     if (userprefdata.Length > 0)
                     {
                         int displayorder = 0;
@@ -327,10 +327,10 @@ namespace ZalleDor
             {
                 UserPreferencesGeneric userPreferences = new UserPreferencesGeneric();
                 double displayMultiplier = 1920f / System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width;
-                double widthScale = (float)Width / (float)System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width;
+                double widthScale = (float)Width / System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width;
                 for (int x = 0; x <= listView1.Columns.Count - 1; x++)
                 {
-                    userPreferences.UpdateUserPreferences(listView1.Columns[x].Text, Math.Round((double)listView1.Columns[x].Width / widthScale * displayMultiplier, 0).ToString());
+                    userPreferences.UpdateUserPreferences(listView1.Columns[x].Text, Math.Round(listView1.Columns[x].Width / widthScale * displayMultiplier, 0).ToString());
                 }
                 userPreferences.SaveSettingsFile(MainWorker.userPathSettings + @"\MainListColumnWidth.xml");
             }
@@ -347,7 +347,7 @@ namespace ZalleDor
                 userPreferences.LoadSettingsFile(MainWorker.userPathSettings + @"\MainListColumnWidth.xml");
                 for (int x = 0; x <= listView1.Columns.Count - 1; x++)
                 {
-                    dynamic userprefdata = userPreferences.GetUserPerferences(listView1.Columns[x].Text, "");
+                    string userprefdata = userPreferences.GetUserPerferences(listView1.Columns[x].Text, "");
                     if (userprefdata.Length > 0)
                     {
                         int width = 0;
@@ -372,7 +372,7 @@ namespace ZalleDor
         /// </summary>
         private void TextEntryGenericEnterEvent(object sender, EventArgs e)
         {
-            dynamic sendingTextBox = (TextBox)sender;
+            TextBox sendingTextBox = (TextBox)sender;
             if (sendingTextBox.BackColor != Variables.ActiveTextBoxBackColor)
             {
                 sendingTextBox.BackColor = Variables.ActiveTextBoxBackColor;
@@ -392,7 +392,7 @@ namespace ZalleDor
                 // Removes the eight-character "txtEntry" prefix, so for example txtEntryCheck
                 // plays Check.wav. Every box using this handler must be named with that prefix, or
                 // Substring will throw.
-                dynamic prompt = sendingTextBox.Name.Substring(8);
+                string prompt = sendingTextBox.Name.Substring(8);
                 if (Variables.VoiceNavigationEnabled == 2)
                 {
                     if (ApplicationPath.FileExists(MainWorker.userPathShared + @"\" + prompt + ".wav") == true)
@@ -406,7 +406,7 @@ namespace ZalleDor
 
         private void TextEntryGenericLeaveEvent(object sender, EventArgs e)
         {
-            dynamic sendingTextBox = (TextBox)sender;
+            TextBox sendingTextBox = (TextBox)sender;
             if (sendingTextBox.BackColor != Variables.TextBoxBackColor)
             {
                 sendingTextBox.BackColor = Variables.TextBoxBackColor;

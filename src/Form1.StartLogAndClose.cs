@@ -303,9 +303,8 @@ namespace ZalleDor
                 // mirrored to the FENVIDEX TCP interface through TextChanged.
                 if ((c is TextBox || c is ComboBox || c.Name == "lblDialogue") && (c.Name.Substring(0, 8) == "txtEntry" || c.Name == "lblDialogue"))
                 {
-                    Control c1 = c;
-                    TelnetActiveControls.Add(c1);
-                    c1.TextChanged += N3FJPTCPControlChange;
+                    TelnetActiveControls.Add(c);
+                    c.TextChanged += N3FJPTCPControlChange;
                 }
                 if (c.Name == "lblBand" || c.Name == "lblMode")
                 {
@@ -463,15 +462,15 @@ namespace ZalleDor
                 // culture.
                 if (!PostContestMode)
                 {
-                    dbrecord.fldDateStr = (dt).ToString(@"yyyy/MM/dd");
+                    // Live entries use the current UTC date together with the UTC clock label
+                    // text.
+                    dbrecord.fldDateStr = dt.ToString(@"yyyy/MM/dd");
                     dbrecord.fldTimeOnStr = lblTimeUTC.Text;
                 }
                 else
                 {
-                    // Live entries use the current UTC date together with the UTC clock label
-                    // text.
                     dt = Convert.ToDateTime(txtEntryDate.Text);
-                    dbrecord.fldDateStr = (dt).ToString(@"yyyy/MM/dd");
+                    dbrecord.fldDateStr = dt.ToString(@"yyyy/MM/dd");
                     dbrecord.fldTimeOnStr = txtEntryTimeOn.Text;
                 }
                 dbrecord.fldTimeOffStr = txtEntryTimeOff.Text;

@@ -7,7 +7,7 @@ namespace ZalleDor
     /// <summary>
     /// Ask Juliet: opens the chatbot's web page, as the other help links do.
     /// </summary>
-    public class Juliet : object
+    public class Juliet
     {
         public const string Address = "http://www.logsoftware.example/juliet";
 

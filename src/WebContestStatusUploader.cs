@@ -89,8 +89,7 @@ namespace ZalleDor
             }
             catch (Exception ex)
             {
-                Exception inner = ex.GetBaseException();
-                result = "Failed: " + (ex is TaskCanceledException ? "no answer in 15 seconds" : inner.Message);
+                result = "Failed: " + (ex is TaskCanceledException ? "no answer in 15 seconds" : ex.GetBaseException().Message);
             }
             // Free for the next upload before telling, so that whoever sees the result may upload again.
             uploading = false;
